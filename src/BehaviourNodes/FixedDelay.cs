@@ -1,0 +1,43 @@
+using A;
+using BehaviourTree;
+using Events;
+using Components;
+namespace BehaviourNodes
+{
+    public class FixedDelay : Node
+    {
+        private float delay;
+
+        private Node checkNode;
+
+        /// <summary>
+        /// Time is in milliseconds; 1500 gives a delay of 1.5 seconds.
+        /// </summary>
+        public FixedDelay(int time, Node checkTask = null) : base("Delay")
+        {
+            this.delay = (float)time / 1000f;
+            this.checkNode = checkTask;
+        }
+
+        public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
+        {
+            // A check node returning A cuts the wait short.
+            if (checkNode != null && checkNode.Evaluate(entity, runner, status) == NodeStatus.A)
+            {
+                return NodeStatus.A;
+            }
+            TreeRunner.ExecutionFrame data2 = runner.GetCurrentFrame();
+            // A zero delay still yields one pending frame when the deadline equals the current
+            // time.
+            if (data2.endTime == 0f)
+            {
+                data2.endTime = GameTime.E(true) + this.delay;
+            }
+            if (GameTime.E(true) < data2.endTime)
+            {
+                return NodeStatus.B;
+            }
+            return NodeStatus.A;
+        }
+    }
+}

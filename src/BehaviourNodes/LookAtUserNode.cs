@@ -1,0 +1,71 @@
+using A;
+using App.Locking;
+using BehaviourTree;
+using Events;
+using Components;
+using ni.utils.math;
+namespace BehaviourNodes
+{
+	/// <summary>
+	/// Every interval it turns the entity one RotationStep toward TargetOrientation, clamping so
+	/// the turn never overshoots, and returns A once they are equal.
+	/// </summary>
+	public class LookAtUserNode : Node
+	{
+		private readonly float interval;
+
+		private const float TargetOrientation = 4.712389f;
+
+		private const float RotationStep = 0.3926991f;
+
+		public LookAtUserNode(int time) : base("LookAtUserNode")
+		{
+			// Milliseconds; 250 gives 0.25 seconds between steps.
+			this.interval = (float)time / 1000f;
+		}
+
+		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
+		{
+			TreeRunner.ExecutionFrame data = runner.GetCurrentFrame();
+			if (NIMathUtils.zero(data.endTime))
+			{
+				data.endTime = GameTime.E(true) + this.interval;
+			}
+			if (data.endTime - GameTime.E(true) >= 0f)
+			{
+				return NodeStatus.B;
+			}
+			RotationComponent rotation = entity.a<RotationComponent>(RotationComponent.bzy);
+			float orientation = rotation.C();
+			// Wraps a negative angle into 0 to 2π before comparing.
+			if (orientation < 0f)
+			{
+				orientation += 6.2831855f;
+			}
+			if (NIMathUtils.equal(4.712389f, orientation))
+			{
+				return NodeStatus.A;
+			}
+			if (4.712389f - orientation > 0f)
+			{
+				orientation += 0.3926991f;
+				if (orientation > 4.712389f)
+				{
+					orientation = 4.712389f;
+				}
+			}
+			else
+			{
+				orientation -= 0.3926991f;
+				if (orientation < 4.712389f)
+				{
+					orientation = 4.712389f;
+				}
+			}
+			rotation.A(orientation);
+			// The next step waits a whole interval again.
+			data.endTime = GameTime.E(true) + this.interval;
+			return NodeStatus.B;
+		}
+	}
+}

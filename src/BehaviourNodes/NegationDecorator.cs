@@ -1,0 +1,32 @@
+using BehaviourTree;
+using Events;
+namespace BehaviourNodes
+{
+	/// <summary>
+	/// Swaps A and a and passes any other status through, including pending.
+	/// </summary>
+	public class NegationDecorator : Node
+	{
+		private Node child;
+
+		public NegationDecorator(Node successTask) : base("NegationDecorator")
+		{
+			this.child = successTask;
+		}
+
+		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
+		{
+			// The child runs in the caller's frame.
+			NodeStatus w = this.child.Evaluate(entity, runner, NodeStatus.B);
+			if (w == NodeStatus.A)
+			{
+				return NodeStatus.a;
+			}
+			if (w == NodeStatus.a)
+			{
+				return NodeStatus.A;
+			}
+			return w;
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using A;
+using BehaviourTree;
+using Events;
+using ni.utils.math;
+namespace BehaviourNodes
+{
+	public class RandomDelay : Node
+	{
+		private int delayMin;
+
+		private int delayMax;
+
+		private Node checkNode;
+
+		/// <summary>
+		/// The delay is drawn between delayMin - delayMax and delayMin + delayMax milliseconds;
+		/// 1000 and 200 give 0.8 to 1.2 seconds.
+		/// </summary>
+		public RandomDelay(int delayMin, int delayMax, Node checkTask = null) : base("Delay")
+		{
+			this.delayMin = delayMin;
+			this.delayMax = delayMax;
+			this.checkNode = checkTask;
+		}
+
+		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
+		{
+			// A check node returning A cuts the wait short.
+			if (checkNode != null && checkNode.Evaluate(entity, runner, status) == NodeStatus.A)
+			{
+				return NodeStatus.A;
+			}
+			TreeRunner.ExecutionFrame data = runner.GetCurrentFrame();
+			if (data.endTime == 0f)
+			{
+				float time = NIMathUtils.randomNormal(delayMin - delayMax, delayMin + delayMax) / 1000f;
+				data.endTime = GameTime.E(true) + time;
+			}
+			if (GameTime.E(true) < data.endTime)
+			{
+				return NodeStatus.B;
+			}
+			return NodeStatus.A;
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using BehaviourTree;
+using Events;
+namespace BehaviourNodes
+{
+    /// <summary>
+    /// Reruns the child until it has finished repeatCount times; -1 repeats without end.
+    /// </summary>
+    public class RepeatNode : Node
+    {
+        private Node child;
+
+        private int repeatCount;
+
+        public RepeatNode(Node task, int count) : base("Repeater")
+        {
+            this.child = task;
+            this.repeatCount = count;
+        }
+
+        public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
+        {
+            TreeRunner.ExecutionFrame repeaterData = runner.GetCurrentFrame();
+            runner.PushFrame(this.child);
+            NodeStatus w = this.child.Evaluate(entity, runner, NodeStatus.B);
+            if (this.repeatCount == -1)
+            {
+                // With -1 the child's frame is never popped, so each evaluation pushes another
+                // one.
+                return NodeStatus.B;
+            }
+            if (w != NodeStatus.B)
+            {
+                repeaterData.counter++;
+                runner.PopFrame(this.child);
+            }
+            // A count of 0 or below, other than -1, is never reached, so the node stays pending.
+            if (repeaterData.counter == this.repeatCount)
+            {
+                return NodeStatus.A;
+            }
+            return NodeStatus.B;
+        }
+    }
+}

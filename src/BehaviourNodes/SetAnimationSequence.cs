@@ -1,0 +1,50 @@
+using Components;
+using BehaviourTree;
+using Events;
+using ni.animation.mesh;
+using ni.game.logic;
+using ni.utils.str;
+namespace BehaviourNodes
+{
+	/// <summary>
+	/// In blackboard mode the sequence field is a runner string key, not a sequence name.
+	/// </summary>
+	public class SetAnimationSequence : Node
+	{
+		private Str sequence;
+
+		private bool useBlackboard;
+
+		public SetAnimationSequence(Str sequence, bool useBlackboard = false) : base("SetAnimation")
+		{
+			this.sequence = sequence;
+			this.useBlackboard = useBlackboard;
+		}
+
+		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
+		{
+			AnimationComponent o = entity.a<AnimationComponent>(AnimationComponent.bzm);
+			// A null sequence, or a blackboard key with no value, falls back to the default
+			// sequence.
+			if (this.sequence != null)
+			{
+				if (this.useBlackboard)
+				{
+					string seq = runner.GetString(this.sequence);
+					if (seq != null)
+					{
+						o.C().setSequence(Str.create(seq), SequenceSwitchType.Normal);
+						return NodeStatus.A;
+					}
+				}
+				else
+				{
+					o.C().setSequence(this.sequence, SequenceSwitchType.Normal);
+					return NodeStatus.A;
+				}
+			}
+			o.C().setSequence(o.C().getDefaultSequence(), SequenceSwitchType.Normal);
+			return NodeStatus.A;
+		}
+	}
+}

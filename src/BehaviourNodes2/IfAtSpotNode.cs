@@ -1,0 +1,35 @@
+using ni.game.based;
+using ni.game.logic;
+using BehaviourTree;
+using Events;
+
+namespace BehaviourNodes2 {
+public class IfAtSpotNode : Node {
+    private ni.utils.str.Str myTargetClass;
+    
+    public IfAtSpotNode(ni.utils.str.Str h) : base("IfAtSpot") { myTargetClass = h; }
+    
+    public override NodeStatus Evaluate(EditablePart h, TreeRunner p, NodeStatus q = NodeStatus.B) {
+        // With no level object, or no spots, the node returns a.
+        var bjeLevelObject = (EELevelObject)LevelObject.getLevelObject();
+        if (bjeLevelObject != null) {
+            var spots = bjeLevelObject.getSpots();
+            if (spots == null) return NodeStatus.a;
+            
+            for (var i = 0; i < spots.A(); i++) {
+                var nameComponent = spots.b(i).a<Components.NameComponent>(Components.NameComponent.bzr);
+                if (nameComponent == null || nameComponent.c() != myTargetClass) continue;
+                
+                var offset = spots.b(i).a<Components.EntityObjectLink>(Components.EntityObjectLink.cbi).g() - h.a<Components.EntityObjectLink>(Components.EntityObjectLink.cbi).g();
+                // The loop stops at the first spot with the matching name. A squared distance of
+                // 0.5 or more, about 0.71 units, fails without trying other matching spots.
+                if (offset.sqrMagnitude >= 0.5f) break;
+
+                return NodeStatus.A;
+            }
+        }
+
+        return NodeStatus.a;
+    }
+}
+}

@@ -1,0 +1,17 @@
+using ni.game.logic.workqueue;
+using BehaviourTree;
+using ni.utils.str;
+using Events;
+
+namespace BehaviourNodes2 {
+public class IfWorkCancelledNode : Node {
+    public IfWorkCancelledNode() : base("IfWorkCancelled") { }
+
+    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
+        var w = k.a<Components.W>(Components.W.ccl);
+        // Returns A whenever ccp is set on the W component, and a otherwise.
+        if (w.ccp) return NodeStatus.A;
+        return NodeStatus.a;
+    }
+}
+}

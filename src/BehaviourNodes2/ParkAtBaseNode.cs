@@ -1,0 +1,15 @@
+using ni.game.logic.workqueue;
+using BehaviourTree;
+using Events;
+
+namespace BehaviourNodes2 {
+public class ParkAtBaseNode : Node {
+    public ParkAtBaseNode() : base("ParkAtBaseNode") { }
+
+    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
+        // Always returns A; the outcome of parking is not checked.
+        UnitWorkQueue.parkWorkerAtBase(k);
+        return NodeStatus.A;
+    }
+}
+}

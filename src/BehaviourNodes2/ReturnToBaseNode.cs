@@ -1,0 +1,20 @@
+using BehaviourTree;
+using ni.game.units;
+using ni.utils.str;
+using Events;
+
+namespace BehaviourNodes2 {
+public class ReturnToBaseNode : Node {
+    public ReturnToBaseNode() : base("ReturnToBaseNode") { }
+
+    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
+        var workProcessor = k.a<Components.W>(Components.W.ccl);
+        // Without W or ccn nothing is sent, but the node still returns A.
+        if (workProcessor != null && workProcessor.ccn != null) {
+            // A new Str is created from myDot on every call.
+            UnitsManager.sendCharacterToBase(k, workProcessor.ccn.myWorkerBaseEntity, ni.utils.str.Str.create(workProcessor.ccn.myDot));
+        }
+        return NodeStatus.A;
+    }
+}
+}

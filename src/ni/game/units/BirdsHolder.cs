@@ -1,0 +1,189 @@
+using ni.utils.str;
+using UnityEngine;
+using System.Collections.Generic;
+using BehaviourTree;
+using BehaviourNodes;
+using ni.game.based;
+using Events;
+using App.Locking;
+using ni.utils.math;
+using ni.animation.mesh;
+using A;
+using Components;
+namespace ni.game.units
+{
+    /// <summary>
+    /// Reuses inactive bird entities and sends one across the scene on each timer firing, after a
+    /// random wait in the min–max range.
+    /// </summary>
+    public class BirdsHolder
+    {
+        private Str myBirdAnimator;
+
+        private Str myBirdSequence;
+
+        private float myZ;
+
+        private int myMinTimeAppearance;
+
+        private int myMaxTimeAppearance;
+
+        private float mySpeed;
+
+        private float myMinScale;
+
+        private float myMaxScale;
+
+        private List<EditablePart> myBirds = new List<EditablePart>();
+
+        private BaseObject myPark;
+
+        private RunnerJob myJob;
+
+        public void setup(Str birdAnimator, Str birdSequence, float zCoord, int minTimeAppearance, int maxTimeAppearance, float speed, float minScale, float maxScale)
+        {
+            myBirdAnimator = birdAnimator;
+            myBirdSequence = birdSequence;
+            myZ = zCoord;
+            myMinTimeAppearance = minTimeAppearance;
+            myMaxTimeAppearance = maxTimeAppearance;
+            mySpeed = speed;
+            myMinScale = minScale;
+            myMaxScale = maxScale;
+            // Parent object for every bird; setup must run before activate or getBird.
+            myPark = BaseObject.createObject<BaseObject>(null, true);
+            myPark.name = "BirdsHolder";
+            GameContext.A(myPark);
+        }
+
+        public void deactivate()
+        {
+            if (myJob != null)
+            {
+                // Cancels the pending timer so that no further bird is sent.
+                GameContext.afg.A(myJob);
+                myJob = null;
+            }
+            for (int i = 0; i < myBirds.Count; i++)
+            {
+                EditablePart bird = myBirds[i];
+                if (bird.isAlive())
+                {
+                    // Birds are hidden and the list is cleared, so later calls create new
+                    // entities.
+                    bird.a<EntityObjectLink>(EntityObjectLink.cbi).C().setActive(false);
+                }
+            }
+            myBirds.Clear();
+        }
+
+        public void activate()
+        {
+            // Replacing the job keeps only one bird timer pending.
+            if (this.myJob != null)
+            {
+                GameContext.afg.A(this.myJob);
+                this.myJob = null;
+            }
+            this.myJob = GameContext.afg.A(NIMathUtils.randomNormal((float)this.myMinTimeAppearance, (float)this.myMaxTimeAppearance), delegate ()
+            {
+                EditablePart bird = this.getBird();
+                PathComponent birdBirthMoveData = bird.a<PathComponent>(PathComponent.cae);
+                birdBirthMoveData.A();
+                birdBirthMoveData.caf = true;
+                // Picks an edge from 0 to 3 for the destination. Adding 2 mod 4 picks the opposite
+                // edge for the start, so 1 (top) starts from 3 (bottom).
+                int rnd = NIMathUtils.rndInt() % 4;
+                birdBirthMoveData.cag.Add(this.getRandomPoint(rnd));
+                rnd += 2;
+                if (rnd > 3)
+                {
+                    rnd -= 4;
+                }
+                MeshAnimator birdAnimator = bird.a<AnimationComponent>(AnimationComponent.bzm).C();
+                birdAnimator.setActive(true);
+                birdAnimator.setSequence(this.myBirdSequence, SequenceSwitchType.Normal);
+                EntityObjectLink birdView = bird.a<EntityObjectLink>(EntityObjectLink.cbi);
+                birdView.A(this.getRandomPoint(rnd));
+                birdView.I();
+                // Reschedules itself, so birds keep coming until deactivate cancels the job.
+                this.activate();
+            }, "bird fly", false, 0);
+        }
+
+        private ActionCallback birdAtPlace(EditablePart character)
+        {
+            return delegate ()
+            {
+                // Hiding the bird at the end of its path returns it to the pool that getBird
+                // searches.
+                character.a<EntityObjectLink>(EntityObjectLink.cbi).C().setActive(false);
+                character.a<PathComponent>(PathComponent.cae).A();
+            };
+        }
+
+        /// <summary>
+        /// Edges are 0 left, 2 right, 1 top and 3 bottom, on a 30 by 16 area centred at the origin.
+        /// Other values give the origin.
+        /// </summary>
+        private Vector3 getRandomPoint(int r)
+        {
+            switch (r)
+            {
+                case 0: return new Vector3(-15.0f, 8.0f - NIMathUtils.rndFloat() * 16.0f, this.myZ);
+                case 2: return new Vector3(15.0f, 8.0f - NIMathUtils.rndFloat() * 16.0f, this.myZ);
+                case 1: return new Vector3(15.0f - NIMathUtils.rndFloat() * 30.0f, 8.0f, this.myZ);
+                case 3: return new Vector3(15.0f - NIMathUtils.rndFloat() * 30.0f, -8.0f, this.myZ);
+            }
+            return Vector3.zero;
+        }
+
+        private EditablePart getBird()
+        {
+            EditablePart bird = null;
+            for (int i = 0; i < this.myBirds.Count; i++)
+            {
+                EditablePart b = this.myBirds[i];
+                // A hidden bird counts as free for reuse.
+                if (!b.a<EntityObjectLink>(EntityObjectLink.cbi).C().isActive())
+                {
+                    bird = b;
+                    break;
+                }
+            }
+            if (bird == null)
+            {
+                bird = EELevelObject.createEntityForAnimator(this.myBirdAnimator, this.myBirdSequence, null, SequenceSwitchType.Normal);
+                this.myBirds.Add(bird);
+                MeshAnimator birdAnimator = bird.a<AnimationComponent>(AnimationComponent.bzm).C();
+                // Linear between min and max; with 0.5 and 1.5 and a random value of 0.25 the
+                // scale is 0.75.
+                float scale = (this.myMaxScale - this.myMinScale) * NIMathUtils.rndFloat() + this.myMinScale;
+                birdAnimator.TransformDataComponent.a(scale, scale);
+                BaseObject birdShadow = birdAnimator.getShadow();
+                if (birdShadow != null)
+                {
+                    birdShadow.setActive(false);
+                }
+                this.myPark.addChild(birdAnimator, default(Vector3), false);
+                MovementComponent movement = bird.a<MovementComponent>(MovementComponent.can);
+                if (movement == null)
+                {
+                    movement = bird.a<MovementComponent>(GameContext.afe.B<MovementComponent>());
+                }
+                UnitsManager.insertBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
+                // Read as a function, so a later setup speed applies to existing birds as well.
+                movement.cao = () => {
+                    return this.mySpeed;
+                };
+            }
+            else
+            {
+                UnitsManager.setTaskToBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
+            }
+            // Re-registered on every flight so the arrival callback always targets this bird.
+            bird.a<ActionsComponent>(ActionsComponent.byd).bye.a(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
+            return bird;
+        }
+    }
+}
