@@ -35,8 +35,8 @@ namespace BehaviourNodes
 			{
 				return NodeStatus.B;
 			}
-			RotationComponent rotation = entity.a<RotationComponent>(RotationComponent.bzy);
-			float orientation = rotation.C();
+			RotationComponent rotation = entity.getComponent<RotationComponent>(RotationComponent.bzy);
+			float orientation = rotation.caa;
 			// Wraps a negative angle into 0 to 2π before comparing.
 			if (orientation < 0f)
 			{
@@ -62,7 +62,7 @@ namespace BehaviourNodes
 					orientation = 4.712389f;
 				}
 			}
-			rotation.A(orientation);
+			rotation.caa = orientation;
 			// The next step waits a whole interval again.
 			data.endTime = GameTime.E(true) + this.interval;
 			return NodeStatus.B;

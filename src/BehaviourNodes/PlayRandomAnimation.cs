@@ -34,24 +34,24 @@ namespace BehaviourNodes
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
-			ActionsComponent data = entity.a<ActionsComponent>(ActionsComponent.byd);
+			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.byd);
 			// Only the completed-work state starts an animation, and it is replaced at once so it
 			// starts only one time.
 			if (data.bye.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey)
 			{
 				data.bye.A(SystemStrings.str_workingProcess, animationRunningKey);
-				AnimationComponent meshComponent = entity.a<AnimationComponent>(AnimationComponent.bzm);
-				SequenceComponent sequenceComponent = entity.a<SequenceComponent>(SequenceComponent.byh);
+				AnimationComponent meshComponent = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
+				SequenceComponent sequenceComponent = entity.getComponent<SequenceComponent>(SequenceComponent.byh);
 				sequenceComponent.A(new ActionCallback(delegate ()
 				{
 					// The index is drawn inside the callback, so it is chosen when the sequence
 					// switch runs, not when this node runs.
 					int index = NIMathUtils.randomNormal(0, this.sequences.Length);
 					EntityUtils.setCamera(entity, 6);
-					meshComponent.C().setSequence(this.sequences[index], SequenceSwitchType.Normal);
+					meshComponent.getAnimator().setSequence(this.sequences[index], SequenceSwitchType.Normal);
 					sequenceComponent.e();
 				}), SequenceSwitchType.Normal);
-				meshComponent.C().setEndAnimationHook(new ActionCallback(delegate ()
+				meshComponent.getAnimator().setEndAnimationHook(new ActionCallback(delegate ()
 				{
 					data.bye.A(SystemStrings.str_workingProcess, animationCompleteKey);
 				}));

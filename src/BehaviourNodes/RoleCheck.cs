@@ -20,7 +20,7 @@ namespace BehaviourNodes
         public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
         {
             // The entity must have this component; a missing one is not checked here.
-            RoleComponent actor = entity.a<RoleComponent>(RoleComponent.bzc);
+            RoleComponent actor = entity.getComponent<RoleComponent>(RoleComponent.bzc);
             if (actor.bzd.getRole() == this.role)
             {
                 return NodeStatus.A;

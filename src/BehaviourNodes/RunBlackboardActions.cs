@@ -20,7 +20,7 @@ namespace BehaviourNodes
 
         public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
         {
-            ActionsComponent actions = entity.a<ActionsComponent>(ActionsComponent.byd);
+            ActionsComponent actions = entity.getComponent<ActionsComponent>(ActionsComponent.byd);
             if (actions != null)
             {
                 ActionCallback action = (ActionCallback)actions.bye.B(this.actionsKey);

@@ -23,7 +23,7 @@ namespace BehaviourNodes
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
-			AnimationComponent o = entity.a<AnimationComponent>(AnimationComponent.bzm);
+			AnimationComponent o = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
 			// A null sequence, or a blackboard key with no value, falls back to the default
 			// sequence.
 			if (this.sequence != null)
@@ -33,17 +33,17 @@ namespace BehaviourNodes
 					string seq = runner.GetString(this.sequence);
 					if (seq != null)
 					{
-						o.C().setSequence(Str.create(seq), SequenceSwitchType.Normal);
+						o.getAnimator().setSequence(Str.create(seq), SequenceSwitchType.Normal);
 						return NodeStatus.A;
 					}
 				}
 				else
 				{
-					o.C().setSequence(this.sequence, SequenceSwitchType.Normal);
+					o.getAnimator().setSequence(this.sequence, SequenceSwitchType.Normal);
 					return NodeStatus.A;
 				}
 			}
-			o.C().setSequence(o.C().getDefaultSequence(), SequenceSwitchType.Normal);
+			o.getAnimator().setSequence(o.getAnimator().getDefaultSequence(), SequenceSwitchType.Normal);
 			return NodeStatus.A;
 		}
 	}

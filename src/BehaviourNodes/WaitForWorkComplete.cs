@@ -24,14 +24,14 @@ namespace BehaviourNodes
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
-			ActionsComponent data = entity.a<ActionsComponent>(ActionsComponent.byd);
+			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.byd);
 			if (data.bye.B(SystemStrings.str_workingProcess) == SystemStrings.str_stopped)
 			{
 				// Marked running before any actions start, so later evaluations do not start them
 				// again while the callback is outstanding.
 				data.bye.A(SystemStrings.str_workingProcess, actionsRunningKey);
-				ActorWorkFeature awf = entity.a<WorkerComponent>(WorkerComponent.ccl).ccm.myActorWorkFeature;
-				Str role = entity.a<RoleComponent>(RoleComponent.bzc).bzd.getRole();
+				ActorWorkFeature awf = entity.getComponent<WorkerComponent>(WorkerComponent.ccl).ccm.myActorWorkFeature;
+				Str role = entity.getComponent<RoleComponent>(RoleComponent.bzc).bzd.getRole();
 				FeatureBase worker = awf.getWorkCompletedWorkerFeature(role);
 				if (worker != null)
 				{

@@ -16,11 +16,11 @@ public class IfAtSpotNode : Node {
             var spots = bjeLevelObject.getSpots();
             if (spots == null) return NodeStatus.a;
             
-            for (var i = 0; i < spots.A(); i++) {
-                var nameComponent = spots.b(i).a<Components.NameComponent>(Components.NameComponent.bzr);
-                if (nameComponent == null || nameComponent.c() != myTargetClass) continue;
+            for (var i = 0; i < spots.size(); i++) {
+                var nameComponent = spots.get(i).getComponent<Components.NameComponent>(Components.NameComponent.Key);
+                if (nameComponent == null || nameComponent.getName() != myTargetClass) continue;
                 
-                var offset = spots.b(i).a<Components.EntityObjectLink>(Components.EntityObjectLink.cbi).g() - h.a<Components.EntityObjectLink>(Components.EntityObjectLink.cbi).g();
+                var offset = spots.get(i).getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition() - h.getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition();
                 // The loop stops at the first spot with the matching name. A squared distance of
                 // 0.5 or more, about 0.71 units, fails without trying other matching spots.
                 if (offset.sqrMagnitude >= 0.5f) break;

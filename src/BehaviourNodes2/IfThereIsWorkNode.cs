@@ -8,7 +8,7 @@ public class IfThereIsWorkNode : Node {
     public IfThereIsWorkNode() : base("IfThereIsWork") { }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var MY_WORKER = k.a<Components.m>(Components.m.bzc);
+        var MY_WORKER = k.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc);
         // An entity without an m component returns a instead of throwing.
         if (MY_WORKER != null && UnitWorkQueue.isThereWork(MY_WORKER.bzd.getRole())) return NodeStatus.A;
         return NodeStatus.a;

@@ -8,7 +8,7 @@ public class IfWorkCancelledNode : Node {
     public IfWorkCancelledNode() : base("IfWorkCancelled") { }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var w = k.a<Components.W>(Components.W.ccl);
+        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
         // Returns A whenever ccp is set on the W component, and a otherwise.
         if (w.ccp) return NodeStatus.A;
         return NodeStatus.a;

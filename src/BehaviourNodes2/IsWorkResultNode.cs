@@ -10,8 +10,8 @@ public class IsWorkResultNode : Node {
     public IsWorkResultNode(Str a) : base("IsWorkResult") { myResult = a; }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var w = k.a<Components.W>(Components.W.ccl);
-        var role = k.a<Components.m>(Components.m.bzc).bzd.getRole();
+        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
+        var role = k.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc).bzd.getRole();
         // With no current work (ccm null) the node returns a; otherwise it compares this role's
         // result.
         if (w.ccm != null && w.ccm.getActorData(role).myResult == myResult) {

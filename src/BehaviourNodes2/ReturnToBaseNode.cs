@@ -8,7 +8,7 @@ public class ReturnToBaseNode : Node {
     public ReturnToBaseNode() : base("ReturnToBaseNode") { }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var workProcessor = k.a<Components.W>(Components.W.ccl);
+        var workProcessor = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
         // Without W or ccn nothing is sent, but the node still returns A.
         if (workProcessor != null && workProcessor.ccn != null) {
             // A new Str is created from myDot on every call.

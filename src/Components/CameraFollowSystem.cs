@@ -10,29 +10,29 @@ public class CameraFollowSystem : EntitySystem {
     private const float AngleTolerance = 0.05f;
 
     public CameraFollowSystem() :
-        base(global::A.GameContext.afe.A(typeof(o), typeof(AnimationComponent))
+        base(global::A.GameContext.Entities.A(typeof(RotationComponent), typeof(AnimationComponent))
             .a()) { }
 
     protected override void ProcessEntity(EntityBase h, float p) {
-        var animation = h.a<AnimationComponent>(AnimationComponent.bzm);
+        var animation = h.getComponent<AnimationComponent>(AnimationComponent.Key);
         // Entities that are not animating, have no active animator or have no orientation are
         // skipped.
         if (!animation.bzo) return;
         
-        var meshAnimator = animation.C();
+        var meshAnimator = animation.getAnimator();
         if (meshAnimator == null || !meshAnimator.isActiveDeeply()) return;
         
-        var orientation = h.a<o>(o.bzy);
+        var orientation = h.getComponent<RotationComponent>(RotationComponent.bzy);
         if (orientation == null) return;
 
         int getCamerasCount = meshAnimator.getCamerasCount();
         int num;
         if (orientation.cab) {
-            num = o.A(orientation.caa, getCamerasCount);
+            num = RotationComponent.A(orientation.caa, getCamerasCount);
             var cameraIndex = meshAnimator.getCameraIndex();
             // While cab is set, the camera is kept if it matches the index for caa or for caa ±
             // 0.05. This stops flipping between neighbouring cameras near a boundary.
-            if (cameraIndex == num || cameraIndex == o.A(orientation.caa + 0.05f, getCamerasCount) || cameraIndex == o.A(orientation.caa - 0.05f, getCamerasCount)) return;
+            if (cameraIndex == num || cameraIndex == RotationComponent.A(orientation.caa + 0.05f, getCamerasCount) || cameraIndex == RotationComponent.A(orientation.caa - 0.05f, getCamerasCount)) return;
         } else num = orientation.A(getCamerasCount);
         meshAnimator.setCameraIndex(num);
     }

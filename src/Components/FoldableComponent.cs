@@ -1,3 +1,4 @@
+using A;
 using System.IO;
 using UnityEngine;
 

@@ -219,7 +219,7 @@ namespace Components
                 // order, so the replay plays the saved file.
                 SceneUtil.getLevelEditor().SaveLevel(null);
                 SceneUtil.getLevelEditor().ExitEditor();
-                GameContext.getGame().replayLevel();
+                GameContext.getBoot().replayLevel();
             }, null, false);
             GameContext.Shortcuts.registerShortcutAction(Str.create("editor.move.upinlayer"), () =>
             {
@@ -278,7 +278,7 @@ namespace Components
             levelLoadedListener = GameContext.EventBus.registerListener<LevelLoadedEvent>(evt =>
             {
                 levelLoadedListener.unlisten();
-                SceneUtil.getLevelEditor().SetGuideModelVisible(Preferences.get("ShowTechnicalUI", true));
+                SceneUtil.getLevelEditor().SetGuideModelVisible(Preferences.getBool("ShowTechnicalUI", true));
             });
             IListenerHolder rubberBandListener = GameContext.EventBus.registerListener<RubberBandSelectionEvent>(OnRubberBandSelection);
             IListenerHolder dotSelectedListener = GameContext.EventBus.registerListener<DotSelectedEvent>(evt =>
@@ -388,7 +388,7 @@ namespace Components
             for (int i = 0; i < clipboard.size(); i++)
             {
                 EditablePart entity = clipboard.get(i);
-                GameContext.Entities.destroyEntity(entity);
+                GameContext.Entities.a(entity);
             }
 
             // The selection is cloned in place first, and the clones become the selection. Those
@@ -404,7 +404,7 @@ namespace Components
             {
                 EditablePart entity = entities[i];
 
-                EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                 if (entityTransform != null)
                 {
                     clipboard.put(entity);
@@ -437,7 +437,7 @@ namespace Components
                 levelObject.addEntity(LayerManager.GetActiveLayer(), entity);
                 SelectionSet.Add(entity, this, false, false);
 
-                EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                 if (entityTransform != null)
                     entityTransform.getObject().setActive(true);
             }
@@ -482,9 +482,9 @@ namespace Components
                         NameComponent nameComponent = selectedEntity.getComponent<NameComponent>(NameComponent.Key);
                         dot.myOwner = nameComponent.getDescription();
                         dotComponent.addDot(dot);
-                        CreateSpot(selectedEntity, dot, this);
+                        addSpotForDot(selectedEntity, dot, this);
                         // The dot is marked local and visible after its spot is created.
-                        // CreateSpot skips dots that aren't visible in the editor, so the spot
+                        // addSpotForDot skips dots that aren't visible in the editor, so the spot
                         // exists only if the dot was already visible.
                         dot.myIsLocalDot = true;
                         DotComponent.setVisibleInEditor(dot);
@@ -541,7 +541,7 @@ namespace Components
                     List<EditablePart> entities = SelectionSet.ToList();
                     for (int i = 0; i < entities.Count; i++)
                     {
-                        int layerIndex = entities[i].getComponent<LayerData>(LayerData.Key).Layer;
+                        int layerIndex = entities[i].getComponent<LayerData>(LayerData.Key).myLayerIndex;
 
                         // Entities already on layer 0 are skipped. Each entity that moves saves
                         // its own snapshot.
@@ -562,7 +562,7 @@ namespace Components
                     List<EditablePart> entities = SelectionSet.ToList();
                     for (int i = 0; i < entities.Count; i++)
                     {
-                        int layerIndex = entities[i].getComponent<LayerData>(LayerData.Key).Layer;
+                        int layerIndex = entities[i].getComponent<LayerData>(LayerData.Key).myLayerIndex;
 
                         // Entities already on the top layer are skipped.
                         if (layerIndex < GameRules.getLayerCount() - 1)
@@ -621,15 +621,15 @@ namespace Components
                     levelObject.removeEntity(entity);
                     // The entity is detached and removed from the level, its scene object is
                     // destroyed, the Z order is updated, and then the entity itself is destroyed.
-                    entity.getComponent<EntityTransform>(EntityTransform.Key).getObject().destroy();
+                    entity.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().destroy();
                     levelObject.updateZOrder();
-                    GameContext.Entities.destroyEntity(entity);
+                    GameContext.Entities.a(entity);
                     this.SaveSnapshot(true);
 
                     break;
                 case KeyCode.Home:
                 {
-                    EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                    EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                     // Home mirrors the X position around the level origin, and End mirrors the Y
                     // position.
                     entityTransform.X = -entityTransform.X;
@@ -639,7 +639,7 @@ namespace Components
                 }
                 case KeyCode.End:
                 {
-                    EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                    EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                     entityTransform.Y = -entityTransform.Y;
                     this.SaveSnapshot(true);
 
@@ -647,7 +647,7 @@ namespace Components
                 }
                 case KeyCode.H:
                 {
-                    EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                    EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                     entityTransform.getObject().rendererHolder.tiling(150f, 180f);
                     entityTransform.getObject().rendererHolder.updateShader();
                     this.SaveSnapshot(true);
@@ -668,7 +668,7 @@ namespace Components
                 dy *= 10f;
             }
 
-            EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+            EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             entityTransform.X = entityTransform.X + dx;
             entityTransform.Y = entityTransform.Y + dy;
         }
@@ -773,7 +773,7 @@ namespace Components
                 {
                     EditablePart entity = this.CreateEntity(animatorName);
                     if (size == default(Vector3))
-                        size = entity.getComponent<EntityTransform>(EntityTransform.Key).getObject().getHoverCollider().bounds.size;
+                        size = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().getHoverCollider().bounds.size;
                     this.PlaceEntity(entity, x + size.x / 2f, y + size.y / 2f);
                     entity = this.CreateEntity(animatorName);
                     this.PlaceEntity(entity, x + size.x / 2f, -y - size.y / 2f);
@@ -800,7 +800,7 @@ namespace Components
             LevelObject.getLevelObject().transform.localScale = Vector3.one;
             levelObject.addEntity(LayerManager.GetActiveLayer(), entity);
 
-            EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+            EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             // The entity is placed in the level's local space: world point minus level origin,
             // divided by zoom. Example: x = 3, level origin x = 1 and zoom = 2 give a local X of
             // 1.
@@ -836,9 +836,9 @@ namespace Components
             else
             {
                 entity = EELevelObject.createEntityForAnimator(animatorName, null, null, SequenceSwitchType.Normal);
-                entity.getComponent<NameComponent>(NameComponent.Key).setDecor(Preferences.get("DefaultDecor", true));
+                entity.getComponent<NameComponent>(NameComponent.Key).setDecor(Preferences.getBool("DefaultDecor", true));
 
-                BaseObject object2d = entity.getComponent<EntityTransform>(EntityTransform.Key).getObject();
+                BaseObject object2d = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
 
                 MeshAnimator meshObject = object2d as MeshAnimator;
                 if (meshObject != null)
@@ -1009,8 +1009,8 @@ namespace Components
                         {
                             SelectionSet.RemoveAll(this, false);
                             SelectionSet.Add(entity, this, false, true);
-                            if (Preferences.get("AutoSelectLayer", true))
-                                LayerManager.SetActiveLayer(entity.getComponent<LayerData>(LayerData.Key).Layer, true);
+                            if (Preferences.getBool("AutoSelectLayer", true))
+                                LayerManager.SetActiveLayer(entity.getComponent<LayerData>(LayerData.Key).myLayerIndex, true);
                         }
 
                         editorWindow.setCategory(SelectedObjectCategory.Selection);
@@ -1063,7 +1063,7 @@ namespace Components
                     List<EditablePart> selectedEntities = SelectionSet.ToList();
                     for (int i = 0; i < selectedEntities.Count; i++)
                     {
-                        EntityTransform entityTransform = selectedEntities[i].getComponent<EntityTransform>(EntityTransform.Key);
+                        EntityObjectLink entityTransform = selectedEntities[i].getComponent<EntityObjectLink>(EntityObjectLink.Key);
                         // Mouse deltas are in world units, but entity coordinates are in the level
                         // object's local space, which is scaled by zoom. Example: a delta of 1.0
                         // at zoom 2 moves the entity 0.5 local units.
@@ -1121,7 +1121,7 @@ namespace Components
                     // listeners before it joins the selection.
                     EditablePart clone = SelectionVisuals.CloneAtOffset(selectedEntities[i], offset);
                     SetupEntityDragging(clone);
-                    levelObject.addEntity(layerData.Layer, clone);
+                    levelObject.addEntity(layerData.myLayerIndex, clone);
                     SelectionSet.Add(clone, this, false, false);
                 }
 
@@ -1174,7 +1174,7 @@ namespace Components
             SelectionSet.Clear();
             ClearSelectedDot();
             canSave = true;
-            GameContext.getGame().showUI(!GameContext.isEditMode());
+            GameContext.getBoot().showUI(!GameContext.isEditMode());
             if (GameContext.isEditMode())
             {
                 // Scripts don't run while editing and are turned back on when the editor exits.
@@ -1231,7 +1231,7 @@ namespace Components
             SelectionSet.RemoveAll(this, false);
             GameContext.setPlaying(false);
             GameContext.setEditMode(true);
-            GameContext.getGame().replayLevel();
+            GameContext.getBoot().replayLevel();
             levelLoadedListener = GameContext.EventBus.registerListener<LevelLoadedEvent>(evt =>
             {
                 levelLoadedListener.unlisten();
@@ -1350,7 +1350,7 @@ namespace Components
             {
                 // A custom colour set in preferences for this dot name takes precedence over the
                 // state frame.
-                string customColor = Preferences.get("DotColor_" + dot.myData.String, "");
+                string customColor = Preferences.getString("DotColor_" + dot.myData.String, "");
                 if (string.IsNullOrEmpty(customColor))
                 {
                     spot.setFrame(this.GetSpotFrame(dot));
@@ -1385,14 +1385,14 @@ namespace Components
             }
         }
 
-        public void CreateSpot(EntityBase entity, Dot dot, ISelectionListener listener)
+        public override void addSpotForDot(EntityBase entity, Dot dot, SpotBuilder listener)
         {
             // Dots hidden in the editor get no spot, and FindSpot later returns null for them.
             if (!dot.myIsVisibleInEditor)
                 return;
 
             Spot spot = BaseObject.createObject<Spot>(null, true);
-            this.SetupSpot(entity, dot, listener, spot);
+            this.SetupSpot(entity, dot, (ISelectionListener) listener, spot);
             spots.put(spot);
             // Dots marked as selectors, spawn points, the owner point, or with "dot" in their name
             // get a preview attached. Other dots get only the plain spot.
@@ -1425,7 +1425,7 @@ namespace Components
             MeshAnimator selector = (MeshAnimator) AnimatorRegistry.createFromResource(dot.myData == SystemStrings.str_smallSelector ? SystemStrings.str_selectorSmallMAName : SystemStrings.str_selectorMAName, false, false, false);
             selector.setSequence(selector.getDefaultSequence(), SequenceSwitchType.Normal);
             spot.addChild(selector, default(Vector3), false);
-            EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+            EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             PositionHelper.setZ(selector.transform, entityTransform.getObject().transform.position.z + 0.001f);
             selector.removeCollider();
             LabelData labelData = entity.getComponent<LabelData>(LabelData.Key);
@@ -1467,7 +1467,7 @@ namespace Components
             spot.rendererHolder.setColor(color);
             spot.setup(0.1f, true);
             spot.rendererHolder.updateShader();
-            string customColor = Preferences.get("DotColor_" + dot.myData.String, "");
+            string customColor = Preferences.getString("DotColor_" + dot.myData.String, "");
             if (string.IsNullOrEmpty(customColor))
                 spot.setFrame(this.GetSpotFrame(dot));
             else
@@ -1499,7 +1499,7 @@ namespace Components
             spot.myClickDelegate = () => SelectDot(dot);
         }
 
-        public FixedSizeList<Spot> GetSpots()
+        public override FixedSizeList<Spot> getDotSpots()
         {
             return this.spots;
         }
@@ -1531,11 +1531,11 @@ namespace Components
                             if (createObjectAction != null && createObjectAction.getDot() == dot.myData)
                             {
                                 EntityBase createdEntity = createObjectAction.createNewEntity(false);
-                                EntityTransform createdTransform = createdEntity.getComponent<EntityTransform>(EntityTransform.Key);
+                                EntityObjectLink createdTransform = createdEntity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                                 SelfFlipComponent selfFlipComponent = createdEntity.getComponent<SelfFlipComponent>(SelfFlipComponent.Key);
                                 if (createObjectAction.getCopyFlip())
                                 {
-                                    EntityTransform sourceTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                                    EntityObjectLink sourceTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                                     // With copy-flip on, each negative source scale axis mirrors
                                     // the same axis of the preview.
                                     if (sourceTransform.getScaleX() < 0f)
@@ -1549,12 +1549,12 @@ namespace Components
                                 if (selfFlipComponent != null)
                                     selfFlipComponent.setAngle(dot.myAngle * 0.017453292f);
                                 else
-                                    meshAnimator.setCameraIndex(SelfFlipComponent.calculateCameraIndex(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
+                                    meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
 
                                 Vector3 zero = Vector3.zero;
                                 createdTransform.setDepth(-PositionHelper.getDepth(zero, -0.01f));
                                 meshAnimator.removeCollider();
-                                spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.destroyEntity(createdEntity)), null);
+                                spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
                             }
                         }
                     }
@@ -1566,7 +1566,7 @@ namespace Components
         {
             AnimationComponent animationComponent = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
             NameComponent nameComponent = entity.getComponent<NameComponent>(NameComponent.Key);
-            EntityTransform sourceTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+            EntityObjectLink sourceTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 
             string str = animationComponent.getAnimator().getName().String + "#" + animationComponent.getAnimator().getCurrentSequenceName(false);
             if (!Str.isNullOrEmpty(nameComponent.getVariant()))
@@ -1584,7 +1584,7 @@ namespace Components
                         if (createObjectAction.getDot() == dot.myData)
                         {
                             EntityBase createdEntity = createObjectAction.createNewEntity(false);
-                            EntityTransform createdTransform = createdEntity.getComponent<EntityTransform>(EntityTransform.Key);
+                            EntityObjectLink createdTransform = createdEntity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                             if (createObjectAction.getCopyFlip())
                             {
                                 if (sourceTransform.getScaleX() < 0f)
@@ -1595,13 +1595,13 @@ namespace Components
 
                             MeshAnimator meshAnimator = (MeshAnimator) createdTransform.getObject();
                             spot.addChild(meshAnimator, default(Vector3), false);
-                            meshAnimator.setCameraIndex(SelfFlipComponent.calculateCameraIndex(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
+                            meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
                             // The preview's Z is the grid layer Z plus the source entity's Z, the
                             // action's Z offset and the dot's Z.
                             float num = LevelObject.getLevelObject().GridgroundLayer.transform.position.z + sourceTransform.Z + createObjectAction.getZOffset() + dot.myPosition.z;
-                            createdTransform.setPosition(0f, 0f, num);
+                            createdTransform.setPosition(new Vector3(0f, 0f, num));
                             meshAnimator.removeCollider();
-                            spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.destroyEntity(createdEntity)), null);
+                            spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
                         }
                     }
                 }
@@ -1780,7 +1780,7 @@ namespace Components
         private KeyFrame CreateKeyFrame(EditablePart part, EditablePart basePart, Str partName)
         {
             KeyFrame keyFrame = new KeyFrame();
-            EntityTransform entityTransform = part.getComponent<EntityTransform>(EntityTransform.Key);
+            EntityObjectLink entityTransform = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             BaseObject object2d = entityTransform.getObject();
             keyFrame.myPart = object2d;
             keyFrame.myPartName = partName;
@@ -1799,7 +1799,7 @@ namespace Components
             // the origin.
             if (part != basePart)
             {
-                Vector3 vector3 = basePart.getComponent<EntityTransform>(EntityTransform.Key).getPosition();
+                Vector3 vector3 = basePart.getComponent<EntityObjectLink>(EntityObjectLink.Key).getPosition();
                 zero = entityTransform.getPosition() - vector3;
             }
 
@@ -1885,7 +1885,7 @@ namespace Components
                 for (int j = 0; j < entities.Count; j++)
                 {
                     EditablePart entity = entities[j];
-                    EntityTransform entityTransform = entity.getComponent<EntityTransform>(EntityTransform.Key);
+                    EntityObjectLink entityTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 
                     // Entities are tested by their pivot in viewport coordinates, so an entity is
                     // selected only if its pivot lies inside the band.

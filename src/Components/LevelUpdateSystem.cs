@@ -5,7 +5,7 @@ using ni.game.based;
 namespace Components {
 public class LevelUpdateSystem : EntitySystem {
     public LevelUpdateSystem() :
-        base(global::A.GameContext.afe.A(typeof(L))
+        base(global::A.GameContext.Entities.A(typeof(L))
             .a()) { }
 
     public override void update(float h) {
@@ -16,7 +16,7 @@ public class LevelUpdateSystem : EntitySystem {
     }
 
     protected override void ProcessEntity(EntityBase h, float p) {
-        h.a<L>(L.byf).byg.B();
+        h.getComponent<L>(L.byf).byg.B();
     }
 }
 }

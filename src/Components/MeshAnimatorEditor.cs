@@ -116,7 +116,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	}
 
 	public Events.EditablePart FindPart(Str name) {
-		return partsByName.Get(name);
+		return partsByName.get(name);
 	}
 	
 	/// <summary>
@@ -131,20 +131,20 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		}
 
 		List<ComponentStack.ObjectPart> objects = host.GetSequencesPanel().GetObjects();
-		LevelLayers.EntityBase part = partsByName.Get(name);
+		LevelLayers.EntityBase part = partsByName.get(name);
 
 		for (int i=0; i<objects.Count; ++i) {
 			Sequence sequence = animator.getSequence(objects[i].GetSequenceName());
 			
 			if (sequence.myCameras != null) {
-				for (int camera = 0; camera < sequence.myCameras.Size(); ++camera) {
-					if (sequence.myCameras.Get(camera) != null) {
+				for (int camera = 0; camera < sequence.myCameras.size(); ++camera) {
+					if (sequence.myCameras.get(camera) != null) {
 						KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(name, part, frame);
 						if (bindSequence) {
 							keyFrame.mySequence = objects[i].GetSequenceName();
 							keyFrame.myCamera = camera;
 						}
-						LevelLayers.KeyFrameFactory.AddToSequence(keyFrame, sequence.myCameras.Get(camera));
+						LevelLayers.KeyFrameFactory.AddToSequence(keyFrame, sequence.myCameras.get(camera));
 						if (addToObjects) {
 							// For camera sequences, the panel object is expected to be a camera
 							// host whose child objects are indexed by camera.
@@ -181,9 +181,9 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 				return;
 			}
 			
-			for (int camera=0; camera<sequence.myCameras.Size(); ++camera) {
-				if (sequence.myCameras.Get(camera) != null) {
-					KeySequenceParts(frame, sequence.myCameras.Get(camera), camera);
+			for (int camera=0; camera<sequence.myCameras.size(); ++camera) {
+				if (sequence.myCameras.get(camera) != null) {
+					KeySequenceParts(frame, sequence.myCameras.get(camera), camera);
 				}
 			}
 		}
@@ -195,7 +195,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		for (int i=0; i<sequenceParts.Count; ++i) {
 			Str partName = sequenceParts[i].mySequenceName;
 
-			KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(partName, partsByName.Get(partName), frame);
+			KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(partName, partsByName.get(partName), frame);
 
 			// The camera tag is set only when the part's own current sequence has that camera
 			// slot, so parts without camera sequences stay untagged.
@@ -203,7 +203,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 				MeshAnimator partAnimator = sequenceParts[i].mySequencePart as MeshAnimator;
 				if (partAnimator != null) {
 					Sequence partSequence = partAnimator.getSequence(partAnimator.getCurrentSequenceName(false));
-					if (partSequence.myCameras != null && partSequence.myCameras.Get(camera) != null) {
+					if (partSequence.myCameras != null && partSequence.myCameras.get(camera) != null) {
 						keyFrame.myCamera = camera;
 					}
 				}
@@ -239,17 +239,17 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			if (sequence.myCameras != null) {
 				int cameraIndex = animator.getCameraIndex();
 				
-				if (sequence.myCameras.Get(cameraIndex) != null) {
-					sequence = sequence.myCameras.Get(cameraIndex);
+				if (sequence.myCameras.get(cameraIndex) != null) {
+					sequence = sequence.myCameras.get(cameraIndex);
 				}
 			}
 			StoreKeyFrames(sequenceParts, sequence, -1);
 			return;
 		}
 		
-		for (int camera=0; camera<sequence.myCameras.Size(); ++camera) {
-			if (sequence.myCameras.Get(camera) != null) {
-				StoreKeyFrames(sequenceParts, sequence.myCameras.Get(camera), camera);
+		for (int camera=0; camera<sequence.myCameras.size(); ++camera) {
+			if (sequence.myCameras.get(camera) != null) {
+				StoreKeyFrames(sequenceParts, sequence.myCameras.get(camera), camera);
 			}
 		}
 	}
@@ -271,19 +271,19 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			sequence.loadKeyFrames(GetFrameIndex(), sequenceName, found);
 			
 			if (found.IsEmpty()) {
-				keyFrame = LevelLayers.KeyFrameFactory.Create(partName, partsByName.Get(partName), GetFrameIndex());
+				keyFrame = LevelLayers.KeyFrameFactory.Create(partName, partsByName.get(partName), GetFrameIndex());
 				
 				if (sequence.myKeyFrames == null) {
 					sequence.myKeyFrames = new BehaviourTree.FixedSizeList<KeyFrame>(8);
 				}
-				sequence.myKeyFrames.Add(keyFrame);
+				sequence.myKeyFrames.put(keyFrame);
 			} else {
-				for (int j=0; j<found.Size(); ++j) {
-					keyFrame = found.Get(j);
+				for (int j=0; j<found.size(); ++j) {
+					keyFrame = found.get(j);
 					
 					keyFrame.clearTweenParameters();
 					
-					LevelLayers.KeyFrameFactory.Fill(keyFrame, partName, partsByName.Get(partName), GetFrameIndex());
+					LevelLayers.KeyFrameFactory.Fill(keyFrame, partName, partsByName.get(partName), GetFrameIndex());
 				}
 			}
 			
@@ -293,7 +293,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 					Sequence partSequence = partAnimator.getSequence(partAnimator.getCurrentSequenceName(false));
 					// keyFrame is the last one created or refilled, so with several found only
 					// that one gets the camera tag.
-					if (partSequence.myCameras != null && keyFrame != null && partSequence.myCameras.Get(camera) != null) {
+					if (partSequence.myCameras != null && keyFrame != null && partSequence.myCameras.get(camera) != null) {
 						keyFrame.myCamera = camera;
 					}
 				}
@@ -303,7 +303,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			// list before the next part is loaded.
 			animator._resetKeyFrames(sequence);
 			
-			found.Clear();
+			found.clear();
 		}
 	}
 
@@ -314,24 +314,24 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	private void CreateMissingKeyFrames(List<SequencePart> sequenceParts) {
 		BehaviourTree.FixedSizeList<Str> sequenceNames = animator.getSequences();
 		
-		for (int s=0; s<sequenceNames.Size(); ++s) {
-	    	Sequence sequence = animator.getSequence(sequenceNames.Get(s));
+		for (int s=0; s<sequenceNames.size(); ++s) {
+	    	Sequence sequence = animator.getSequence(sequenceNames.get(s));
 	    	
 			if (sequence.myCameras != null) {
-		    	for (int camera=0; camera<sequence.myCameras.Size(); ++camera) {
-		    		if (sequence.myCameras.Get(camera) != null  &&  sequence.myCameras.Get(camera).myKeyFrames == null) {
+		    	for (int camera=0; camera<sequence.myCameras.size(); ++camera) {
+		    		if (sequence.myCameras.get(camera) != null  &&  sequence.myCameras.get(camera).myKeyFrames == null) {
 						for (int i=0; i<sequenceParts.Count; ++i) {
-							KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(sequenceParts[i].mySequenceName, partsByName.Get(sequenceParts[i].mySequenceName), 0);
-							keyFrame.mySequence = sequenceNames.Get(s);
+							KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(sequenceParts[i].mySequenceName, partsByName.get(sequenceParts[i].mySequenceName), 0);
+							keyFrame.mySequence = sequenceNames.get(s);
 							keyFrame.myCamera = camera;
-							LevelLayers.KeyFrameFactory.AddToSequence(keyFrame, sequence.myCameras.Get(camera));
+							LevelLayers.KeyFrameFactory.AddToSequence(keyFrame, sequence.myCameras.get(camera));
 						}
 		    		}
 		    	}
 			} else if (sequence.myKeyFrames == null) {
 				for (int i=0; i<sequenceParts.Count; ++i) {
-					KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(sequenceParts[i].mySequenceName, partsByName.Get(sequenceParts[i].mySequenceName), 0);
-					keyFrame.mySequence = sequenceNames.Get(s);
+					KeyFrame keyFrame = LevelLayers.KeyFrameFactory.Create(sequenceParts[i].mySequenceName, partsByName.get(sequenceParts[i].mySequenceName), 0);
+					keyFrame.mySequence = sequenceNames.get(s);
 					// Non-camera sequences are tagged with camera 6 as it stands; other paths
 					// leave them untagged.
 					keyFrame.myCamera = 6;
@@ -352,34 +352,34 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	/// PartRendererRef and NameComponent, are not added here.
 	/// </summary>
 	private static Events.EditablePart CreateEntity() {
-		Events.EditablePart entity = (Events.EditablePart)A.GameContext.Entities.Create();
+		Events.EditablePart entity = (Events.EditablePart)A.GameContext.Entities.A();
 		
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<MaterialComponent>());
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<LabelData>());
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<LayerData>());
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<EntityObjectLink>());
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<SelectionComponent>());
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<UnitComponent>());
-		entity.AddComponent(A.GameContext.Entities.GetComponentType<VisibilityComponent>());
+		entity.A(A.GameContext.Entities.A<MaterialComponent>(typeof(MaterialComponent)));
+		entity.A(A.GameContext.Entities.A<LabelData>(typeof(LabelData)));
+		entity.A(A.GameContext.Entities.A<LayerData>(typeof(LayerData)));
+		entity.A(A.GameContext.Entities.A<EntityObjectLink>(typeof(EntityObjectLink)));
+		entity.A(A.GameContext.Entities.A<SelectionComponent>(typeof(SelectionComponent)));
+		entity.A(A.GameContext.Entities.A<UnitComponent>(typeof(UnitComponent)));
+		entity.A(A.GameContext.Entities.A<VisibilityComponent>(typeof(VisibilityComponent)));
 		
 		return entity;
 	}
 	
 	private Events.EditablePart CreateRootEntity(Str name) {
 		Events.EditablePart entity = CreateEntity();
-		AnimationComponent animation = entity.GetComponent<AnimationComponent>(A.GameContext.Entities.GetComponentType<AnimationComponent>());
+		AnimationComponent animation = entity.getComponent<AnimationComponent>(A.GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent)));
 		// The root animator is created from a resource and then switched to composite mode, so it
 		// drives its parts from key frames.
 		animation.SetAnimator((ni.animation.mesh.MeshAnimator) AnimatorRegistry.createFromResource(name, true, false, false));
 		
-		entity.GetComponent<PartRendererRef>(A.GameContext.Entities.GetComponentType<PartRendererRef>()).cam = animation.GetAnimator().rendererHolder;
-		animator = animation.GetAnimator();
+		entity.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = animation.getAnimator().rendererHolder;
+		animator = animation.getAnimator();
 		animator._sys_setComposite(true);
 		animator.setSequence(animator.getDefaultSequence(), SequenceSwitchType.Normal);
 
-		entity.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).SetObject(animator);
+		entity.getComponent<EntityObjectLink>(EntityObjectLink.Key).SetObject(animator);
 		
-		A.GameContext.Entities.Register(entity);
+		A.GameContext.Entities.A(entity);
 		
 		return entity;
 	}
@@ -391,20 +391,20 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	public LevelLayers.EntityBase AddPart(Str fileName, Str partName, PartTypeEnum partType, bool atMouse = true) {
 		if (RootPart != null) {
 			Events.EditablePart part = CreateEntity();
-	        EntityObjectLink link = part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
+	        EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 	
-	        AnimationComponent animation = part.GetComponent<AnimationComponent>(A.GameContext.Entities.GetComponentType<AnimationComponent>());
+	        AnimationComponent animation = part.getComponent<AnimationComponent>(A.GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent)));
 	        animation.autoPlay = false;
 	        animation.SetAnimator((ni.animation.mesh.MeshAnimator) AnimatorRegistry.createFromResource(fileName, true, false, false));
 
-	        part.GetComponent<PartRendererRef>(A.GameContext.Entities.GetComponentType<PartRendererRef>()).cam = animation.GetAnimator().rendererHolder;
+	        part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = animation.getAnimator().rendererHolder;
 
-	        link.SetObject(animation.GetAnimator());
+	        link.SetObject(animation.getAnimator());
 	        link.isEditable = true;
 			
-			MeshAnimator partAnimator = animation.GetAnimator();
+			MeshAnimator partAnimator = animation.getAnimator();
 			
-	        A.GameContext.Entities.Register(part);
+	        A.GameContext.Entities.A(part);
 			
 	        if (host != null) {
 				// The collider is added only inside a host editor, so the part can be picked with
@@ -422,17 +422,17 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 
        		partName = Str.create(uniqueName);
 			
-			part.GetComponent<NameComponent>(NameComponent.TypeId).SetName(partName);
+			part.getComponent<NameComponent>(NameComponent.Key).SetName(partName);
 
 			Vector3 position = Vector3.zero;
 			// Without atMouse the part sits at the origin with z 0, not at the next depth step.
 			if (atMouse) {
 				Vector3 mousePoint = WindowManager.getMousePoint();
-				mousePoint = A.GameContext.GetCamera().ScreenToWorldPoint(mousePoint);
+				mousePoint = A.GameContext.getCamera().ScreenToWorldPoint(mousePoint);
 				position = new Vector3(mousePoint.x, mousePoint.y, GetNewPartZ());
 			}
 	        
-			link.SetPosition(position);
+			link.setPosition(position);
 
 			animator.addPart(partName, partAnimator, position, partType, true);
 			
@@ -440,7 +440,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 
 			parts.Add(part);
 			partNames.Add(partName);
-			partsByName.Add(partName, part);
+			partsByName.add(partName, part);
 
 			return part;
 		}
@@ -456,12 +456,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		Events.EditablePart part = CreateEntity();
 		
 		if (sequencePart.mySequencePart.GetType().IsSubclassOf(typeof(MeshAnimator)) || sequencePart.mySequencePart.GetType() == typeof(MeshAnimator)) {
-			AnimationComponent animation = part.GetComponent<AnimationComponent>(A.GameContext.Entities.GetComponentType<AnimationComponent>());
+			AnimationComponent animation = part.getComponent<AnimationComponent>(A.GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent)));
 			animation.autoPlay = false;
 			animation.SetAnimator(sequencePart.mySequencePart as MeshAnimator);
 		}
 		
-		part.GetComponent<PartRendererRef>(A.GameContext.Entities.GetComponentType<PartRendererRef>()).cam = sequencePart.mySequencePart.rendererHolder;
+		part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = sequencePart.mySequencePart.rendererHolder;
 		// Technical parts get their alpha set to 100 here; SetPartsAlpha later lowers it to 0.5 or
 		// 0.1.
 		if (BaseObject.isTechPartType(sequencePart.mySequencePart.PartType)) {
@@ -469,11 +469,11 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			sequencePart.mySequencePart.rendererHolder.updateShader();
 		}
 				
-		part.GetComponent<NameComponent>(NameComponent.TypeId).SetName(sequencePart.mySequenceName);
+		part.getComponent<NameComponent>(NameComponent.Key).SetName(sequencePart.mySequenceName);
 				
-		EntityObjectLink link = part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
+		EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 		link.SetObject(sequencePart.mySequencePart);
-		link.SetPosition(sequencePart.mySequencePart.transform.localPosition);
+		link.setPosition(sequencePart.mySequencePart.transform.localPosition);
 		
 		Vector3 scale = sequencePart.mySequencePart.transform.localScale;
 		link.SetRotation(EntityObjectLink.NormalizeAngle(sequencePart.mySequencePart.transform.localEulerAngles.z));
@@ -482,12 +482,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		link.SetScale(scale.x, scale.y);
 		link.isEditable = false;
 
-		A.GameContext.Entities.Register(part);
+		A.GameContext.Entities.A(part);
 
 		parts.Add(part);
 		partNames.Add(sequencePart.mySequenceName);
 
-		partsByName.Add(sequencePart.mySequenceName, part);
+		partsByName.add(sequencePart.mySequenceName, part);
 
 		UpdatePartParams(part, true);
 	}
@@ -509,12 +509,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		
 		// Refreshes the link from the object's transform before editing is enabled, so stale link
 		// values do not snap the part back.
-		EntityObjectLink link = part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
-		link.SetPosition(link.GetObject().transform.localPosition);
+		EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+		link.setPosition(link.getObject().transform.localPosition);
 		
-		Vector3 scale = link.GetObject().transform.localScale;
-		link.SetRotation(EntityObjectLink.NormalizeAngle(link.GetObject().transform.localEulerAngles.z));
-		link.SetRotationY(EntityObjectLink.NormalizeAngle(link.GetObject().transform.localEulerAngles.y));
+		Vector3 scale = link.getObject().transform.localScale;
+		link.SetRotation(EntityObjectLink.NormalizeAngle(link.getObject().transform.localEulerAngles.z));
+		link.SetRotationY(EntityObjectLink.NormalizeAngle(link.getObject().transform.localEulerAngles.y));
 		link.SetScale(scale.x, scale.y);
 		
 		link.isEditable = true;
@@ -527,7 +527,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	public void DetachPart(Events.EditablePart part, bool notify = true) {
 		LevelLayers.SelectionVisuals.SetSelectorVisible(part, false, null);
 		selectedParts.Remove(part);
-		part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).isEditable = false;
+		part.getComponent<EntityObjectLink>(EntityObjectLink.Key).isEditable = false;
 		
 		if (notify) {
 			NotifyChanged();
@@ -542,12 +542,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		for (int i=0; i<selectedParts.Count; ++i) {
 			Events.EditablePart part = selectedParts[i];
 			LevelLayers.SelectionVisuals.SetSelectorVisible(part, false, null);
-			part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).isEditable = false;
+			part.getComponent<EntityObjectLink>(EntityObjectLink.Key).isEditable = false;
 		}
 		selectedParts.Clear();
 		
 		for (int i=0; i<parts.Count; ++i) {
-			parts[i].GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).isEditable = false;
+			parts[i].getComponent<EntityObjectLink>(EntityObjectLink.Key).isEditable = false;
 		}
 		
 		if (notify) {
@@ -568,14 +568,14 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		animator.transform.localPosition = new Vector3(animator.transform.localPosition.x, animator.transform.localPosition.y, 0.0f);
 		
 		for (int i=mainIndex-1; i>=0; --i) {
-			BaseObject partObject = partsByName.Get(partNames[i]).GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).GetObject();
+			BaseObject partObject = partsByName.get(partNames[i]).getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
 			
 			Vector3 position = new Vector3(partObject.transform.localPosition.x, partObject.transform.localPosition.y, PartZStep * (mainIndex - i));
 			
 			partObject.transform.localPosition = position;
 		}
 		for (int i=mainIndex; i<partNames.Count; ++i) {
-			BaseObject partObject = partsByName.Get(partNames[i]).GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).GetObject();
+			BaseObject partObject = partsByName.get(partNames[i]).getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
 			
 			Vector3 position = new Vector3(partObject.transform.localPosition.x, partObject.transform.localPosition.y, -PartZStep * (i - mainIndex));
 			
@@ -592,7 +592,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	
 	public void OnKeyDown(KeyDownEvent keyEvent) {
 		switch (keyEvent.myKeyCode) {
-			case  KeyCode.S: if (A.GameContext.InputState.isAnyControlPressed()) {
+			case  KeyCode.S: if (A.GameContext.Ui.isAnyControlPressed()) {
 				SaveAnimator(Str.create(host.nameBar.nameInput.getText()), category, true);
 			} break;
 		}
@@ -616,22 +616,22 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		
 		switch (keyCode) {
 			case  KeyCode.UpArrow: {
-				MovePart(part, A.GameContext.InputState.isAnyShiftPressed(), 0, 0.01f);
+				MovePart(part, A.GameContext.Ui.isAnyShiftPressed(), 0, 0.01f);
 				host.updateTransformProperty();
 			} break;
 			
 			case  KeyCode.DownArrow: {
-				MovePart(part, A.GameContext.InputState.isAnyShiftPressed(), 0, -0.01f);
+				MovePart(part, A.GameContext.Ui.isAnyShiftPressed(), 0, -0.01f);
 				host.updateTransformProperty();
 			} break;
 			
 			case  KeyCode.LeftArrow: {
-				MovePart(part, A.GameContext.InputState.isAnyShiftPressed(), -0.01f, 0);	
+				MovePart(part, A.GameContext.Ui.isAnyShiftPressed(), -0.01f, 0);	
 				host.updateTransformProperty();
 			} break;
 			
 			case  KeyCode.RightArrow: {
-				MovePart(part, A.GameContext.InputState.isAnyShiftPressed(), 0.01f, 0);	
+				MovePart(part, A.GameContext.Ui.isAnyShiftPressed(), 0.01f, 0);	
 				host.updateTransformProperty();
 			} break;
 
@@ -640,15 +640,15 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 				// rest.
 				DetachPart(part, selectedParts.Count == 1);
 				
-				EntityObjectLink link = part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
+				EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 				// The name is read after destroy, but from the entity's component, so the object
 				// is not used again.
-				link.GetObject().destroy();
+				link.getObject().destroy();
 				
-				animator.removePart(link.GetObject());
+				animator.removePart(link.getObject());
 				
-		        Str name = part.GetComponent<NameComponent>(NameComponent.TypeId).GetName();
-		        A.GameContext.Entities.Remove(part);
+		        Str name = part.getComponent<NameComponent>(NameComponent.Key).getName();
+		        A.GameContext.Entities.a(part);
 				
 				parts.Remove(part);
 				
@@ -674,20 +674,20 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			offsetY *= 10.0f;
 		}
 
-		EntityObjectLink link = part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
+		EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 		link.isEditable = true;
-			link.x += offsetX;
+			link.X += offsetX;
 			// x and y move by 0.01 per key press, or 0.1 with shift.
-			link.y += offsetY;
+			link.Y += offsetY;
 		link.isEditable = false;
 	}
 	
 	public void SetPartsAlpha(bool active) {
 		for (int i=0; i<parts.Count; ++i) {
-			EntityObjectLink link = parts[i].GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
-			PartRendererRef renderer = parts[i].GetComponent<PartRendererRef>(PartRendererRef.TypeId);
+			EntityObjectLink link = parts[i].getComponent<EntityObjectLink>(EntityObjectLink.Key);
+			PartRendererRef renderer = parts[i].getComponent<PartRendererRef>(PartRendererRef.TypeId);
 			 
-			if (BaseObject.isTechPartType(link.GetObject().PartType)) {
+			if (BaseObject.isTechPartType(link.getObject().PartType)) {
 				if (active) {
 					renderer.cam.setAlpha(0.5f);
 				} else {
@@ -711,11 +711,11 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	public void ClearParts() {
 		for (int i=0; i<parts.Count; ++i) {
 			LevelLayers.EntityBase part = parts[i];
-			EntityObjectLink link = part.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
-			if (link.GetObject() != null) {
-				link.GetObject().destroy();
+			EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+			if (link.getObject() != null) {
+				link.getObject().destroy();
 			}
-			A.GameContext.Entities.Remove(part);
+			A.GameContext.Entities.a(part);
 		}
 		selectedParts.Clear();
 		parts.Clear();
@@ -723,7 +723,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		partsByName.Clear();
 		
 		if (RootPart != null) {
-			A.GameContext.Entities.Remove(RootPart);
+			A.GameContext.Entities.a(RootPart);
 			RootPart = null;
 		}
 		
@@ -750,10 +750,10 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
     	if (json == null) {
 			RootPart = CreateRootEntity(Str.create("_sys_"));
 			
-			RootPart.GetComponent<NameComponent>(NameComponent.TypeId).SetName(MainPartName);
+			RootPart.getComponent<NameComponent>(NameComponent.Key).SetName(MainPartName);
 			
 			partNames.Add(MainPartName);
-			partsByName.Add(MainPartName, RootPart);
+			partsByName.add(MainPartName, RootPart);
 		}
     	else if (json.getBool("composite", false)) {
     		BaseName = json.getStr("base");
@@ -767,10 +767,10 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			
 			category = AnimatorRegistry.getCategory(name);
 			
-			RootPart.GetComponent<NameComponent>(NameComponent.TypeId).SetName(MainPartName);
+			RootPart.getComponent<NameComponent>(NameComponent.Key).SetName(MainPartName);
 			
 			partNames.Add(MainPartName);
-			partsByName.Add(MainPartName, RootPart);
+			partsByName.add(MainPartName, RootPart);
 			
 			List<SequencePart> sequenceParts = animator.getParts();
 			
@@ -792,29 +792,29 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			
 			category = AnimatorRegistry.getCategory(name);
 			
-			RootPart.GetComponent<NameComponent>(NameComponent.TypeId).SetName(MainPartName);
+			RootPart.getComponent<NameComponent>(NameComponent.Key).SetName(MainPartName);
 			
 			partNames.Add(MainPartName);
-			partsByName.Add(MainPartName, RootPart);
+			partsByName.add(MainPartName, RootPart);
 			
 			UpdatePartParams(RootPart, true);
 			
 			// AddPart is only non-null because RootPart was set just above.
-			AnimationComponent animation = AddPart(name, name, PartTypeEnum.normal, false).GetComponent<AnimationComponent>(AnimationComponent.TypeId);
-			animation.GetAnimator().setSequence(animation.GetAnimator().getDefaultSequence(), SequenceSwitchType.Normal);
+			AnimationComponent animation = AddPart(name, name, PartTypeEnum.normal, false).getComponent<AnimationComponent>(AnimationComponent.Key);
+			animation.getAnimator().setSequence(animation.getAnimator().getDefaultSequence(), SequenceSwitchType.Normal);
 
 			// Copies the part's sequence names and frame counts into the new composite; the
 			// composite's default sequence is then chosen from those copies.
-			CopySequences(animator, animation.GetAnimator());
+			CopySequences(animator, animation.getAnimator());
 
 			animator.setSequence(animator.getDefaultSequence(), SequenceSwitchType.Normal);
 
 			CreateMissingKeyFrames(animator.getParts());
 		}
         
-		EntityObjectLink link = RootPart.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
-		link.x = 0.0f;
-		link.y = 0.0f;
+		EntityObjectLink link = RootPart.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+		link.X = 0.0f;
+		link.Y = 0.0f;
 
 		// Without a host, only the transforms and current frame are stored. StoreCurrentFrame
 		// returns early in that case, since HasValidFrame needs a host.
@@ -828,7 +828,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 
 			NotifyChanged();
 
-			SetPartsAlpha(LevelLayers.Preferences.GetBool("TechPartActive", true));
+			SetPartsAlpha(LevelLayers.Preferences.getBool("TechPartActive", true));
 			return;
 		}
 		
@@ -847,24 +847,24 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	private static void CopySequences(MeshAnimator target, MeshAnimator source) {
 		target._sys_removeSequence(SystemStrings.str_idle0);
 		BehaviourTree.FixedSizeList<Str> sequenceNames = source.getSequences();
-		for (int i=0; i<sequenceNames.Size(); ++i) {
-			Str sequenceName = sequenceNames.Get(i);
+		for (int i=0; i<sequenceNames.size(); ++i) {
+			Str sequenceName = sequenceNames.get(i);
     		Sequence sequence = source.getSequence(sequenceName);
     		if (sequence.myCameras != null) {
     			Sequence copy = new Sequence();
     			copy.myCameras = new BehaviourTree.FixedSizeList<Sequence>(8);
     			
-		    	for (int camera=0; camera<sequence.myCameras.Size(); ++camera) {
-		    		if (sequence.myCameras.Get(camera) != null) {
+		    	for (int camera=0; camera<sequence.myCameras.size(); ++camera) {
+		    		if (sequence.myCameras.get(camera) != null) {
 		    			// Camera slots keep their index, so empty slots in the source stay empty
 		    			// in the copy.
 		    			copy.myCameras.Set(camera, new Sequence());
-		    			copy.myCameras.Get(camera).myFPS = 30.0f;
-		    			copy.myCameras.Get(camera).myFrames = new Frame[1];
+		    			copy.myCameras.get(camera).myFPS = 30.0f;
+		    			copy.myCameras.get(camera).myFrames = new Frame[1];
 		    			Frame frame = new Frame();
-		    			copy.myCameras.Get(camera).myFrames[0] = frame;
-		    			if (sequence.myCameras.Get(camera).myFrames != null) {
-							copy.myCameras.Get(camera).myFramesCountForComposite = sequence.myCameras.Get(camera).myFrames.Length;
+		    			copy.myCameras.get(camera).myFrames[0] = frame;
+		    			if (sequence.myCameras.get(camera).myFrames != null) {
+							copy.myCameras.get(camera).myFramesCountForComposite = sequence.myCameras.get(camera).myFrames.Length;
 						}
 		    		}
 		    	}
@@ -893,8 +893,8 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		}
 		
 		if (sequence.myCameras != null) {
-    		for (int camera=0; camera<sequence.myCameras.Size(); ++camera) {
-    			SerializeSequence(objectSerializer, sequence.myCameras.Get(camera), __name + "/" + camera);
+    		for (int camera=0; camera<sequence.myCameras.size(); ++camera) {
+    			SerializeSequence(objectSerializer, sequence.myCameras.get(camera), __name + "/" + camera);
 			}
 			return;
 		}
@@ -917,12 +917,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
         frameSerializer.CV = 1;
         sequenceSerializer.addFrame(frameSerializer);
         
-		if (sequence.myKeyFrames != null && sequence.myKeyFrames.Size() > 0) {
+		if (sequence.myKeyFrames != null && sequence.myKeyFrames.size() > 0) {
 			JsonSerializer.Array keyFrames = sequenceSerializer.Serializer.addArray("keyframes", null);
 			
-			for (int i=0; i<sequence.myKeyFrames.Size(); ++i) {
+			for (int i=0; i<sequence.myKeyFrames.size(); ++i) {
 				JsonSerializer item = keyFrames.addItem();
-				KeyFrame keyFrame = sequence.myKeyFrames.Get(i);
+				KeyFrame keyFrame = sequence.myKeyFrames.get(i);
 				
 				// The part reference is resolved against the animator again before writing, so the
 				// key frame is written with its current part.
@@ -954,8 +954,8 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		serializer.addObject(objectSerializer);
 
 		BehaviourTree.FixedSizeList<Str> sequenceNames = animator.getSequences();
-    	for (int i=0; i<sequenceNames.Size(); ++i) {
-    		Str sequenceName = sequenceNames.Get(i);
+    	for (int i=0; i<sequenceNames.size(); ++i) {
+    		Str sequenceName = sequenceNames.get(i);
     		Sequence sequence = animator.getSequence(sequenceName);
 
 			SerializeSequence(objectSerializer, sequence, sequenceName.String);
@@ -1000,19 +1000,19 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		DeselectAll(false);
 		ClearParts();
 		LevelLayers.SceneUtil.Cleanup();
-		A.GameContext.SetEditorMode(false);
-		A.GameContext.LevelLoader.loadLevelOrWindow(A.GameContext.LevelLoader.getPreviousStatePath(), 0);
+		A.GameContext.setEditMode(false);
+		A.GameContext.Levels.loadLevelOrWindow(A.GameContext.Levels.getPreviousStatePath(), 0);
 		destroy();
 	}
 	
 	private void SyncTransforms () {
 		for (int i=0; i<parts.Count; ++i) {
-			EntityObjectLink link = parts[i].GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
-			link.SetPosition(link.GetObject().transform.localPosition);
+			EntityObjectLink link = parts[i].getComponent<EntityObjectLink>(EntityObjectLink.Key);
+			link.setPosition(link.getObject().transform.localPosition);
 
-			Vector3 scale = link.GetObject().transform.localScale;
-			link.SetRotation(EntityObjectLink.NormalizeAngle(link.GetObject().transform.localEulerAngles.z));
-			link.SetRotationY(EntityObjectLink.NormalizeAngle(link.GetObject().transform.localEulerAngles.y));
+			Vector3 scale = link.getObject().transform.localScale;
+			link.SetRotation(EntityObjectLink.NormalizeAngle(link.getObject().transform.localEulerAngles.z));
+			link.SetRotationY(EntityObjectLink.NormalizeAngle(link.getObject().transform.localEulerAngles.y));
 			link.SetScale(scale.x, scale.y);
 		}
 	}
@@ -1028,7 +1028,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			frameIndex = frame;
 			
 			// Marked dirty so the animator updates with the new frame.
-			animator.getEntity().GetComponent<UpdateComponent>(UpdateComponent.TypeId).SetDirty(true);
+			animator.getEntity().getComponent<UpdateComponent>(UpdateComponent.TypeId).SetDirty(true);
 
 			animator.setFrame(frame);
 		
@@ -1068,7 +1068,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
    		List<SequencePart> sequenceParts = animator.getParts();
    		for (int i=0; i<sequenceParts.Count; ++i) {
     		Str partName = sequenceParts[i].mySequenceName;
-			LevelLayers.KeyFrameFactory.AddToSequence(LevelLayers.KeyFrameFactory.Create(partName, partsByName.Get(partName), 0), sequence);
+			LevelLayers.KeyFrameFactory.AddToSequence(LevelLayers.KeyFrameFactory.Create(partName, partsByName.get(partName), 0), sequence);
 		}
 
    		host.GetSequencesPanel().Refresh();
@@ -1088,10 +1088,10 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	/// </summary>
 	public void SetPartType(Str typeName) {
 		if (selectedParts.Count == 1) {
-			EntityObjectLink link = selectedParts[0].GetComponent<EntityObjectLink>(EntityObjectLink.TypeId);
-			PartRendererRef renderer = selectedParts[0].GetComponent<PartRendererRef>(PartRendererRef.TypeId);
+			EntityObjectLink link = selectedParts[0].getComponent<EntityObjectLink>(EntityObjectLink.Key);
+			PartRendererRef renderer = selectedParts[0].getComponent<PartRendererRef>(PartRendererRef.TypeId);
 			
-			link.GetObject().PartType = (PartTypeEnum)System.Enum.Parse(typeof(PartTypeEnum), typeName.String);
+			link.getObject().PartType = (PartTypeEnum)System.Enum.Parse(typeof(PartTypeEnum), typeName.String);
 
 			if (BaseObject.isTechPartType((PartTypeEnum)System.Enum.Parse(typeof(PartTypeEnum), typeName.String))) {
 				renderer.cam.setAlpha(0.5f);
@@ -1105,17 +1105,17 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	private static readonly float PartZStep = 0.0001f;
 	
 	private void OnMouseClick(ni.ui.MouseClickEvent clickEvent) {
-		if (!A.GameContext.IsEditorActive()) {
+		if (!A.GameContext.isEditMode()) {
 			return;
 		}
 		
-		if (A.GameContext.InputState.isAnyAltPressed() || A.GameContext.InputState.isAnyControlPressed()) {
+		if (A.GameContext.Ui.isAnyAltPressed() || A.GameContext.Ui.isAnyControlPressed()) {
 			return;
 		}
 		
 		// A click on empty space or with a non-left button clears the selection, and notifies only
 		// if something was selected.
-		if (A.GameContext.InputState.isRaycastHitsEmpty()  ||  !clickEvent.isLeftButtonClick) {
+		if (A.GameContext.Ui.isRaycastHitsEmpty()  ||  !clickEvent.isLeftButtonClick) {
 			DeselectAll(selectedParts.Count != 0);
 		}
 	}
@@ -1124,10 +1124,10 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	/// Higher z sorts first; z values within NIMathUtils.equal's tolerance compare equal.
 	/// </summary>
 	private int ComparePartsByZ(Str first, Str second) {
-		Events.EditablePart firstPart = partsByName.Get(first);
-		LevelLayers.EntityBase secondPart = partsByName.Get(second);
-		BaseObject firstObject = firstPart.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).GetObject();
-		BaseObject secondObject = secondPart.GetComponent<EntityObjectLink>(EntityObjectLink.TypeId).GetObject();
+		Events.EditablePart firstPart = partsByName.get(first);
+		LevelLayers.EntityBase secondPart = partsByName.get(second);
+		BaseObject firstObject = firstPart.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
+		BaseObject secondObject = secondPart.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
 
 		if (NIMathUtils.equal(firstObject.transform.localPosition.z, secondObject.transform.localPosition.z)) {
 			return 0;

@@ -8,7 +8,7 @@ using UnityEngine;
 namespace Components {
 public class NoOpSystem : EntitySystem {
     public NoOpSystem() :
-        base(global::A.GameContext.afe.A(typeof(NameComponent))
+        base(global::A.GameContext.Entities.A(typeof(NameComponent))
             .a()) { }
 
     /// <summary>

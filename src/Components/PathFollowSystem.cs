@@ -6,14 +6,14 @@ using UnityEngine;
 
 namespace Components {
 public class PathFollowSystem : EntitySystem {
-    public PathFollowSystem() : base(global::A.GameContext.afe.A(typeof(p), typeof(EntityObjectLink), typeof(R), typeof(UnitComponent))
+    public PathFollowSystem() : base(global::A.GameContext.Entities.A(typeof(PathComponent), typeof(EntityObjectLink), typeof(MovementComponent), typeof(UnitComponent))
         .a()) { }
 
     protected override void ProcessEntity(EntityBase entity, float dt) {
         // For units with cbh, the GameTime delta replaces the delta passed in.
-        if (entity.a<UnitComponent>(UnitComponent.cbg).cbh) dt = global::A.GameTime.B();
+        if (entity.getComponent<UnitComponent>(UnitComponent.cbg).cbh) dt = global::A.GameTime.B();
 
-        var path = entity.a<p>(p.cae);
+        var path = entity.getComponent<PathComponent>(PathComponent.cae);
         if (path.caf) {
             var list = path.cag;
             var index = path.a;
@@ -24,10 +24,10 @@ public class PathFollowSystem : EntitySystem {
                 path.caj?.Invoke();
                 return;
             }
-            var vector3 = entity.a<EntityObjectLink>(EntityObjectLink.cbi);
-            var vector4 = vector3.H();
+            var vector3 = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+            var vector4 = vector3.getPosition();
             // Step = speed × dt × 60, capped at 0.25. For example, speed 0.1 at dt 1/60 gives 0.1.
-            var num = entity.a<R>(R.can).cao.Invoke() * dt * 60;
+            var num = entity.getComponent<MovementComponent>(MovementComponent.can).cao.Invoke() * dt * 60;
             if (num > 0.25f) num = 0.25f;
             // b.sqrMagnitude is 2·num², so a point counts as reached within num·√2; at num 0.25
             // that is about 0.354.
@@ -52,7 +52,7 @@ public class PathFollowSystem : EntitySystem {
                 var vector8 = (Vector2) vector6;
                 vector2 = new Vector2(vector8.x - vector4.x, vector8.y - vector4.y);
                 var vector9 = vector2.normalized * num;
-                var component = entity.a<o>(o.bzy);
+                var component = entity.getComponent<RotationComponent>(RotationComponent.bzy);
                 if (component != null) {
                     // The y difference is doubled only for the facing angle caa, not for movement.
                     var vector10 = new Vector2(vector8.x - vector4.x, (vector8.y - vector4.y) * 2f);
@@ -63,19 +63,19 @@ public class PathFollowSystem : EntitySystem {
                 }
                 var x = vector4.x + vector9.x;
                 var num2 = vector4.y + vector9.y;
-                vector3.cbq = x;
-                vector3.cbr = num2;
+                vector3.X = x;
+                vector3.Y = num2;
                 // Depth follows the previous point's z, offset by y/10000.
-                vector3.cbs = vector7.z + num2 / 10000f;
+                vector3.Z = vector7.z + num2 / 10000f;
                 return;
             }
             // Every remaining point is within reach, so the unit snaps to the last one. caf stays
             // true, so the next frame ends the path.
             var vector11 = list[list.Count - 1];
             var y = vector11.y;
-            vector3.cbq = vector11.x;
-            vector3.cbr = y;
-            vector3.cbs = vector11.z - y / 10000f;
+            vector3.X = vector11.x;
+            vector3.Y = y;
+            vector3.Z = vector11.z - y / 10000f;
         }
     }
 }

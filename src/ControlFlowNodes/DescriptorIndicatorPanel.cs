@@ -1,3 +1,4 @@
+using A;
 using System;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ namespace ControlFlowNodes
 
         protected override void onCreated()
         {
-            windowObject = GameContext.View.createAsControl<UIWindowBaseObject>("DescriptorIndicatorPanel");
+            windowObject = GameContext.Ui.createAsControl<UIWindowBaseObject>("DescriptorIndicatorPanel");
             windowObject.loadFromFile(myPanelNid);
 
             addChild(windowObject);
@@ -58,17 +59,17 @@ namespace ControlFlowNodes
             EntityBase myGO = SelectionSet.GetSingle();
             if (myGO == null) return;
 
-            AnimationComponent controller = myGO.getController<AnimationComponent>(AnimationComponent.ourTag);
+            AnimationComponent controller = myGO.getComponent<AnimationComponent>(AnimationComponent.Key);
             if (controller == null) return;
 
-            NameComponent dirComponent = SelectionSet.GetSingle().getController<NameComponent>(NameComponent.ourTag);
-            EntityObjectLink goNameComponent = myGO.getController<EntityObjectLink>(EntityObjectLink.ourTag);
+            NameComponent dirComponent = SelectionSet.GetSingle().getComponent<NameComponent>(NameComponent.Key);
+            EntityObjectLink goNameComponent = myGO.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 
             string path;
-            Str oName = goNameComponent.getView().getName();
+            Str oName = goNameComponent.getObject().getName();
             // Only a MeshAnimator view has a current sequence name. Other views use the fixed
             // "play0" sequence, so the key for an object "Tree" is "Tree#play0".
-            if (goNameComponent.getView() as MeshAnimator != null)
+            if (goNameComponent.getObject() as MeshAnimator != null)
             {
                 path = oName.String + "#" + controller.getAnimator().getCurrentSequenceName(false);
             }
@@ -82,7 +83,7 @@ namespace ControlFlowNodes
             string goDir = path + "$" + dirComponent.getDirection();
 
             // проверяем игровой дескриптор, по окончанию имени со всем направлением
-            var desc = GameContext.GameData.getGameObjectDescriptor(Str.create(goDir));
+            var desc = GameContext.Descriptions.getGameObjectDescriptor(Str.create(goDir));
 
             if (desc != null)
             {
@@ -117,7 +118,7 @@ namespace ControlFlowNodes
 
             // проверить для вссей последовательности в целом
 
-            desc = GameContext.GameData.getGameObjectDescriptor(Str.create(path));
+            desc = GameContext.Descriptions.getGameObjectDescriptor(Str.create(path));
 
             if (desc != null)
             {
@@ -145,7 +146,7 @@ namespace ControlFlowNodes
 
             // проверить дескриптор для объекта в целом по имени
 
-            desc = GameContext.GameData.getGameObjectDescriptor(oName);
+            desc = GameContext.Descriptions.getGameObjectDescriptor(oName);
 
             if (desc != null)
             {

@@ -1,3 +1,4 @@
+using A;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,11 +51,11 @@ namespace ControlFlowNodes
                 if (i > 0)
                 {
                     Dot dot = myDotsListObjects[i - 1];
-                    SceneUtil.getEditor().setSelectedDot(dot);
+                    SceneUtil.getLevelEditor().SelectDot(dot);
                 }
                 else
                 {
-                    SceneUtil.getEditor().setSelectedEntity(state);
+                    SceneUtil.getLevelEditor().SelectSingle(state);
                 }
             }
         }
@@ -63,7 +64,7 @@ namespace ControlFlowNodes
         {
             componentName = "DotsComponent";
 
-            windowObject = GameContext.View.createAsControl<UIWindowBaseObject>("DotsListPanel");
+            windowObject = GameContext.Ui.createAsControl<UIWindowBaseObject>("DotsListPanel");
             windowObject.loadFromFile(myPanelNid);
 
             addChild(windowObject);
@@ -96,7 +97,7 @@ namespace ControlFlowNodes
 
             myDotsList.initialize(list);
 
-            Dot selectedDot = SceneUtil.getEditor().selectedDot;
+            Dot selectedDot = SceneUtil.getLevelEditor().selectedDot;
             if (selectedDot != null)
             {
                 int index = myDotsListObjects.IndexOf(selectedDot);

@@ -1,3 +1,4 @@
+using A;
 using System;
 using UnityEngine;
 
@@ -42,7 +43,7 @@ namespace ControlFlowNodes
 
         protected override void onCreated()
         {
-            windowObject = GameContext.View.createAsControl<UIWindowBaseObject>("GlobalDotPanel");
+            windowObject = GameContext.Ui.createAsControl<UIWindowBaseObject>("GlobalDotPanel");
             windowObject.loadFromFile(myPanelNid);
 
             addChild(windowObject);
@@ -63,14 +64,14 @@ namespace ControlFlowNodes
         {
             if (myLockDotMoveCheckBox != null)
             {
-                myLockDotMoveCheckBox.setChecked(LevelEditor.isDotLockedForMove(i_dot));
+                myLockDotMoveCheckBox.setChecked(LevelEditor.IsDotLocked(i_dot));
                 // Listeners are removed first, so each Bind replaces the handlers from the
                 // previous dot instead of adding more.
                 myLockDotMoveCheckBox.removeAllListeners();
                 myLockDotMoveCheckBox.addListener(
                     delegate(NIButtonBase b)
                     {
-                        LevelEditor.setDotLockMove(i_dot, myLockDotMoveCheckBox.isChecked());
+                        LevelEditor.SetDotLocked(i_dot, myLockDotMoveCheckBox.isChecked());
                         // Any toggle of the lock box also clears the dot's offset possibility,
                         // whether it was locked or unlocked.
                         DotComponent.setOffsetPossibilityForDot(i_dot, false);
@@ -100,7 +101,7 @@ namespace ControlFlowNodes
                             DotComponent.makeLocalDot(i_dot);
                         }
 
-                        SceneUtil.getEditor().flushDotUpdate(SelectionSet.GetSingle(), i_dot);
+                        SceneUtil.getLevelEditor().UpdateSpotPosition(SelectionSet.GetSingle(), i_dot);
                         // Reset is enabled only while the dot is global, because it copies from
                         // the global dot that has the same id.
                         myResetButton.setEnabled(myMakeGlobalCheckBox.isChecked());
@@ -110,7 +111,7 @@ namespace ControlFlowNodes
 
                         LevelEditor.editorWindow.notifyDataChangeOnAnyDot();
 
-                        SceneUtil.getEditor().updateSpotForDotColor(i_dot);
+                        SceneUtil.getLevelEditor().updateSpotForDotColor(i_dot);
                     }
                 );
 
@@ -129,11 +130,11 @@ namespace ControlFlowNodes
                                 i_dot.myPosition = cDot.myPosition;
                                 i_dot.myAngle = cDot.myAngle;
 
-                                SceneUtil.getEditor().flushDotUpdate(d, i_dot);
+                                SceneUtil.getLevelEditor().UpdateSpotPosition(d, i_dot);
 
-                                SceneUtil.getEditor().updateSpotForDotColor(i_dot);
+                                SceneUtil.getLevelEditor().updateSpotForDotColor(i_dot);
 
-                                SceneUtil.getEditor().updateSelectedDotPosition();
+                                SceneUtil.getLevelEditor().updateSelectedDotPosition();
                             }
                         }
                     }
@@ -150,11 +151,11 @@ namespace ControlFlowNodes
                             i_dot.myPosition = Vector3.zero;
                             i_dot.myAngle = 0;
 
-                            SceneUtil.getEditor().flushDotUpdate(d, i_dot);
+                            SceneUtil.getLevelEditor().UpdateSpotPosition(d, i_dot);
 
-                            SceneUtil.getEditor().updateSpotForDotColor(i_dot);
+                            SceneUtil.getLevelEditor().updateSpotForDotColor(i_dot);
 
-                            SceneUtil.getEditor().updateSelectedDotPosition();
+                            SceneUtil.getLevelEditor().updateSelectedDotPosition();
                         }
                     }   
                 );
@@ -183,7 +184,7 @@ namespace ControlFlowNodes
         private void onDotMoved(DotMovedEvent de)
         {
             // Moves are ignored while the editor or this panel is inactive.
-            if (! GameContext.isEditorActive() || ! isActiveDeeply())
+            if (! GameContext.isEditMode() || ! isActiveDeeply())
             {
                 return;
             }

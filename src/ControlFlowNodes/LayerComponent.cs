@@ -1,3 +1,4 @@
+using A;
 using UnityEngine;
 
 using ni.animation.mesh;
@@ -36,7 +37,7 @@ namespace ControlFlowNodes
         {
             componentName = "LayerComponent";
 
-            windowObject = GameContext.View.createAsControl<UIWindowBaseObject>(componentName);
+            windowObject = GameContext.Ui.createAsControl<UIWindowBaseObject>(componentName);
             windowObject.loadFromFile(myPanelNid);
 
             addChild(windowObject);
@@ -70,7 +71,7 @@ namespace ControlFlowNodes
                 return true;
             }
 
-            LayerData cLayerIndex = i_doc.getController<LayerData>(LayerData.ourTag);
+            LayerData cLayerIndex = i_doc.getComponent<LayerData>(LayerData.Key);
 
             if (cLayerIndex != null)
             {

@@ -1,3 +1,4 @@
+using A;
 using UnityEngine;
 
 using ni.animation.mesh;
@@ -36,7 +37,7 @@ namespace ControlFlowNodes
         {
             componentName = "LabelComponent";
 
-            windowObject = GameContext.View.createAsControl<UIWindowBaseObject>(componentName);
+            windowObject = GameContext.Ui.createAsControl<UIWindowBaseObject>(componentName);
             windowObject.loadFromFile(myPanelNid);
 
             addChild(windowObject);
@@ -49,7 +50,7 @@ namespace ControlFlowNodes
                 {               
                     // GetSingle returns null unless exactly one entity is selected, and this line
                     // dereferences it without a check.
-                    LabelData lt = SelectionSet.GetSingle().getController<LabelData>(LabelData.ourTag);
+                    LabelData lt = SelectionSet.GetSingle().getComponent<LabelData>(LabelData.Key);
 
                     if (lt != null)
                     {
@@ -62,7 +63,7 @@ namespace ControlFlowNodes
             mySCY.setOnValueChangeDelegate(
                 delegate(float val)
                 {
-                    LabelData lt = SelectionSet.GetSingle().getController<LabelData>(LabelData.ourTag);
+                    LabelData lt = SelectionSet.GetSingle().getComponent<LabelData>(LabelData.Key);
 
                     if (lt != null)
                     {
@@ -80,7 +81,7 @@ namespace ControlFlowNodes
                 return true;
             }
 
-            LabelData cLt = i_doc.getController<LabelData>(LabelData.ourTag);
+            LabelData cLt = i_doc.getComponent<LabelData>(LabelData.Key);
 
             if (cLt != null)
             {

@@ -26,7 +26,7 @@ public abstract class EntitySystem : LevelLayers.Q {
     }
 
     public override void update(float deltaTime) {
-        var count = entities.A();
+        var count = entities.size();
         var items = ((FixedSizeList<EntityBase>) entities).cuw();
         // The count is read once and the loop runs backwards, so removing the current entity
         // shifts only entries that were already visited.

@@ -7,7 +7,7 @@ public class IfAtPlaceNode : Node {
     public override NodeStatus Evaluate(EditablePart h, TreeRunner p, NodeStatus q = NodeStatus.B) {
         // Returns A once caf is false, which PathFollowSystem sets when the path ends; returns a
         // while still following.
-        if (!h.a<Components.p>(Components.p.cae).caf) return NodeStatus.A;
+        if (!h.getComponent<Components.PathComponent>(Components.PathComponent.cae).caf) return NodeStatus.A;
         return NodeStatus.a;
     }
 }

@@ -22,7 +22,7 @@ public class ComponentRegistry {
         // The lookup uses the runtime type of s, not T.
         var p = (Q) GetComponent<T>(type);
         if (p != null) Remove(p);
-        myComponents.b(s);
+        myComponents.put(s);
         myComponentsByType.Add(type, s);
         myComponents.A(myComparer);
         myOwner.A(s);

@@ -27,7 +27,7 @@ namespace LevelLayers
 
 		public static void ResetLayers()
 		{
-			for (int aa = 0; aa < GameRules.GetLayerCount(); aa++)
+			for (int aa = 0; aa < GameRules.getLayerCount(); aa++)
 			{
 				LayerManager.layerVisible.Set(aa, true);
 				LayerManager.layerFrozen.Set(aa, false);
@@ -36,7 +36,7 @@ namespace LevelLayers
 
 		public static bool IsLayerFrozen(int aa)
 		{
-			return LayerManager.layerFrozen.Get(aa);
+			return LayerManager.layerFrozen.get(aa);
 		}
 
 		public static bool IsActiveLayerFrozen()
@@ -68,16 +68,16 @@ namespace LevelLayers
 		public static void LoadLayerState()
 		{
 			string text = LevelObject.getLevelObject().getLevelNum().ToString();
-			for (int i = 0; i < GameRules.GetLayerCount(); i++)
+			for (int i = 0; i < GameRules.getLayerCount(); i++)
 			{
 				// With no saved value, each layer loads frozen. Freeze state is loaded before
 				// visibility for every layer.
-				bool flag = SettingsStore.GetBool("Level" + text + "_FreezeLayer" + i, true);
+				bool flag = Preferences.getBool("Level" + text + "_FreezeLayer" + i, true);
 				LayerManager.SetLayerFrozen(i, flag);
 			}
-			for (int i = 0; i < GameRules.GetLayerCount(); i++)
+			for (int i = 0; i < GameRules.getLayerCount(); i++)
 			{
-				bool flag = SettingsStore.GetBool("Level" + text + "_HideLayer" + i, false);
+				bool flag = Preferences.getBool("Level" + text + "_HideLayer" + i, false);
 				// The saved HideLayer flag is inverted before storing, so a layer saved as hidden
 				// (true) is stored as false and its objects are deactivated.
 				LayerManager.SetLayerHidden(i, !flag);
@@ -103,11 +103,11 @@ namespace LevelLayers
 
 		public static void SetEntityFrozen(EditablePart aa, bool ab)
 		{
-			EntityObjectLink v = aa.FindComponent<EntityObjectLink>(EntityObjectLink.TypeId);
+			EntityObjectLink v = aa.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 			bool flag = v != null;
 			if (flag)
 			{
-				BaseObject baseObject = v.GetBaseObject();
+				BaseObject baseObject = v.getObject();
 				bool flag2 = ab;
 				if (flag2)
 				{
@@ -119,7 +119,7 @@ namespace LevelLayers
 					baseObject.addCollider(null);
 				}
 			}
-			ButtonComponent s = aa.FindComponent<ButtonComponent>(ButtonComponent.TypeId);
+			ButtonComponent s = aa.getComponent<ButtonComponent>(ButtonComponent.Key);
 			bool flag3 = s != null;
 			if (flag3)
 			{
@@ -140,7 +140,7 @@ namespace LevelLayers
 		{
 			// Returns the shown flag as it is, so true means the layer is visible.
 			// AssignLayerToEntities passes this value straight to SetEntityVisible.
-			return LayerManager.layerVisible.Get(aa);
+			return LayerManager.layerVisible.get(aa);
 		}
 
 		public static bool IsActiveLayerHidden()
@@ -165,19 +165,19 @@ namespace LevelLayers
 
 		public static void SetEntityVisible(EditablePart aa, bool ab)
 		{
-			EntityObjectLink v = aa.FindComponent<EntityObjectLink>(EntityObjectLink.TypeId);
+			EntityObjectLink v = aa.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 			bool flag = v != null;
 			if (flag)
 			{
-				v.GetBaseObject().setActive(ab);
+				v.getObject().setActive(ab);
 			}
-			ButtonComponent s = aa.FindComponent<ButtonComponent>(ButtonComponent.TypeId);
+			ButtonComponent s = aa.getComponent<ButtonComponent>(ButtonComponent.Key);
 			bool flag2 = s != null;
 			if (flag2)
 			{
 				// A spot is shown only if its layer is visible and the global show-spots setting
 				// is on, which defaults to true.
-				s.spot.setActive(ab && SettingsStore.GetBool("GlobalShowSpotsCheckbox", true));
+				s.spot.setActive(ab && Preferences.getBool("GlobalShowSpotsCheckbox", true));
 			}
 		}
 
@@ -187,7 +187,7 @@ namespace LevelLayers
 			bool flag = eelevelObject == null;
 			if (!flag)
 			{
-				for (int i = 0; i < GameRules.GetLayerCount(); i++)
+				for (int i = 0; i < GameRules.getLayerCount(); i++)
 				{
 					List<EditablePart> entities = eelevelObject.getEntities(i);
 					for (int j = 0; j < entities.Count; j++)

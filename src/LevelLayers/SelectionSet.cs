@@ -1,3 +1,4 @@
+using A;
 using System.Collections.Generic;
 
 using Components;
@@ -60,7 +61,7 @@ namespace LevelLayers
 
         public static bool CanSelect(EditablePart entity)
         {
-            LayerData layer = entity.getController<LayerData>(LayerData.ourTag);
+            LayerData layer = entity.getComponent<LayerData>(LayerData.Key);
             // Selectable only if the layer is not frozen and IsLayerHidden returns true for it.
             // The entity must have LayerData.
             return !LayerManager.IsLayerFrozen(layer.myLayerIndex) && LayerManager.IsLayerHidden(layer.myLayerIndex);
@@ -137,7 +138,7 @@ namespace LevelLayers
             List<EditablePart> list = ToList();
             for (int i = list.Count - 1; i >= 0; --i)
             {
-                if (list[i].getController<LayerData>(LayerData.ourTag).myLayerIndex == layer)
+                if (list[i].getComponent<LayerData>(LayerData.Key).myLayerIndex == layer)
                 {
                     Remove(list[i], builder, false);
                 }

@@ -44,7 +44,7 @@ namespace LevelLayers
         /// </summary>
         public static void SetHoverEnabled(EntityBase item, bool i_selected)
         {
-            ButtonComponent shapeCtrl = item.getController<ButtonComponent>(ButtonComponent.ourTag);
+            ButtonComponent shapeCtrl = item.getComponent<ButtonComponent>(ButtonComponent.Key);
             if (shapeCtrl != null)
             {
                 Collider c = shapeCtrl.myShapeModel.getHoverCollider();
@@ -61,10 +61,10 @@ namespace LevelLayers
                 }
             }
 
-            EntityObjectLink tilesCtrl = item.getController<EntityObjectLink>(EntityObjectLink.ourTag);
+            EntityObjectLink tilesCtrl = item.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             if (tilesCtrl != null)
             {
-                BaseObject dotView = tilesCtrl.getView();
+                BaseObject dotView = tilesCtrl.getObject();
                 Collider c = dotView.getHoverCollider();
                 if (c != null)
                 {
@@ -82,16 +82,16 @@ namespace LevelLayers
 
         public static void AttachSpot(EntityBase item, Spot i_spot)
         {
-            ButtonComponent shapeCtrl = item.getController<ButtonComponent>(ButtonComponent.ourTag);
+            ButtonComponent shapeCtrl = item.getComponent<ButtonComponent>(ButtonComponent.Key);
             if (shapeCtrl != null)
             {
                 shapeCtrl.myShapeModel.addChild(i_spot);
             }
 
-            EntityObjectLink tilesCtrl = item.getController<EntityObjectLink>(EntityObjectLink.ourTag);
+            EntityObjectLink tilesCtrl = item.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             if (tilesCtrl != null)
             {
-                tilesCtrl.getView().addChild(i_spot);
+                tilesCtrl.getObject().addChild(i_spot);
             }
         }
 
@@ -99,7 +99,7 @@ namespace LevelLayers
             ActionCallback i_onhlb, ActionCallback i_onrb, DragDropHelper.DragDelegate i_ddDelegate, ActionCallback i_ondrop,
             ActionCallback i_onEnter, ActionCallback i_onLeave)
         {
-            ButtonComponent shapeCtrl = item.getController<ButtonComponent>(ButtonComponent.ourTag);
+            ButtonComponent shapeCtrl = item.getComponent<ButtonComponent>(ButtonComponent.Key);
             if (shapeCtrl != null)
             {
                 shapeCtrl.myShapeModel.myClickDelegate = i_onhlb;
@@ -109,10 +109,10 @@ namespace LevelLayers
                 shapeCtrl.myShapeModel.enableDD(true);
             }
 
-            EntityObjectLink tilesCtrl = item.getController<EntityObjectLink>(EntityObjectLink.ourTag);
+            EntityObjectLink tilesCtrl = item.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             if (tilesCtrl != null)
             {
-                BaseObject tilesCtrlView = tilesCtrl.getView();
+                BaseObject tilesCtrlView = tilesCtrl.getObject();
                 tilesCtrlView.setLBClickListener(i_onhlb);
                 tilesCtrlView.setDDListeners(i_onrb, i_ddDelegate, i_ondrop);
                 tilesCtrlView.enableDD(true);
@@ -127,11 +127,11 @@ namespace LevelLayers
         /// </summary>
         public static void RebuildSpots(EntityBase i_il, SpotBuilder i_painter)
         {
-            var dotsList = i_il.getController<DotComponent>(DotComponent.ourTag);
+            var dotsList = i_il.getComponent<DotComponent>(DotComponent.Key);
             if (dotsList != null)
             {
                 FixedSizeList<Spot> mySpots = i_painter.getDotSpots();
-                for (int i = mySpots.getCount() - 1; i >= 0; --i)
+                for (int i = mySpots.size() - 1; i >= 0; --i)
                 {
                     mySpots.get(i).destroy();
                 }
@@ -144,7 +144,7 @@ namespace LevelLayers
 
                 DotList<Dot> dots = dotsList.getDots();
 
-                for (int i = 0; i < dots.getCount(); ++i)
+                for (int i = 0; i < dots.size(); ++i)
                 {
                     i_painter.addSpotForDot(i_il, dots.get(i), i_painter);
                 }
@@ -157,14 +157,14 @@ namespace LevelLayers
         /// </summary>
         public static void SetDotsShown(EntityBase i_il, bool i_add, SpotBuilder i_painter)
         {
-            var dotsList = i_il.getController<DotComponent>(DotComponent.ourTag);
+            var dotsList = i_il.getComponent<DotComponent>(DotComponent.Key);
             if (dotsList != null)
             {
                 var dotsData = dotsList.getDots();
 
                 if (i_add)
                 {
-                    for (int i = 0; i < dotsData.getCount(); ++i)
+                    for (int i = 0; i < dotsData.size(); ++i)
                     {
                         i_painter.addSpotForDot(i_il, dotsData.get(i), i_painter);
                     }
@@ -172,7 +172,7 @@ namespace LevelLayers
                 else
                 {
                     var mySpots = i_painter.getDotSpots();
-                    for (int i = mySpots.getCount() - 1; i >= 0; --i)
+                    for (int i = mySpots.size() - 1; i >= 0; --i)
                     {
                         mySpots.get(i).destroy();
                     }
@@ -192,7 +192,7 @@ namespace LevelLayers
             // the "ShowHotzoneCheckbox" preference is set.
             if (!on || Preferences.getBool("ShowHotzoneCheckbox", false))
             {
-                AnimationComponent animCtrl = selected.getController<AnimationComponent>(AnimationComponent.ourTag);
+                AnimationComponent animCtrl = selected.getComponent<AnimationComponent>(AnimationComponent.Key);
                 if (animCtrl != null && animCtrl.getAnimator() != null)
                 {
                     List<SequencePart> modelImageParts = animCtrl.getAnimator().getParts();
@@ -222,7 +222,7 @@ namespace LevelLayers
         /// </summary>
         public static void SetSelectorVisible(EntityBase i_entity, bool i_visible, SpotBuilder i_painter)
         {
-            ButtonComponent shapeCtrl = i_entity.getController<ButtonComponent>(ButtonComponent.ourTag);
+            ButtonComponent shapeCtrl = i_entity.getComponent<ButtonComponent>(ButtonComponent.Key);
             if (shapeCtrl != null)
             {
                 if (i_visible)
@@ -258,7 +258,7 @@ namespace LevelLayers
 
             // Entities with an animation, and shapes without a painter, also go here. In that case
             // SetDotsShown gets a null painter.
-            if (i_entity.getController<AnimationComponent>(AnimationComponent.ourTag) != null)
+            if (i_entity.getComponent<AnimationComponent>(AnimationComponent.Key) != null)
             {
                 SetDotsShown(i_entity, i_visible, i_painter);
             }
@@ -274,12 +274,12 @@ namespace LevelLayers
 
             SetHoverEnabled(newSelEnt, true);
 
-            EntityObjectLink oldSelPos = selected.getController<EntityObjectLink>(EntityObjectLink.ourTag);
+            EntityObjectLink oldSelPos = selected.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 
-            EntityObjectLink newSelPos = newSelEnt.getController<EntityObjectLink>(EntityObjectLink.ourTag);
+            EntityObjectLink newSelPos = newSelEnt.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 
-            newSelPos.myX = oldSelPos.myX + i_offset.x;
-            newSelPos.myY = oldSelPos.myY + i_offset.y;
+            newSelPos.X = oldSelPos.X + i_offset.x;
+            newSelPos.Y = oldSelPos.Y + i_offset.y;
 
             return newSelEnt;
         }

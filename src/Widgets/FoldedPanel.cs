@@ -1,3 +1,4 @@
+using A;
 using UnityEngine;
 
 using ni.animation.mesh;
@@ -37,7 +38,7 @@ namespace Widgets
         {
             // The control name, the preference key, and the label all come from i_prefix, so they
             // must match the parent's componentName.
-            FoldedPanel foldedPanel = GameContext.View.createAsControl<FoldedPanel>(i_prefix + "_Folded");
+            FoldedPanel foldedPanel = GameContext.Ui.createAsControl<FoldedPanel>(i_prefix + "_Folded");
             foldedPanel.loadFromFile(myPanelNid);
             foldedPanel.SetTitle(i_prefix);
             foldedPanel.SetWidth(i_width);

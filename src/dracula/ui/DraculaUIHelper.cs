@@ -128,7 +128,7 @@ namespace dracula.ui
 
             if (job != null)
             {
-                GameContext.jobs.cancelJob(job);
+                GameContext.Jobs.destroyJob(job);
             }
         }
 
@@ -146,14 +146,14 @@ namespace dracula.ui
             // Cancels any earlier effect, so repeated calls never stack two jobs.
             removeCirclesEffect(entity);
 
-            AnimationComponent mac = entity.getComponent<AnimationComponent>(AnimationComponent.NAME);
+            AnimationComponent mac = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
 
-            GameContext.jobs.runLater(0, delegate { _runCircle(mac.getAnimationObject(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
+            GameContext.Jobs.invokeLater(0, delegate { _runCircle(mac.getAnimator(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
            
             if (circlesCount > 1)
             {
-                RunnerJob job = GameContext.jobs.runLater(800,
-                    delegate { _runCircle(mac.getAnimationObject(), circlesColor); }, "OtherCirclesRunnerJob", true, circlesCount - 1);
+                RunnerJob job = GameContext.Jobs.invokeLater(800,
+                    delegate { _runCircle(mac.getAnimator(), circlesColor); }, "OtherCirclesRunnerJob", true, circlesCount - 1);
                 EntityUtils.setBlackboardValue(entity, str_otherCirclesRunnerJob, job);
             }
 
@@ -162,7 +162,7 @@ namespace dracula.ui
             if (stopOnClick)
             {
                 IListenerHolder mouseClickListener = null;
-                mouseClickListener = GameContext.events.registerListener<MouseClickEvent>(delegate(MouseClickEvent evt)
+                mouseClickListener = GameContext.EventBus.registerListener<MouseClickEvent>(delegate(MouseClickEvent evt)
                 {
                     // Unlistens on the first click so the handler runs only once.
                     mouseClickListener.unlisten();
@@ -174,7 +174,7 @@ namespace dracula.ui
             // pool.
             if (myLevelUnloadedListener == null)
             {
-                myLevelUnloadedListener = GameContext.events.registerListener<LevelUnLoadedEvent>(delegate(LevelUnLoadedEvent evt)
+                myLevelUnloadedListener = GameContext.EventBus.registerListener<LevelUnLoadedEvent>(delegate(LevelUnLoadedEvent evt)
                 {
                     for (int i = 0; i < myUsedCircles.Count; i++)
                     {
@@ -209,7 +209,7 @@ namespace dracula.ui
                 freeCircle(circle);
             });
 
-            GameContext.jobs.runLater(2300, delegate { TweenRunner.run(alphaTween); } , "AlphaTweenRunnerJob", false, 0);
+            GameContext.Jobs.invokeLater(2300, delegate { TweenRunner.run(alphaTween); } , "AlphaTweenRunnerJob", false, 0);
         }
 
         private static MeshAnimator getCircleFromPool(Str circlesColor)

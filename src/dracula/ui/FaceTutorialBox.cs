@@ -35,7 +35,7 @@ namespace dracula.ui
             if (!string.IsNullOrEmpty(myText))
             {
                 // The popup is only created when there is text to show.
-                FaceTutorialPopup popup = GameContext.windows.openWindow<FaceTutorialPopup>(str_DataWindows_FaceTutorialPopup, WindowType.Tooltip);
+                FaceTutorialPopup popup = GameContext.Ui.openWindow<FaceTutorialPopup>(str_DataWindows_FaceTutorialPopup, WindowType.Tooltip);
 
                 popup.transform.localRotation = Quaternion.Euler(0,0,10);
 

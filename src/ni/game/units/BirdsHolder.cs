@@ -9,6 +9,7 @@ using App.Locking;
 using ni.utils.math;
 using ni.animation.mesh;
 using A;
+using ni.game.logic;
 using Components;
 namespace ni.game.units
 {
@@ -53,7 +54,7 @@ namespace ni.game.units
             // Parent object for every bird; setup must run before activate or getBird.
             myPark = BaseObject.createObject<BaseObject>(null, true);
             myPark.name = "BirdsHolder";
-            GameContext.A(myPark);
+            GameContext.addObject(myPark);
         }
 
         public void deactivate()
@@ -61,7 +62,7 @@ namespace ni.game.units
             if (myJob != null)
             {
                 // Cancels the pending timer so that no further bird is sent.
-                GameContext.afg.A(myJob);
+                GameContext.Jobs.destroyJob(myJob);
                 myJob = null;
             }
             for (int i = 0; i < myBirds.Count; i++)
@@ -71,7 +72,7 @@ namespace ni.game.units
                 {
                     // Birds are hidden and the list is cleared, so later calls create new
                     // entities.
-                    bird.a<EntityObjectLink>(EntityObjectLink.cbi).C().setActive(false);
+                    bird.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setActive(false);
                 }
             }
             myBirds.Clear();
@@ -82,13 +83,13 @@ namespace ni.game.units
             // Replacing the job keeps only one bird timer pending.
             if (this.myJob != null)
             {
-                GameContext.afg.A(this.myJob);
+                GameContext.Jobs.destroyJob(this.myJob);
                 this.myJob = null;
             }
-            this.myJob = GameContext.afg.A(NIMathUtils.randomNormal((float)this.myMinTimeAppearance, (float)this.myMaxTimeAppearance), delegate ()
+            this.myJob = GameContext.Jobs.invokeLater(NIMathUtils.randomNormal((float)this.myMinTimeAppearance, (float)this.myMaxTimeAppearance), delegate ()
             {
                 EditablePart bird = this.getBird();
-                PathComponent birdBirthMoveData = bird.a<PathComponent>(PathComponent.cae);
+                PathComponent birdBirthMoveData = bird.getComponent<PathComponent>(PathComponent.cae);
                 birdBirthMoveData.A();
                 birdBirthMoveData.caf = true;
                 // Picks an edge from 0 to 3 for the destination. Adding 2 mod 4 picks the opposite
@@ -100,11 +101,11 @@ namespace ni.game.units
                 {
                     rnd -= 4;
                 }
-                MeshAnimator birdAnimator = bird.a<AnimationComponent>(AnimationComponent.bzm).C();
+                MeshAnimator birdAnimator = bird.getComponent<AnimationComponent>(AnimationComponent.Key).getAnimator();
                 birdAnimator.setActive(true);
                 birdAnimator.setSequence(this.myBirdSequence, SequenceSwitchType.Normal);
-                EntityObjectLink birdView = bird.a<EntityObjectLink>(EntityObjectLink.cbi);
-                birdView.A(this.getRandomPoint(rnd));
+                EntityObjectLink birdView = bird.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+                birdView.setPosition(this.getRandomPoint(rnd));
                 birdView.I();
                 // Reschedules itself, so birds keep coming until deactivate cancels the job.
                 this.activate();
@@ -117,8 +118,8 @@ namespace ni.game.units
             {
                 // Hiding the bird at the end of its path returns it to the pool that getBird
                 // searches.
-                character.a<EntityObjectLink>(EntityObjectLink.cbi).C().setActive(false);
-                character.a<PathComponent>(PathComponent.cae).A();
+                character.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setActive(false);
+                character.getComponent<PathComponent>(PathComponent.cae).A();
             };
         }
 
@@ -145,7 +146,7 @@ namespace ni.game.units
             {
                 EditablePart b = this.myBirds[i];
                 // A hidden bird counts as free for reuse.
-                if (!b.a<EntityObjectLink>(EntityObjectLink.cbi).C().isActive())
+                if (!b.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().isActive())
                 {
                     bird = b;
                     break;
@@ -155,7 +156,7 @@ namespace ni.game.units
             {
                 bird = EELevelObject.createEntityForAnimator(this.myBirdAnimator, this.myBirdSequence, null, SequenceSwitchType.Normal);
                 this.myBirds.Add(bird);
-                MeshAnimator birdAnimator = bird.a<AnimationComponent>(AnimationComponent.bzm).C();
+                MeshAnimator birdAnimator = bird.getComponent<AnimationComponent>(AnimationComponent.Key).getAnimator();
                 // Linear between min and max; with 0.5 and 1.5 and a random value of 0.25 the
                 // scale is 0.75.
                 float scale = (this.myMaxScale - this.myMinScale) * NIMathUtils.rndFloat() + this.myMinScale;
@@ -166,10 +167,10 @@ namespace ni.game.units
                     birdShadow.setActive(false);
                 }
                 this.myPark.addChild(birdAnimator, default(Vector3), false);
-                MovementComponent movement = bird.a<MovementComponent>(MovementComponent.can);
+                MovementComponent movement = bird.getComponent<MovementComponent>(MovementComponent.can);
                 if (movement == null)
                 {
-                    movement = bird.a<MovementComponent>(GameContext.afe.B<MovementComponent>());
+                    movement = bird.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
                 }
                 UnitsManager.insertBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
                 // Read as a function, so a later setup speed applies to existing birds as well.
@@ -182,7 +183,7 @@ namespace ni.game.units
                 UnitsManager.setTaskToBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
             }
             // Re-registered on every flight so the arrival callback always targets this bird.
-            bird.a<ActionsComponent>(ActionsComponent.byd).bye.a(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
+            bird.getComponent<ActionsComponent>(ActionsComponent.byd).bye.a(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
             return bird;
         }
     }

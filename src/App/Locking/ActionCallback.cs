@@ -1,0 +1,3 @@
+namespace App.Locking {
+public delegate void ActionCallback();
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using App.Locking;
+using ni.utils.str;
+
+namespace BehaviourTree {
+/// <summary>Values and actions stored by key for a unit's behaviour tree.</summary>
+public class Blackboard {
+    private readonly Dictionary<Str, object> myValues = new Dictionary<Str, object>();
+
+    /// <summary>The value stored under key, or null.</summary>
+    public object B(Str key) {
+        myValues.TryGetValue(key, out var value);
+        return value;
+    }
+
+    public void A(Str key, object value) {
+        myValues[key] = value;
+    }
+
+    /// <summary>Stores an action, read back with B and run by RunBlackboardActions.</summary>
+    public void a(Str key, ActionCallback action) {
+        myValues[key] = action;
+    }
+}
+}

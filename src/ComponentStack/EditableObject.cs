@@ -1,0 +1,117 @@
+using A;
+using Components;
+using Events;
+using LevelLayers;
+using ni.animation.mesh;
+using ni.events;
+using ni.game.based;
+using ni.game.based.text;
+using ni.ui;
+using ni.utils.str;
+
+namespace ComponentStack
+{
+    /// <summary>
+    /// The mesh animation editor's window: the name bar, the sequences panel and the active part's
+    /// transform. It owns the MeshAnimatorEditor, passes it the keys, lets a click on a part select
+    /// it, and goes away when the editor exits.
+    /// </summary>
+    public class EditableObject : UIWindowBase
+    {
+        private static readonly Str myLayoutNid = Str.create("Data/windows/EditableObject");
+
+        public NameBar nameBar;
+
+        private SequencesPanel mySequencesPanel;
+        private TextObjectTMP myTransformLabel;
+        private MeshAnimatorEditor myEditor;
+
+        /// <summary>Unloads the level and opens the editor on the animation i_name (new, plain or composite).</summary>
+        public static EditableObject open(Str i_name)
+        {
+            SceneUtil.Cleanup();
+            GameContext.setEditMode(true);
+
+            EditableObject window = GameContext.Ui.createWindow<EditableObject>(WindowType.HUD);
+            UIWindowBaseObject layout = GameContext.Ui.createAsControl<UIWindowBaseObject>("EditableObjectLayout");
+            layout.loadFromFile(myLayoutNid);
+            window.addChild(layout);
+            window.nameBar = new NameBar(window.getChildByName<TextField>("NameInput"));
+            window.nameBar.nameInput.setText(i_name.String);
+            window.mySequencesPanel = new SequencesPanel(window, window.getChildByName<TextObjectTMP>("SequencesLabel"));
+            window.myTransformLabel = window.getChildByName<TextObjectTMP>("TransformLabel");
+
+            IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(e => window.myEditor.OnKeyDown(e));
+            window.myEditor = new MeshAnimatorEditor(() =>
+            {
+                keys.unlisten();
+                window.destroy();
+            });
+            window.myEditor.SetHost(window);
+            window.myEditor.LoadAnimator(i_name);
+            return window;
+        }
+
+        public MeshAnimatorEditor getEditor()
+        {
+            return myEditor;
+        }
+
+        public SequencesPanel GetSequencesPanel()
+        {
+            return mySequencesPanel;
+        }
+
+        /// <summary>A frame inside the current sequence (its frames or key frames).</summary>
+        public bool IsFrameValid(int i_frame)
+        {
+            Sequence sequence = myEditor.GetAnimator() != null ? myEditor.GetAnimator().getCurrentSequence() : null;
+            return sequence != null && i_frame >= 0 && i_frame < System.Math.Max(1, sequence.getFramesCount());
+        }
+
+        /// <summary>Adds the animation i_fileName as a new part at the mouse, clickable.</summary>
+        public EntityBase addPart(Str i_fileName)
+        {
+            EditablePart part = (EditablePart) myEditor.AddPart(i_fileName, i_fileName, PartTypeEnum.normal, true);
+            if (part != null)
+            {
+                makeSelectable(part);
+            }
+            return part;
+        }
+
+        public void OnAnimatorLoaded()
+        {
+            mySequencesPanel.Refresh();
+            foreach (Str name in myEditor.GetPartNames())
+            {
+                EditablePart part = myEditor.FindPart(name);
+                if (part != myEditor.RootPart)
+                {
+                    part.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().addCollider(null);
+                    makeSelectable(part);
+                }
+            }
+            updateTransformProperty();
+        }
+
+        private void makeSelectable(EditablePart i_part)
+        {
+            i_part.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setLBClickListener(() =>
+            {
+                myEditor.SelectPart(i_part);
+                updateTransformProperty();
+            });
+        }
+
+        /// <summary>Shows the name and position of the part that edits go to.</summary>
+        public void updateTransformProperty()
+        {
+            EntityBase part = myEditor.GetActivePart();
+            EntityObjectLink link = part != null ? part.getComponent<EntityObjectLink>(EntityObjectLink.Key) : null;
+            NameComponent name = part != null ? part.getComponent<NameComponent>(NameComponent.Key) : null;
+            myTransformLabel.setTextAsIs(link == null ? string.Empty :
+                (name != null ? name.getName() + "  " : string.Empty) + "x " + link.X.ToString("0.00") + "  y " + link.Y.ToString("0.00"));
+        }
+    }
+}

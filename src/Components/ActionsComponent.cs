@@ -1,0 +1,12 @@
+using BehaviourTree;
+using LevelLayers;
+
+namespace Components {
+/// <summary>
+/// The entity's blackboard: values and actions by key, shared by its brain's nodes.
+/// </summary>
+public class ActionsComponent : ComponentType {
+    public static readonly int byd = indexOf(typeof(ActionsComponent));
+    public Blackboard bye = new Blackboard();
+}
+}

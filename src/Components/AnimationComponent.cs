@@ -1,0 +1,18 @@
+using LevelLayers;
+using ni.animation.mesh;
+
+namespace Components {
+/// <summary>
+/// The entity's animator. bzo: the camera follows the facing (CameraFollowSystem).
+/// </summary>
+public class AnimationComponent : ComponentType {
+    public static readonly int Key = indexOf(typeof(AnimationComponent));
+    public bool bzo = true;
+    public bool autoPlay = true;
+    private MeshAnimator myAnimator;
+
+    public MeshAnimator getAnimator() { return myAnimator; }
+
+    public void SetAnimator(MeshAnimator a) { myAnimator = a; }
+}
+}

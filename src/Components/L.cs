@@ -1,0 +1,11 @@
+using LevelLayers;
+
+namespace Components {
+/// <summary>
+/// Level-update component: byg.B() runs every frame while in a level.
+/// </summary>
+public class L : ComponentType {
+    public static readonly int byf = indexOf(typeof(L));
+    public LevelUpdatable byg;
+}
+}

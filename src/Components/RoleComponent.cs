@@ -1,0 +1,22 @@
+using LevelLayers;
+using ni.utils.str;
+
+namespace Components {
+/// <summary>
+/// The unit's role in the work queue.
+/// </summary>
+public class RoleComponent : ComponentType {
+    public static readonly int bzc = indexOf(typeof(RoleComponent));
+    public Role bzd;
+}
+
+public class Role {
+    private readonly Str myRole;
+
+    public Role(Str role) {
+        myRole = role;
+    }
+
+    public Str getRole() { return myRole; }
+}
+}

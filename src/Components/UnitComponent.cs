@@ -1,0 +1,11 @@
+using LevelLayers;
+
+namespace Components {
+/// <summary>
+/// A unit; cbh: it moves by the game-time delta (PathFollowSystem).
+/// </summary>
+public class UnitComponent : ComponentType {
+    public static readonly int cbg = indexOf(typeof(UnitComponent));
+    public bool cbh;
+}
+}

@@ -1,0 +1,14 @@
+using LevelLayers;
+using ni.game.logic.workqueue;
+
+namespace Components {
+/// <summary>
+/// A worker's current work (ccm), its base (ccn) and whether the work was cancelled (ccp).
+/// </summary>
+public class WorkerComponent : ComponentType {
+    public static readonly int ccl = indexOf(typeof(WorkerComponent));
+    public Work ccm;
+    public WorkerBase ccn;
+    public bool ccp;
+}
+}

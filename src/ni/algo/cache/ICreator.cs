@@ -1,0 +1,7 @@
+namespace ni.algo.cache {
+public interface ICreator {
+    object create(string name);
+    object create();
+    string getAllocatorName();
+}
+}

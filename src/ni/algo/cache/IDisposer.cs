@@ -1,0 +1,5 @@
+namespace ni.algo.cache {
+public interface IDisposer {
+    void dispose(object obj);
+}
+}

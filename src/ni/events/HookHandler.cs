@@ -1,0 +1,3 @@
+namespace ni.events {
+public delegate void HookHandler();
+}

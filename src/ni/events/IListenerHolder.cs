@@ -1,0 +1,6 @@
+namespace ni.events {
+/// <summary>Returned by EventBus.registerListener; unlisten detaches the handler.</summary>
+public interface IListenerHolder {
+    void unlisten();
+}
+}

@@ -1,0 +1,14 @@
+using ni.events;
+
+namespace ni.game.based
+{
+    public class LevelLoadedEvent : AbstractEvent
+    {
+        public LevelObject levelObject;
+
+        public LevelLoadedEvent(LevelObject levelObject)
+        {
+            this.levelObject = levelObject;
+        }
+    }
+}

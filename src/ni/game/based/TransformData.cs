@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace ni.game.based
+{
+    /// <summary>Transform settings of a BaseObject: 2D scale and a custom z offset for drawing order.</summary>
+    public class TransformData
+    {
+        private readonly Transform myTransform;
+        private int myZOffset;
+
+        public bool useCustomZOffset;
+
+        public TransformData(Transform t)
+        {
+            myTransform = t;
+        }
+
+        /// <summary>Sets the x and y scale.</summary>
+        public void a(float x, float y)
+        {
+            myTransform.localScale = new Vector3(x, y, myTransform.localScale.z);
+        }
+
+        public void setZOffset(int z)
+        {
+            myZOffset = z;
+        }
+
+        public int getZOffset()
+        {
+            return useCustomZOffset ? myZOffset : 0;
+        }
+    }
+}

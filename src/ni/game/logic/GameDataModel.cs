@@ -1,0 +1,10 @@
+namespace ni.game.logic
+{
+    public class GameDataModel
+    {
+        public string getGameObjectDescriptorFileName(GameObjectDescriptor descriptor)
+        {
+            return descriptor.getFileName();
+        }
+    }
+}

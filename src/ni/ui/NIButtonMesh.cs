@@ -1,0 +1,6 @@
+namespace ni.ui
+{
+    public class NIButtonMesh : NIButtonBaseMesh
+    {
+    }
+}

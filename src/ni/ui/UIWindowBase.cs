@@ -1,0 +1,7 @@
+namespace ni.ui
+{
+    /// <summary>Base of top-level windows.</summary>
+    public class UIWindowBase : UIWindowBaseObject
+    {
+    }
+}
