@@ -85,6 +85,7 @@ namespace ni.game.based
             foreach (List<EditablePart> list in layers())
                 list.Remove(e);
             mySpots.A(e);
+            myEntityData.Remove(e);
         }
 
         public void changeEntityLayer(int layer, EditablePart e)
