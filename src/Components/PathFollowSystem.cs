@@ -75,7 +75,7 @@ public class PathFollowSystem : EntitySystem {
             var y = vector11.y;
             vector3.X = vector11.x;
             vector3.Y = y;
-            vector3.Z = vector11.z - y / 10000f;
+            vector3.Z = vector11.z + y / 10000f;
         }
     }
 }
