@@ -8,6 +8,7 @@ using ni.game.based;
 using ni.game.based.text;
 using ni.ui;
 using ni.utils.str;
+using UnityEngine;
 
 namespace ComponentStack
 {
@@ -24,6 +25,7 @@ namespace ComponentStack
 
         private SequencesPanel mySequencesPanel;
         private TextObjectTMP myTransformLabel;
+        private TextField myValueInput;
         private MeshAnimatorEditor myEditor;
 
         /// <summary>Unloads the level and opens the editor on the animation i_name (new, plain or composite).</summary>
@@ -40,8 +42,16 @@ namespace ComponentStack
             window.nameBar.nameInput.setText(i_name.String);
             window.mySequencesPanel = new SequencesPanel(window, window.getChildByName<TextObjectTMP>("SequencesLabel"));
             window.myTransformLabel = window.getChildByName<TextObjectTMP>("TransformLabel");
+            window.myValueInput = window.getChildByName<TextField>("ValueInput");
+            window.listenEvents<FrameChangedEvent>(e => window.updateTransformProperty());
 
-            IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(e => window.myEditor.OnKeyDown(e));
+            // Insert adds the animation named in the value field as a part at the mouse.
+            IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(e =>
+            {
+                if (e.myKeyCode == KeyCode.Insert) window.addPart(Str.create(window.myValueInput.getText()));
+                else window.myEditor.OnKeyDown(e);
+                window.updateTransformProperty();
+            });
             window.myEditor = new MeshAnimatorEditor(() =>
             {
                 keys.unlisten();
@@ -49,7 +59,43 @@ namespace ComponentStack
             });
             window.myEditor.SetHost(window);
             window.myEditor.LoadAnimator(i_name);
+            window.addButtons();
             return window;
+        }
+
+        /// <summary>The editor's actions, one button each; value-taking ones read the value field.</summary>
+        private void addButtons()
+        {
+            MeshAnimatorEditor e = myEditor;
+            onButton("LoadButton", () => e.LoadAnimator(Str.create(nameBar.nameInput.getText())));
+            onButton("PrevButton", () => { if (IsFrameValid(e.GetFrameIndex() - 1)) e.SetFrame(e.GetFrameIndex() - 1); });
+            onButton("NextButton", () => { if (IsFrameValid(e.GetFrameIndex())) e.SetFrame(e.GetFrameIndex() + 1); });
+            onButton("KeyAllButton", () => e.KeyAllParts(e.GetFrameIndex()));
+            onButton("InsertKeysButton", () =>
+            {
+                EntityBase part = e.GetActivePart();
+                if (part != e.RootPart)
+                    e.InsertKeyFrames(part.getComponent<NameComponent>(NameComponent.Key).getName(), part.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject(), e.GetFrameIndex());
+            });
+            onButton("AddSequenceButton", () => { if (myValueInput.getText().Length > 0) e.AddSequence(myValueInput.getText(), false); });
+            onButton("AddCameraSequenceButton", () => { if (myValueInput.getText().Length > 0) e.AddSequence(myValueInput.getText(), true); });
+            onButton("TypeButton", () =>
+            {
+                EntityBase part = e.GetActivePart();
+                if (part != e.RootPart)
+                    e.SetPartType(Str.create(((PartTypeEnum) (((int) part.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().PartType + 1) % 3)).ToString()));
+            });
+            getChildByName<NIButton>("ExitButton").addListener(b => e.Exit());
+        }
+
+        private void onButton(string i_name, System.Action i_action)
+        {
+            getChildByName<NIButton>(i_name).addListener(b =>
+            {
+                i_action();
+                mySequencesPanel.Refresh();
+                updateTransformProperty();
+            });
         }
 
         public MeshAnimatorEditor getEditor()
@@ -110,8 +156,10 @@ namespace ComponentStack
             EntityBase part = myEditor.GetActivePart();
             EntityObjectLink link = part != null ? part.getComponent<EntityObjectLink>(EntityObjectLink.Key) : null;
             NameComponent name = part != null ? part.getComponent<NameComponent>(NameComponent.Key) : null;
-            myTransformLabel.setTextAsIs(link == null ? string.Empty :
-                (name != null ? name.getName() + "  " : string.Empty) + "x " + link.X.ToString("0.00") + "  y " + link.Y.ToString("0.00"));
+            BaseObject o = link != null ? link.getObject() : null;
+            myTransformLabel.setTextAsIs(o == null ? string.Empty : "frame " + myEditor.GetFrameIndex() + "  " +
+                (name != null ? name.getName() + "  " : string.Empty) + "x " + link.X.ToString("0.00") + "  y " + link.Y.ToString("0.00")
+                + "  " + o.PartType + "  alpha " + o.rendererHolder.getHSBA().w.ToString("0.0"));
         }
     }
 }

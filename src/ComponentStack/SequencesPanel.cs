@@ -7,7 +7,7 @@ using ni.utils.str;
 
 namespace ComponentStack
 {
-    /// <summary>Lists the sequences of the edited composite, one row each, in a text label.</summary>
+    /// <summary>Lists the sequences of the edited composite, one row each with its key frame count, in a text label.</summary>
     public class SequencesPanel
     {
         /// <summary>When set, keying and storing a frame covers every camera of a camera sequence.</summary>
@@ -46,18 +46,25 @@ namespace ComponentStack
                 if (sequence.myCameras == null)
                 {
                     myObjects.Add(new ObjectPart(name));
-                    text += name + "\n";
+                    text += name + " " + keys(sequence) + " | ";
                     continue;
                 }
                 CameraHostObject host = new CameraHostObject(name);
+                int count = keys(sequence);
                 for (int camera = 0; camera < sequence.myCameras.size(); ++camera)
                 {
+                    count += keys(sequence.myCameras.get(camera));
                     host.GetObjects().Add(sequence.myCameras.get(camera) != null ? new ObjectPart(Str.create(name + "/" + camera)) : null);
                 }
                 myObjects.Add(host);
-                text += name + " (cameras)\n";
+                text += name + " (cameras) " + count + " | ";
             }
             myLabel.setTextAsIs(text);
+        }
+
+        private static int keys(Sequence i_sequence)
+        {
+            return i_sequence != null && i_sequence.myKeyFrames != null ? i_sequence.myKeyFrames.size() : 0;
         }
     }
 }

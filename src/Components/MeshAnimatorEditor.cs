@@ -348,8 +348,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	}
 	
 	/// <summary>
-	/// Base entity for any part. Components the callers read later, such as AnimationComponent,
-	/// PartRendererRef and NameComponent, are not added here.
+	/// Base entity for any part. AnimationComponent and PartRendererRef are added by the callers.
 	/// </summary>
 	private static Events.EditablePart CreateEntity() {
 		Events.EditablePart entity = (Events.EditablePart)A.GameContext.Entities.A();
@@ -361,6 +360,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		entity.A(A.GameContext.Entities.A<SelectionComponent>(typeof(SelectionComponent)));
 		entity.A(A.GameContext.Entities.A<UnitComponent>(typeof(UnitComponent)));
 		entity.A(A.GameContext.Entities.A<VisibilityComponent>(typeof(VisibilityComponent)));
+		entity.A(A.GameContext.Entities.A<NameComponent>(typeof(NameComponent)));
 		
 		return entity;
 	}
@@ -374,6 +374,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		
 		entity.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = animation.getAnimator().rendererHolder;
 		animator = animation.getAnimator();
+		animator.setEntity(entity.A(A.GameContext.Entities.A<UpdateComponent>(typeof(UpdateComponent))));
 		animator._sys_setComposite(true);
 		animator.setSequence(animator.getDefaultSequence(), SequenceSwitchType.Normal);
 
@@ -718,6 +719,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			A.GameContext.Entities.a(part);
 		}
 		selectedParts.Clear();
+		frameIndex = -1;
 		parts.Clear();
 		partNames.Clear();
 		partsByName.Clear();

@@ -58,14 +58,13 @@ namespace LevelLayers
             GameContext.Levels.loadLevelAsync(Str.create("Data/Levels/level" + StringUtils.intToStrWithLeadingZeros(i_num, 3)), 0, true, false);
         }
 
-        /// <summary>Unloads the current level's objects (the animation editor works without a level).</summary>
+        /// <summary>Unloads the current level, if any, keeping it as the previous state (the animation editor works without a level).</summary>
         public static void Cleanup()
         {
             SelectionSet.Clear();
-            LevelObject level = LevelObject.getLevelObject();
-            if (level != null)
+            if (LevelObject.getLevelObject() != null)
             {
-                level.destroy();
+                GameContext.Levels.unloadLevel();
             }
         }
     }

@@ -35,6 +35,8 @@ namespace dracula
             // The map closes once the chosen level is in place.
             GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => closeMap());
             GameContext.Levels.setWindowOpener(openMap);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("animeditor.open"), () => { closeMap(); ComponentStack.EditableObject.open(Str.create("new")); }, () => !GameContext.isEditMode(), false);
+            GameContext.Shortcuts.loadBindings("Data/Shortcuts");
             openMap();
         }
 
