@@ -1,7 +1,13 @@
+using System;
 using A;
 using Components;
 using dracula.ui;
+using Events;
 using ni.game.based;
+using ni.game.logic;
+using ni.game.tutorial;
+using ni.serialization;
+using ni.ui;
 using ni.utils.str;
 using UnityEngine;
 
@@ -14,6 +20,9 @@ namespace dracula
     public class DraculaBootManager : BootManager
     {
         private static readonly Str MAP_WINDOW = Str.create("Data/Windows/MapWindow");
+        private static readonly Str OPTIONS_WINDOW = Str.create("Data/Windows/OptionsWindow");
+        private static readonly Str TUTORIAL_WINDOW = Str.create("Data/Windows/TutorialWindow");
+        private static readonly Str FACE_TUTORIAL_BOX = Str.create("Data/Windows/FaceTutorialBox");
 
         private DraculaMapWindow myMapWindow;
         private string myLevel;
@@ -34,6 +43,16 @@ namespace dracula
 
             // The map closes once the chosen level is in place.
             GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => closeMap());
+            GameContext.EventBus.registerListener<LevelLoadedEvent>(onLevelLoaded);
+            // Actions of the map layout's buttons (BUTTON_ACTION).
+            GameContext.Shortcuts.registerShortcutAction(Str.create("PlayNextLevel"), delegate
+            {
+                playLevel(Math.Min(LogicHelper.getFirstNotPassedStandardLevel(), 50) + "");
+            }, null, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("OpenOptions"), delegate
+            {
+                GameContext.Ui.openWindow<DraculaOptionsWindow>(OPTIONS_WINDOW, WindowType.System);
+            }, null, false);
             GameContext.Levels.setWindowOpener(openMap);
             openMap();
         }
@@ -49,8 +68,48 @@ namespace dracula
 
         private void openMap()
         {
-            if (myMapWindow == null)
-                myMapWindow = new DraculaMapWindowFabric().create(MAP_WINDOW);
+            if (myMapWindow != null)
+                return;
+            myMapWindow = new DraculaMapWindowFabric().create(MAP_WINDOW);
+            JsonSerializer step = JsonSerializer.parse(ResourceLoader.loadText(MAP_WINDOW.String)).getObject("tutorial");
+            if (step != null)
+                showTutorial(step, myMapWindow.getChildByName<BaseObject>(step.getString("owner", "")));
+        }
+
+        /// <summary>
+        /// Entities with a "highlight" colour get the circles effect; the level's tutorial step
+        /// opens over the entity it names.
+        /// </summary>
+        private void onLevelLoaded(LevelLoadedEvent evt)
+        {
+            EELevelObject level = evt.levelObject as EELevelObject;
+            if (level == null)
+                return;
+            JsonSerializer step = level.getTutorialStep();
+            for (int i = 0; i < GameRules.getLayerCount(); i++)
+            {
+                foreach (EditablePart e in level.getEntities(i))
+                {
+                    JsonSerializer data = level.getEntityData(e);
+                    if (data != null && data.has("highlight"))
+                        DraculaUIHelper.addCirclesEffect(e, data.getStr("highlight"), DraculaUIHelper.maxCirclesCount, true);
+                    if (step != null && e.getComponent<NameComponent>(NameComponent.Key).getName().String == step.getString("owner", ""))
+                        showTutorial(step, e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a tutorial step's window ("face": the face box) with its text over its owner.
+        /// </summary>
+        private void showTutorial(JsonSerializer step, BaseObject owner)
+        {
+            BaseTutorialWindow window = step.getBool("face", false)
+                ? (BaseTutorialWindow) GameContext.Ui.openWindow<FaceTutorialBox>(FACE_TUTORIAL_BOX, WindowType.Tooltip)
+                : GameContext.Ui.openWindow<DraculaTutorialWindow>(TUTORIAL_WINDOW, WindowType.Tooltip);
+            GameContext.addObject(window);
+            window.myText = step.getString("text", "");
+            window.setup(owner);
         }
 
         private void closeMap()

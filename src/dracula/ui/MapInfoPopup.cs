@@ -1,6 +1,7 @@
 using A;
 using ni.game.based;
 using ni.game.based.text;
+using ni.game.logic;
 using ni.utils.str;
 using UnityEngine;
 
@@ -30,8 +31,13 @@ namespace dracula.ui
             myText.setTextAsIs(string.Format(GameContext.localization.getString(LEVEL_INFO), levelNum));
         }
 
+        /// <summary>
+        /// Stays hidden while a tutorial is active.
+        /// </summary>
         public void showPopup(Vector3 pos)
         {
+            if (GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).getValue() > 0f)
+                return;
             transform.position = pos;
             setActive(true);
         }

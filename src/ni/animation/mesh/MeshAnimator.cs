@@ -127,6 +127,10 @@ public class MeshAnimator : BaseObject {
         layout();
     }
 
+    public int getFrame() {
+        return myFrame;
+    }
+
     public void setPlaying(bool playing) {
         myPlaying = playing;
     }

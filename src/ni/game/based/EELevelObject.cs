@@ -24,12 +24,14 @@ namespace ni.game.based
         private const float SPOT_LINK_DISTANCE = 6f;
 
         private static readonly List<Str> ourSpotTypeNames = new List<Str> { Str.create("point"), Str.create("base") };
-        private static readonly string[] ourUnitKeys = { "role", "brain", "workerBase" };
+        private static readonly string[] ourUnitKeys = { "role", "brain", "workerBase", "highlight" };
 
         private List<EditablePart>[] myLayers;
         private readonly DotList<EntityBase> mySpots = new DotList<EntityBase>(16);
         private readonly List<List<int>> mySpotLinks = new List<List<int>>();
         private readonly Dictionary<EntityBase, JsonSerializer> myEntityData = new Dictionary<EntityBase, JsonSerializer>();
+        private BaseObject[] myLayerObjects;
+        private JsonSerializer myTutorialStep;
 
         private List<EditablePart>[] layers()
         {
@@ -45,6 +47,41 @@ namespace ni.game.based
         public List<EditablePart> getEntities(int layer)
         {
             return layers()[layer];
+        }
+
+        /// <summary>
+        /// The child object "LayerN" that holds the objects of layer N's entities.
+        /// </summary>
+        private BaseObject layerObject(int layer)
+        {
+            if (myLayerObjects == null)
+                myLayerObjects = new BaseObject[layers().Length];
+            if (myLayerObjects[layer] == null)
+            {
+                myLayerObjects[layer] = createObject<BaseObject>();
+                myLayerObjects[layer].name = "Layer" + layer;
+                addChild(myLayerObjects[layer], Vector3.zero);
+            }
+            return myLayerObjects[layer];
+        }
+
+        private void placeOnLayer(EntityBase e, int layer)
+        {
+            e.getComponent<LayerData>(GameContext.Entities.A<LayerData>(typeof(LayerData))).myLayerIndex = layer;
+            EntityObjectLink link = e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+            if (link != null && link.getObject() != null)
+            {
+                layerObject(layer).addChild(link.getObject(), link.getPosition(), false);
+                link.I();
+            }
+        }
+
+        /// <summary>
+        /// The level file's "tutorial" step, or null.
+        /// </summary>
+        public JsonSerializer getTutorialStep()
+        {
+            return myTutorialStep;
         }
 
         public DotList<EntityBase> getSpots()
@@ -66,13 +103,7 @@ namespace ni.game.based
         {
             removeEntity(e);
             layers()[layer].Add(e);
-            e.getComponent<LayerData>(GameContext.Entities.A<LayerData>(typeof(LayerData))).myLayerIndex = layer;
-            EntityObjectLink link = e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
-            if (link != null && link.getObject() != null)
-            {
-                addChild(link.getObject(), link.getPosition(), false);
-                link.I();
-            }
+            placeOnLayer(e, layer);
             if (e.getComponent<ButtonComponent>(ButtonComponent.Key) != null)
                 mySpots.put(e);
         }
@@ -93,7 +124,7 @@ namespace ni.game.based
             foreach (List<EditablePart> list in layers())
                 list.Remove(e);
             layers()[layer].Add(e);
-            e.getComponent<LayerData>(LayerData.Key).myLayerIndex = layer;
+            placeOnLayer(e, layer);
         }
 
         public void swapLayers(int a, int b)
@@ -108,7 +139,7 @@ namespace ni.game.based
         private void setLayerIndex(int layer)
         {
             foreach (EditablePart e in layers()[layer])
-                e.getComponent<LayerData>(LayerData.Key).myLayerIndex = layer;
+                placeOnLayer(e, layer);
         }
 
         public void moveEntityUpOnLayer(EntityBase e)
@@ -350,6 +381,7 @@ namespace ni.game.based
         public void load(JsonSerializer level)
         {
             setLevelNum(level.getInt("level", getLevelNum()));
+            myTutorialStep = level.getObject("tutorial");
             JsonSerializer.Array items = level.getArray("entities");
             for (int i = 0; items != null && i < items.size(); i++)
                 loadEntity(items.getItem(i));

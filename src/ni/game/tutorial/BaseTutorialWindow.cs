@@ -32,6 +32,7 @@ namespace ni.game.tutorial
                 GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).setValue(0f);
             });
             setLBClickListener(destroy);
+            addCollider(null);
         }
 
         public virtual void setup(BaseObject tooltipOwner)
@@ -55,6 +56,8 @@ namespace ni.game.tutorial
                 myTutorialText.setTextAsIs(myText ?? "");
             }
             resizeBox();
+            if (getWindowWidth() > 0f)
+                setSize(getWindowWidth(), getWindowHeight());
         }
 
         protected virtual BaseObject getContent()
