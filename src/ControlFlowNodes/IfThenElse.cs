@@ -47,6 +47,8 @@ namespace ControlFlowNodes
             }
             if (controlData.activeChild != null)
             {
+                // Marks the branch active, so its result on resume finishes the node.
+                controlData.activeChild = status == NodeStatus.A ? this.successNode : this.failureNode;
                 if (status == NodeStatus.A)
                 {
                     runner.PushFrame(this.successNode);

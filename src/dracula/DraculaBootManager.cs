@@ -31,6 +31,7 @@ namespace dracula
             systems.Add<PathFollowSystem>(new PathFollowSystem());
             systems.Add<SafeUpdateSystem>(new SafeUpdateSystem());
             systems.Add<TimedComponentSystem>(new TimedComponentSystem());
+            ni.game.units.UnitsManager.init();
 
             // The map closes once the chosen level is in place.
             GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => closeMap());

@@ -53,6 +53,11 @@ public class JsonSerializer {
         myObject[key] = value;
     }
 
+    /// <summary>Adds a copy of the object.</summary>
+    public void add(string key, JsonSerializer value) {
+        myObject[key] = value.myObject.DeepClone();
+    }
+
     public JsonSerializer addObject(string key) {
         var obj = new JsonObject();
         myObject[key] = obj;

@@ -30,6 +30,7 @@ namespace ni.game.based
         private readonly DotList<EntityBase> mySpots = new DotList<EntityBase>(16);
         private readonly List<List<int>> mySpotLinks = new List<List<int>>();
         private readonly Dictionary<EntityBase, JsonSerializer> myEntityData = new Dictionary<EntityBase, JsonSerializer>();
+        private JsonSerializer myBirds;
 
         private List<EditablePart>[] layers()
         {
@@ -60,6 +61,12 @@ namespace ni.game.based
             JsonSerializer data;
             myEntityData.TryGetValue(e, out data);
             return data;
+        }
+
+        /// <summary>The level file's birds setup (UnitsManager starts a BirdsHolder from it), or null.</summary>
+        public JsonSerializer getBirdsData()
+        {
+            return myBirds;
         }
 
         public void addEntity(int layer, EditablePart e)
@@ -286,6 +293,8 @@ namespace ni.game.based
         public void serialize(JsonSerializer s)
         {
             s.add("level", getLevelNum());
+            if (myBirds != null)
+                s.add("birds", myBirds);
             JsonSerializer.Array items = s.addArray("entities", null);
             for (int layer = 0; layer < layers().Length; layer++)
                 foreach (EditablePart e in layers()[layer])
@@ -350,6 +359,7 @@ namespace ni.game.based
         public void load(JsonSerializer level)
         {
             setLevelNum(level.getInt("level", getLevelNum()));
+            myBirds = level.getObject("birds");
             JsonSerializer.Array items = level.getArray("entities");
             for (int i = 0; items != null && i < items.size(); i++)
                 loadEntity(items.getItem(i));

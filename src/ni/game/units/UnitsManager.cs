@@ -3,6 +3,10 @@ using BehaviourTree;
 using Components;
 using Events;
 using ni.game.based;
+using ni.game.logic;
+using ni.game.logic.features;
+using ni.game.logic.workqueue;
+using ni.serialization;
 using ni.utils.str;
 using UnityEngine;
 namespace ni.game.units
@@ -12,12 +16,105 @@ namespace ni.game.units
     /// </summary>
     public static class UnitsManager
     {
+        /// <summary>Path units per 1/60 s of a unit that has no speed of its own.</summary>
+        private const float UnitSpeed = 0.05f;
+
+        private static readonly Str str_actorWork = Str.create(ActorWorkFeature.NAME);
+
+        private static BirdsHolder myBirds;
+
+        /// <summary>
+        /// Joins the units to the levels: a loaded level's units get their brains, its objects
+        /// with work queue it on a click, and its birds fly; leaving the level drops them.
+        /// </summary>
+        public static void init()
+        {
+            GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => setupLevel(evt.levelObject as EELevelObject));
+            GameContext.EventBus.registerListener<LevelUnLoadedEvent>(evt => {
+                UnitWorkQueue.clear();
+                if (myBirds != null)
+                {
+                    myBirds.deactivate();
+                    myBirds = null;
+                }
+            });
+        }
+
+        private static void setupLevel(EELevelObject level)
+        {
+            if (level == null)
+            {
+                return;
+            }
+            for (int layer = 0; layer < GameRules.getLayerCount(); layer++)
+            {
+                foreach (EditablePart e in level.getEntities(layer))
+                {
+                    setupEntity(level, e);
+                }
+            }
+            JsonSerializer birds = level.getBirdsData();
+            if (birds != null)
+            {
+                myBirds = new BirdsHolder();
+                myBirds.setup(birds.getStr("animator"), birds.getStr("sequence"), birds.getFloat("z", 0f), birds.getInt("minTime", 1000),
+                    birds.getInt("maxTime", 2000), birds.getFloat("speed", 0.1f), birds.getFloat("minScale", 1f), birds.getFloat("maxScale", 1f));
+                myBirds.activate();
+            }
+        }
+
+        private static void setupEntity(EELevelObject level, EditablePart e)
+        {
+            AnimationComponent anim = e.getComponent<AnimationComponent>(AnimationComponent.Key);
+            GameObjectDescriptor descriptor = anim == null ? null : GameContext.Descriptions.getGameObjectDescriptor(anim.getAnimator().getName());
+            ActorWorkFeature work = descriptor == null ? null : descriptor.getFeature(str_actorWork) as ActorWorkFeature;
+            if (work != null)
+            {
+                BaseObject view = e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
+                view.addCollider(null);
+                view.setLBClickListener(() => {
+                    if (!GameContext.isEditMode()) work.queueWork(e);
+                });
+            }
+            JsonSerializer data = level.getEntityData(e);
+            if (data == null || !data.has("brain"))
+            {
+                return;
+            }
+            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).bzd = new Role(data.getStr("role"));
+            WorkerBase workerBase = new WorkerBase();
+            workerBase.myWorkerBaseEntity = findByName(level, data.getStr("workerBase"));
+            e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent))).ccn = workerBase;
+            insertBrain(e, BrainFactory.A(data.getStr("brain")));
+        }
+
+        private static EditablePart findByName(EELevelObject level, Str name)
+        {
+            for (int layer = 0; layer < GameRules.getLayerCount(); layer++)
+            {
+                foreach (EditablePart e in level.getEntities(layer))
+                {
+                    if (e.getComponent<NameComponent>(NameComponent.Key).getName() == name) return e;
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// Gives the unit an actor that ticks the brain; the actor is a child of the unit's view,
         /// so a hidden unit's brain pauses with it.
         /// </summary>
         public static void insertBrain(EditablePart e, Node brain)
         {
+            e.getComponent<UnitComponent>(GameContext.Entities.A<UnitComponent>(typeof(UnitComponent))).cbh = true;
+            e.getComponent<PathComponent>(GameContext.Entities.A<PathComponent>(typeof(PathComponent)));
+            e.getComponent<RotationComponent>(GameContext.Entities.A<RotationComponent>(typeof(RotationComponent)));
+            e.getComponent<SequenceComponent>(GameContext.Entities.A<SequenceComponent>(typeof(SequenceComponent)));
+            MovementComponent movement = e.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
+            if (movement.cao == null)
+            {
+                movement.cao = () => UnitSpeed;
+            }
             w link = e.getComponent<w>(w.ccu);
             if (link == null)
             {
@@ -28,6 +125,8 @@ namespace ni.game.units
             ActionsComponent actions = e.getComponent<ActionsComponent>(ActionsComponent.byd);
             actor.runner = new TreeRunner(e, actions != null ? actions.bye : new Blackboard());
             actor.runner.SetRootNode(brain);
+            // A brain's signal plays the sound of that name.
+            actor.runner.SetSignalHandler(signal => GameContext.sound.play(signal, false, 0, false));
             EntityObjectLink view = e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             if (view != null && view.getObject() != null)
             {
