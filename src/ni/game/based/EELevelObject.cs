@@ -32,6 +32,7 @@ namespace ni.game.based
         private readonly Dictionary<EntityBase, JsonSerializer> myEntityData = new Dictionary<EntityBase, JsonSerializer>();
         private BaseObject[] myLayerObjects;
         private JsonSerializer myTutorialStep;
+        private JsonSerializer myBirds;
 
         private List<EditablePart>[] layers()
         {
@@ -97,6 +98,12 @@ namespace ni.game.based
             JsonSerializer data;
             myEntityData.TryGetValue(e, out data);
             return data;
+        }
+
+        /// <summary>The level file's birds setup (UnitsManager starts a BirdsHolder from it), or null.</summary>
+        public JsonSerializer getBirdsData()
+        {
+            return myBirds;
         }
 
         public void addEntity(int layer, EditablePart e)
@@ -317,6 +324,10 @@ namespace ni.game.based
         public void serialize(JsonSerializer s)
         {
             s.add("level", getLevelNum());
+            if (myTutorialStep != null)
+                s.add("tutorial", myTutorialStep);
+            if (myBirds != null)
+                s.add("birds", myBirds);
             JsonSerializer.Array items = s.addArray("entities", null);
             for (int layer = 0; layer < layers().Length; layer++)
                 foreach (EditablePart e in layers()[layer])
@@ -382,6 +393,7 @@ namespace ni.game.based
         {
             setLevelNum(level.getInt("level", getLevelNum()));
             myTutorialStep = level.getObject("tutorial");
+            myBirds = level.getObject("birds");
             JsonSerializer.Array items = level.getArray("entities");
             for (int i = 0; items != null && i < items.size(); i++)
                 loadEntity(items.getItem(i));
