@@ -1136,6 +1136,7 @@ namespace Components
 
         public void SelectSingle(EditablePart entity)
         {
+            ClearSelectedDot();
             SelectionSet.RemoveAll(this, false);
             SelectionSet.Add(entity, this, false, true);
             editorWindow.setCategory(SelectedObjectCategory.Selection);

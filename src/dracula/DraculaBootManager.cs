@@ -35,6 +35,9 @@ namespace dracula
             // The map closes once the chosen level is in place.
             GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => closeMap());
             GameContext.Levels.setWindowOpener(openMap);
+            GameContext.Shortcuts.loadBindings("Data/Shortcuts");
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.open"), openEditor,
+                () => LevelObject.getLevelObject() != null && !GameContext.isEditMode(), false);
             openMap();
         }
 
@@ -51,6 +54,16 @@ namespace dracula
         {
             if (myMapWindow == null)
                 myMapWindow = new DraculaMapWindowFabric().create(MAP_WINDOW);
+        }
+
+        /// <summary>Opens the level editor over the loaded level.</summary>
+        private static void openEditor()
+        {
+            LevelEditor editor = new LevelEditor();
+            LevelLayers.SceneUtil.setLevelEditor(editor);
+            GameContext.setPlaying(false);
+            GameContext.setEditMode(true);
+            editor.ApplyEditMode();
         }
 
         private void closeMap()

@@ -134,8 +134,19 @@ namespace StandInPlayer {
             sb.Append(string.Format(ourCulture, " ({0:F2}, {1:F2})", Math.Round(p.x, 2) + 0.0, Math.Round(p.y, 2) + 0.0));
             string text = textOf(t.gameObject);
             if (text != null) sb.Append(" \"").Append(text).Append('"');
+            Color? color = colorOf(t.gameObject);
+            if (color != null && color != Color.white) sb.Append(' ').Append(color);
             Console.WriteLine(sb);
             for (int i = 0; i < t.childCount; i++) if (t.GetChild(i).gameObject.activeSelf) dump(t.GetChild(i), depth + 1);
+        }
+
+        /// <summary>The colour kept by a public rendererHolder field of one of the object's components (found by reflection).</summary>
+        static Color? colorOf(GameObject go) {
+            foreach (Component c in go.GetComponents<Component>()) {
+                object holder = c.GetType().GetField("rendererHolder")?.GetValue(c);
+                if (holder?.GetType().GetMethod("getColor", Type.EmptyTypes)?.Invoke(holder, null) is Color color) return color;
+            }
+            return null;
         }
 
         /// <summary>The result of a public getText() on one of the object's components (found by reflection).</summary>

@@ -9,8 +9,8 @@ using ni.utils.str;
 namespace ni.ui
 {
     /// <summary>
-    /// List of texts; the chosen one is shown in a child text. Each item is a child button named
-    /// "&lt;list name&gt;_Item&lt;i&gt;" that selects it.
+    /// List of texts; the chosen one is shown in a child text. A click on the list opens or closes it;
+    /// while open, each item is a child button named "&lt;list name&gt;_Item&lt;i&gt;" that selects it.
     /// </summary>
     public class DropDownList : BaseObject
     {
@@ -21,6 +21,7 @@ namespace ni.ui
         private readonly List<NIButton> myButtons = new List<NIButton>();
         private int mySelected = -1;
         private ActionCallback myOnSelectItem;
+        private bool myOpen;
 
         /// <summary>Replaces the items; the selection is kept when it is still in range.</summary>
         public void initialize(List<Str> items)
@@ -41,7 +42,12 @@ namespace ni.ui
                 button.addCollider(null);
                 button.notifyCreated();
                 TextObjectTMP.getOrCreate(button, "Label").setTextAsIs(items[i].String);
-                button.addListener(b => setSelectedItemIndex(index));
+                button.addListener(b =>
+                {
+                    setOpen(false);
+                    setSelectedItemIndex(index);
+                });
+                button.setActive(myOpen);
                 myButtons.Add(button);
             }
             if (mySelected >= myItems.Count)
@@ -49,6 +55,21 @@ namespace ni.ui
                 mySelected = -1;
             }
             showSelected();
+        }
+
+        public override void onLBClick()
+        {
+            base.onLBClick();
+            setOpen(!myOpen);
+        }
+
+        private void setOpen(bool open)
+        {
+            myOpen = open;
+            foreach (NIButton b in myButtons)
+            {
+                b.setActive(open);
+            }
         }
 
         public int getSelectedItemIndex()

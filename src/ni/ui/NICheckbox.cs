@@ -1,13 +1,22 @@
+using ni.game.based.text;
+
 namespace ni.ui
 {
-    /// <summary>A click toggles the checked state, then notifies the listeners.</summary>
+    /// <summary>A click toggles the checked state, then notifies the listeners. A child text shows the mark.</summary>
     public class NICheckbox : NIButton
     {
         private bool myChecked;
 
+        protected override void onCreated()
+        {
+            base.onCreated();
+            showMark();
+        }
+
         public void setChecked(bool c)
         {
             myChecked = c;
+            showMark();
         }
 
         public bool isChecked()
@@ -19,7 +28,13 @@ namespace ni.ui
         {
             if (!myEnabled) return;
             myChecked = !myChecked;
+            showMark();
             base.onLBClick();
+        }
+
+        private void showMark()
+        {
+            TextObjectTMP.getOrCreate(this, name + "_Mark").setTextAsIs(myChecked ? "[x]" : "[ ]");
         }
     }
 }

@@ -315,6 +315,12 @@ namespace ni.game.based
                 item.add("sx", link.getScaleX());
                 item.add("sy", link.getScaleY());
             }
+            LabelData label = e.getComponent<LabelData>(LabelData.Key);
+            if (label != null)
+            {
+                item.add("lx", label.getScaleX());
+                item.add("ly", label.getScaleY());
+            }
             JsonSerializer data = getEntityData(e);
             if (data != null)
                 foreach (string key in ourUnitKeys)
@@ -334,6 +340,10 @@ namespace ni.game.based
                 d.add("y", dot.myPosition.y);
                 d.add("z", dot.myPosition.z);
                 d.add("angle", dot.myAngle);
+                if (!dot.myIsLocalDot)
+                    d.add("global", true);
+                if (!dot.myIsVisibleInEditor)
+                    d.add("hidden", true);
             }
         }
 
@@ -371,6 +381,12 @@ namespace ni.game.based
             link.Z = item.getFloat("z", 0f);
             link.SetScale(item.getFloat("sx", 1f), item.getFloat("sy", 1f));
             addEntity(Mathf.Clamp(item.getInt("layer", 0), 0, layers().Length - 1), e);
+            if (item.has("lx"))
+            {
+                LabelData label = e.getComponent<LabelData>(GameContext.Entities.A<LabelData>(typeof(LabelData)));
+                label.setScaleX(item.getFloat("lx", 1f));
+                label.setScaleY(item.getFloat("ly", 1f));
+            }
 
             foreach (string key in ourUnitKeys)
                 if (item.has(key))
@@ -389,6 +405,8 @@ namespace ni.game.based
                 dot.myData = d.getStr("data");
                 dot.myPosition = new Vector3(d.getFloat("x", 0f), d.getFloat("y", 0f), d.getFloat("z", 0f));
                 dot.myAngle = d.getFloat("angle", 0f);
+                dot.myIsLocalDot = !d.getBool("global", false);
+                dot.myIsVisibleInEditor = !d.getBool("hidden", false);
                 dots.addDot(dot);
             }
         }

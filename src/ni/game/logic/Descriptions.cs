@@ -6,8 +6,8 @@ using ni.utils.str;
 namespace ni.game.logic
 {
     /// <summary>
-    /// Game object descriptors (GameContext.Descriptions). A key "name#sequence[$variant]" is
-    /// described by the file Data/Descriptors/&lt;name&gt;.
+    /// Game object descriptors (GameContext.Descriptions). The file Data/Descriptors/&lt;name&gt;
+    /// describes the key "name"; a key "name#sequence[$variant]" by its member of that name there.
     /// </summary>
     public class Descriptions
     {
@@ -21,13 +21,15 @@ namespace ni.game.logic
                 name = name.Substring(0, hash);
 
             GameObjectDescriptor descriptor;
-            if (!myDescriptors.TryGetValue(name, out descriptor))
+            if (!myDescriptors.TryGetValue(key.String, out descriptor))
             {
                 string path = "Data/Descriptors/" + name;
                 string text = ResourceLoader.loadText(path);
                 JsonSerializer data = text == null ? null : JsonSerializer.parse(text);
+                if (data != null && hash >= 0)
+                    data = data.getObject(key.String);
                 descriptor = data == null ? null : new GameObjectDescriptor("Resources/Common/" + path, data);
-                myDescriptors.Add(name, descriptor);
+                myDescriptors.Add(key.String, descriptor);
             }
             return descriptor;
         }
