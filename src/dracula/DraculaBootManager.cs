@@ -56,6 +56,8 @@ namespace dracula
             }, null, false);
             GameContext.Levels.setWindowOpener(openMap);
             GameContext.Shortcuts.registerShortcutAction(Str.create("animeditor.open"), () => { closeMap(); ComponentStack.EditableObject.open(Str.create("new")); }, () => !GameContext.isEditMode(), false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.open"), openEditor,
+                () => LevelObject.getLevelObject() != null && !GameContext.isEditMode(), false);
             GameContext.Shortcuts.loadBindings("Data/Shortcuts");
             openMap();
         }
@@ -113,6 +115,16 @@ namespace dracula
             GameContext.addObject(window);
             window.myText = step.getString("text", "");
             window.setup(owner);
+        }
+
+        /// <summary>Opens the level editor over the loaded level.</summary>
+        private static void openEditor()
+        {
+            LevelEditor editor = new LevelEditor();
+            LevelLayers.SceneUtil.setLevelEditor(editor);
+            GameContext.setPlaying(false);
+            GameContext.setEditMode(true);
+            editor.ApplyEditMode();
         }
 
         private void closeMap()
