@@ -1,7 +1,10 @@
 using A;
 using Components;
 using dracula.ui;
+using LevelLayers;
+using ni.events;
 using ni.game.based;
+using ni.ui;
 using ni.utils.str;
 using UnityEngine;
 
@@ -35,6 +38,8 @@ namespace dracula
             // The map closes once the chosen level is in place.
             GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => closeMap());
             GameContext.Levels.setWindowOpener(openMap);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.open"), openLevelEditor,
+                () => LevelObject.getLevelObject() is EELevelObject && SceneUtil.getLevelEditor() == null, false);
             openMap();
         }
 
@@ -51,6 +56,18 @@ namespace dracula
         {
             if (myMapWindow == null)
                 myMapWindow = new DraculaMapWindowFabric().create(MAP_WINDOW);
+        }
+
+        /// <summary>Opens the level editor over the loaded level; key presses reach it while it is open.</summary>
+        private void openLevelEditor()
+        {
+            GameContext.setPlaying(false);
+            GameContext.setEditMode(true);
+            LevelEditor editor = new LevelEditor();
+            SceneUtil.setLevelEditor(editor);
+            IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(editor.OnKeyDown);
+            editor.addHandler(keys.unlisten, null);
+            editor.ApplyEditMode();
         }
 
         private void closeMap()

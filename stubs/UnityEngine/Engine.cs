@@ -63,21 +63,22 @@ namespace UnityEngine {
 
         static string find(string relative) {
             string dir = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources");
-            string[] parts = relative.Replace('\\', '/').Split('/', StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < parts.Length; i++) {
-                bool last = i == parts.Length - 1;
-                if (!Directory.Exists(dir)) return null;
-                string exact = Path.Combine(dir, parts[i]), match = null;
-                if (last ? File.Exists(exact) : Directory.Exists(exact)) match = exact;
-                else {
-                    foreach (string e in last ? Directory.GetFiles(dir) : Directory.GetDirectories(dir)) {
-                        if (string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) { match = e; break; }
-                    }
-                }
-                if (match == null) return null;
-                dir = match;
+            return find(dir, relative.Replace('\\', '/').Split('/', StringSplitOptions.RemoveEmptyEntries), 0);
+        }
+
+        /// <summary>Tries each entry whose name matches the segment (the exact spelling first), so that folders differing only in case are all searched.</summary>
+        static string find(string dir, string[] parts, int i) {
+            if (i == parts.Length) return dir;
+            bool last = i == parts.Length - 1;
+            if (!Directory.Exists(dir)) return null;
+            string[] entries = last ? Directory.GetFiles(dir) : Directory.GetDirectories(dir);
+            Array.Sort(entries, (x, y) => (Path.GetFileName(y) == parts[i]).CompareTo(Path.GetFileName(x) == parts[i]));
+            foreach (string e in entries) {
+                if (!string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) continue;
+                string found = find(e, parts, i + 1);
+                if (found != null) return found;
             }
-            return dir;
+            return null;
         }
     }
 }

@@ -23,6 +23,11 @@ namespace ni.ui.shortcuts
         private readonly List<JsonSerializer> myBindings = new List<JsonSerializer>();
         private readonly Dictionary<Str, Shortcut> myActions = new Dictionary<Str, Shortcut>();
 
+        public ShortcutManager()
+        {
+            loadBindings("Data/Shortcuts");
+        }
+
         /// <summary>Reads the bindings file (a path under Common/) and binds the actions already registered.</summary>
         public void loadBindings(string pathUnderCommon)
         {
