@@ -35,6 +35,9 @@ namespace StandInPlayer {
         static void run(string[] w) {
             switch (w[0]) {
                 case "key": pressKeys(w[1]); break;
+                case "hold": case "release":
+                    foreach (KeyCode c in keyCodes(w[1])) Input.SetKeyState(c, w[0] == "hold");
+                    break;
                 case "click":
                     if (w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, ourCulture, out float x) && float.TryParse(w[2], NumberStyles.Float, ourCulture, out float y)) {
                         click(new Vector3(x, y, 0));
@@ -47,7 +50,9 @@ namespace StandInPlayer {
                     }
                     break;
                 case "drag":
-                    if (aim(name(w, 1, w.Length - 2), out Vector3 s)) drag(s, new Vector3(number(w[w.Length - 2]), number(w[w.Length - 1]), 0));
+                    if (w.Length == 5 && float.TryParse(w[1], NumberStyles.Float, ourCulture, out float dx0) && float.TryParse(w[2], NumberStyles.Float, ourCulture, out float dy0)) {
+                        drag(new Vector3(dx0, dy0, 0), new Vector3(number(w[3]), number(w[4]), 0));
+                    } else if (aim(name(w, 1, w.Length - 2), out Vector3 s)) drag(s, new Vector3(number(w[w.Length - 2]), number(w[w.Length - 1]), 0));
                     break;
                 case "wait": frames((int)Math.Round(number(w[1]) * 60)); break;
                 case "frames": frames(int.Parse(w[1], ourCulture)); break;
@@ -65,15 +70,20 @@ namespace StandInPlayer {
             return string.Join(" ", w, from, to - from);
         }
 
-        static void pressKeys(string keys) {
+        static System.Collections.Generic.List<KeyCode> keyCodes(string keys) {
             var codes = new System.Collections.Generic.List<KeyCode>();
             foreach (string k in keys.Split('+')) {
                 if (!Enum.TryParse(k, true, out KeyCode code)) {
                     Console.WriteLine("? unknown key: " + k);
-                    return;
+                    return new System.Collections.Generic.List<KeyCode>();
                 }
                 codes.Add(code);
             }
+            return codes;
+        }
+
+        static void pressKeys(string keys) {
+            var codes = keyCodes(keys);
             foreach (KeyCode c in codes) Input.SetKeyState(c, true);
             frames(1);
             foreach (KeyCode c in codes) Input.SetKeyState(c, false);
