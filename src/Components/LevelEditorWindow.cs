@@ -281,7 +281,15 @@ namespace Components
         {
             EditablePart entity = SelectionSet.GetSingle();
             EntityObjectLink link = entity != null ? entity.getComponent<EntityObjectLink>(EntityObjectLink.Key) : null;
-            myTransformLabel.setTextAsIs(link != null ? "x " + link.X.ToString("0.00") + "  y " + link.Y.ToString("0.00") : string.Empty);
+            LayerData layer = entity != null ? entity.getComponent<LayerData>(LayerData.Key) : null;
+            myTransformLabel.setTextAsIs(link != null ? "x " + link.X.ToString("0.00") + "  y " + link.Y.ToString("0.00") + "  z " + link.Z.ToString("0.00")
+                + (layer != null ? "  layer " + layer.myLayerIndex : string.Empty) : string.Empty);
+        }
+
+        /// <summary>Keeps the transform label up to date while the selection moves or changes layer and order.</summary>
+        private void Update()
+        {
+            updateTransformProperty();
         }
 
         public void updateSelectedDotPosition()
