@@ -18,6 +18,15 @@ public static class EntityUtils {
     /// </summary>
     public static EditablePart cloneEntity(EditablePart e) {
         var world = global::A.GameContext.Entities;
+        var button = e.getComponent<ButtonComponent>(ButtonComponent.Key);
+        if (button != null) {
+            // A spot entity's objects are made anew, as for a spot of the level file.
+            var spot = EELevelObject.createEntityForSpot(button.spot.getType());
+            var spotLink = spot.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+            spotLink.copyFields(e.getComponent<EntityObjectLink>(EntityObjectLink.Key), false);
+            spotLink.I();
+            return spot;
+        }
         var clone = (EditablePart) world.A();
         var source = e.A();
         for (var i = 0; i < ComponentType.count(); i++) {

@@ -129,6 +129,8 @@ namespace dracula
             IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(editor.OnKeyDown);
             editor.addHandler(keys.unlisten, null);
             editor.ApplyEditMode();
+            // The first snapshot is the state that undo goes back to.
+            editor.SaveSnapshot(false);
         }
 
         private void closeMap()
