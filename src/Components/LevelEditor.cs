@@ -909,7 +909,7 @@ namespace Components
             {
                 IListenerHolder levelLoadedListener = null;
 
-                redoStack.Add(undoStack[index]);
+                redoStack.Insert(0, undoStack[index]);
                 undoStack.RemoveAt(index);
 
                 string fullPathToFile = GameContext.getAppPath() + "/editor/tempLevel/" + undoStack[index - 1];

@@ -173,7 +173,10 @@ namespace ni.ui
             }
         }
 
-        /// <summary>The nearest (smallest z, then deepest) active object whose enabled collider contains the point in x and y.</summary>
+        /// <summary>
+        /// The active object whose enabled collider contains the point in x and y: one inside
+        /// another such object before it (a dot's spot on its entity), else the nearest (smallest z, then deepest).
+        /// </summary>
         internal BaseObject pick(Vector3 point)
         {
             if (SuppressColliders) return null;
@@ -189,7 +192,7 @@ namespace ni.ui
                 float z = o.transform.position.z;
                 int depth = 0;
                 for (Transform t = o.transform.parent; t != null; t = t.parent) depth++;
-                if (best == null || z < bestZ || z == bestZ && depth > bestDepth)
+                if (best == null || isInside(o, best) || !isInside(best, o) && (z < bestZ || z == bestZ && depth > bestDepth))
                 {
                     best = o;
                     bestZ = z;
@@ -197,6 +200,15 @@ namespace ni.ui
                 }
             }
             return best;
+        }
+
+        private static bool isInside(BaseObject inner, BaseObject outer)
+        {
+            for (Transform t = inner.transform.parent; t != null; t = t.parent)
+            {
+                if (t == outer.transform) return true;
+            }
+            return false;
         }
     }
 }

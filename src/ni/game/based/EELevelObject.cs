@@ -305,6 +305,8 @@ namespace ni.game.based
             EditablePart e = createEntity(animObject, animator);
             if (meshAnimator != null)
                 e.getComponent<AnimationComponent>(GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent))).SetAnimator(meshAnimator);
+            // Animated entities can take dots in the editor.
+            e.getComponent<DotComponent>(GameContext.Entities.A<DotComponent>(typeof(DotComponent)));
             return e;
         }
 
