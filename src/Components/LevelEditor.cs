@@ -278,7 +278,7 @@ namespace Components
             levelLoadedListener = GameContext.EventBus.registerListener<LevelLoadedEvent>(evt =>
             {
                 levelLoadedListener.unlisten();
-                SceneUtil.getLevelEditor().SetGuideModelVisible(Preferences.getBool("ShowTechnicalUI", true));
+                SceneUtil.getLevelEditor()?.SetGuideModelVisible(Preferences.getBool("ShowTechnicalUI", true));
             });
             IListenerHolder rubberBandListener = GameContext.EventBus.registerListener<RubberBandSelectionEvent>(OnRubberBandSelection);
             IListenerHolder dotSelectedListener = GameContext.EventBus.registerListener<DotSelectedEvent>(evt =>

@@ -86,6 +86,8 @@ namespace Components
             });
             getChildByName<NIButton>("CategoryButton").addListener(b =>
                 setCategory((SelectedObjectCategory) (((int) myCategory + 1) % 3)));
+            getChildByName<NIButton>("PreviousLevelButton").addListener(b => LevelEditor.PreviousLevel());
+            getChildByName<NIButton>("NextLevelButton").addListener(b => LevelEditor.NextLevel());
             myFreezeCheckbox.addListener(b => onLayerStateChanged());
             myHideCheckbox.addListener(b => onLayerStateChanged());
 
