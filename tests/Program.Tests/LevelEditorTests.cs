@@ -1,0 +1,369 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using A;
+using Components;
+using Events;
+using LevelLayers;
+using ni.animation;
+using ni.game.based;
+using ni.game.spots;
+using ni.serialization;
+using ni.ui;
+using ni.utils.str;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests {
+[Collection("Game")]
+public class LevelEditorTests : IDisposable {
+    private const string SavedLevel = "Assets/Resources/Common/Data/Levels/level990.txt";
+    private LevelEditor myEditor;
+
+    public LevelEditorTests() {
+        PlayerLoop.Reset();
+        // The editor registers its shortcuts once a process; each test has a new context.
+        typeof(LevelEditor).GetField("shortcutsRegistered", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        LevelEditor.editorWindow = null;
+        SceneUtil.onEditorClosed();
+        foreach (string stack in new[] { "undoStack", "redoStack" })
+            ((List<int>) typeof(LevelEditor).GetField(stack, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        new GameObject("Boot").AddComponent<dracula.DraculaBootManager>();
+        Frames(2);
+        GameContext.getBoot().playLevel("1");
+        Frames(3);
+        Key(KeyCode.F2);
+        myEditor = SceneUtil.getLevelEditor();
+        for (int i = 0; i < GameRules.getLayerCount(); i++) LayerManager.SetLayerFrozen(i, false);
+    }
+
+    public void Dispose() {
+        File.Delete(SavedLevel);
+        PlayerLoop.Reset();
+    }
+
+    private static EELevelObject Level => (EELevelObject) LevelObject.getLevelObject();
+
+    private static void Frames(int n) {
+        for (int i = 0; i < n; i++) PlayerLoop.RunFrame(1 / 60f);
+    }
+
+    private static void Key(params KeyCode[] keys) {
+        foreach (KeyCode k in keys) Input.SetKeyState(k, true);
+        Frames(1);
+        foreach (KeyCode k in keys) Input.SetKeyState(k, false);
+        Frames(1);
+    }
+
+    private static void Mouse(Vector3 world) {
+        Vector3 s = Camera.main.WorldToScreenPoint(world);
+        Input.mousePosition = new Vector3(s.x, s.y, 0);
+        Frames(1);
+    }
+
+    private static void Drag(Vector3 from, Vector3 by, params KeyCode[] held) {
+        foreach (KeyCode k in held) Input.SetKeyState(k, true);
+        Mouse(from);
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Mouse(from + by);
+        Input.SetMouseButton(0, false);
+        Frames(1);
+        foreach (KeyCode k in held) Input.SetKeyState(k, false);
+    }
+
+    private static void Click(EditablePart e, params KeyCode[] held) {
+        Drag(View(e).transform.position, Vector3.zero, held);
+    }
+
+    private static BaseObject View(EntityBase e) {
+        return e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
+    }
+
+    private static EntityObjectLink Link(EntityBase e) {
+        return e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+    }
+
+    private static EditablePart Find(string name, int nth = 0) {
+        return AllEntities().Where(e => e.getComponent<NameComponent>(NameComponent.Key).getName().String == name).ElementAt(nth);
+    }
+
+    private static List<EditablePart> AllEntities() {
+        return Enumerable.Range(0, GameRules.getLayerCount()).SelectMany(i => Level.getEntities(i)).ToList();
+    }
+
+    private static int LayerOf(EntityBase e) {
+        return e.getComponent<LayerData>(LayerData.Key).myLayerIndex;
+    }
+
+    [Fact]
+    public void ShortcutOpensEditorOverLevelAndSaveShortcutExitsAndReplays() {
+        Assert.NotNull(myEditor);
+        Assert.Same(myEditor, SceneUtil.getEditor());
+        Assert.True(GameContext.isEditMode() && LevelEditor.editorWindow.isActive());
+        LevelObject played = LevelObject.getLevelObject();
+        Level.setLevelNum(990);
+        Key(KeyCode.F5);
+        Frames(2);
+        Assert.True(File.Exists(SavedLevel));
+        Assert.Null(SceneUtil.getLevelEditor());
+        Assert.False(GameContext.isEditMode() || LevelEditor.editorWindow.isActive());
+        Assert.NotSame(played, LevelObject.getLevelObject());
+        Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
+    }
+
+    [Fact]
+    public void ClickShiftClickRubberBandAndSelectAll() {
+        EditablePart house = Find("house1"), worker = Find("worker");
+        Click(worker);
+        Assert.Same(worker, SelectionSet.GetSingle());
+        Click(Find("tree", 1), KeyCode.LeftShift);
+        Assert.Equal(2, SelectionSet.GetCount());
+        Drag(new Vector3(1.5f, 2.5f, 0), new Vector3(2.5f, -4f, 0));
+        Assert.Equal(new[] { Find("tree"), Find("tree", 1) }, SelectionSet.ToList());
+        Key(KeyCode.LeftControl, KeyCode.A);
+        Assert.Equal(AllEntities().Count, SelectionSet.GetCount());
+        Drag(new Vector3(-6, -4, 0), Vector3.zero);
+        Assert.Equal(0, SelectionSet.GetCount());
+    }
+
+    [Fact]
+    public void ArrowsMoveFastWithShiftAndDragMovesSelection() {
+        EditablePart tree = Find("tree");
+        Click(tree);
+        Key(KeyCode.RightArrow);
+        Key(KeyCode.LeftShift, KeyCode.UpArrow);
+        Assert.Equal(2.01f, Link(tree).X, 3);
+        Assert.Equal(1.6f, Link(tree).Y, 3);
+        Drag(View(tree).transform.position, new Vector3(1, -1, 0));
+        Assert.Equal(3.01f, Link(tree).X, 3);
+        Assert.Equal(0.6f, Link(tree).Y, 3);
+    }
+
+    [Fact]
+    public void CtrlArrowAltDragAndCopyPasteClone() {
+        EditablePart tree = Find("tree");
+        int count = AllEntities().Count;
+        Click(tree);
+        Key(KeyCode.LeftControl, KeyCode.LeftArrow);
+        EditablePart clone = SelectionSet.GetSingle();
+        Assert.NotSame(tree, clone);
+        Assert.Equal(1.9f, Link(clone).X, 3);
+        Drag(View(clone).transform.position, new Vector3(0, -2, 0), KeyCode.LeftAlt);
+        Assert.Equal(count + 2, AllEntities().Count);
+        Assert.Equal(1.9f, Link(clone).X, 3);
+        Assert.Equal(-0.5f, Link(SelectionSet.GetSingle()).Y, 3);
+        Key(KeyCode.LeftControl, KeyCode.C);
+        Assert.Equal(count + 2, AllEntities().Count);
+        Key(KeyCode.LeftControl, KeyCode.V);
+        Key(KeyCode.LeftControl, KeyCode.V);
+        Assert.Equal(count + 4, AllEntities().Count);
+    }
+
+    [Fact]
+    public void DeleteRemovesAndHomeEndFlip() {
+        EditablePart tree = Find("tree", 1);
+        Click(tree);
+        Key(KeyCode.Home);
+        Key(KeyCode.End);
+        Assert.Equal(new Vector2(-3.5f, 1f), new Vector2(Link(tree).X, Link(tree).Y));
+        int count = AllEntities().Count;
+        Key(KeyCode.Delete);
+        Assert.Equal(count - 1, AllEntities().Count);
+        Assert.False(tree.isAlive());
+    }
+
+    [Fact]
+    public void CtrlFFillsScreenAndZoomKeysScaleLevel() {
+        LevelEditor.editorWindow.setCategory(SelectedObjectCategory.Decorations);
+        DropDownList list = LevelEditor.editorWindow.getChildByName<DropDownList>("ObjectsList");
+        list.setSelectedItemIndex(AnimatorRegistry.getNames().IndexOf(Str.create("house")) + 1);
+        int count = AllEntities().Count;
+        Key(KeyCode.LeftControl, KeyCode.F);
+        Assert.True(AllEntities().Count > count + 100);
+        Key(KeyCode.Equals);
+        Assert.Equal(1.05f, Level.transform.localScale.x, 3);
+        Key(KeyCode.Minus);
+        Key(KeyCode.Minus);
+        Assert.Equal(0.95f, Level.transform.localScale.x, 3);
+        Key(KeyCode.Backspace);
+        Assert.Equal(1f, Level.transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void LayerKeysStayInBoundsAndSwapAndOrder() {
+        EditablePart worker = Find("worker");
+        Click(worker);
+        Key(KeyCode.Alpha3);
+        Assert.Equal(3, LayerOf(worker));
+        Key(KeyCode.LeftAlt, KeyCode.Equals);
+        Assert.Equal(3, LayerOf(worker));
+        Key(KeyCode.Alpha0);
+        Key(KeyCode.LeftAlt, KeyCode.Minus);
+        Assert.Equal(0, LayerOf(worker));
+        Key(KeyCode.LeftAlt, KeyCode.Equals);
+        Assert.Equal(1, LayerOf(worker));
+        LevelEditor.editorWindow.setCategory(SelectedObjectCategory.Decorations);
+        Key(KeyCode.Alpha1);
+        Key(KeyCode.PageDown);
+        Assert.Equal(0, LayerOf(worker));
+        Assert.Equal(1, LayerOf(Find("house1")));
+        Assert.Equal(0, LayerManager.GetActiveLayer());
+        Key(KeyCode.PageDown);
+        Assert.Equal(0, LayerOf(worker));
+        List<EditablePart> layer = Level.getEntities(0);
+        Key(KeyCode.LeftControl, KeyCode.LeftBracket);
+        Assert.Same(worker, layer[0]);
+        Key(KeyCode.LeftShift, KeyCode.PageUp);
+        Assert.Same(worker, layer[1]);
+        Key(KeyCode.LeftControl, KeyCode.RightBracket);
+        Assert.Same(worker, layer.Last());
+        Assert.True(Link(worker).Z < Link(layer[0]).Z);
+        Key(KeyCode.LeftControl, KeyCode.O);
+        Assert.Equal(layer.OrderByDescending(e => Link(e).Y), layer);
+    }
+
+    [Fact]
+    public void FrozenLayerCannotBeSelectedAndHiddenLayerIsInactive() {
+        EditablePart tree = Find("tree");
+        LayerManager.SetLayerFrozen(1, true);
+        Click(tree);
+        Assert.Equal(0, SelectionSet.GetCount());
+        Assert.False(SelectionSet.CanSelect(tree));
+        SelectionSet.Add(tree, myEditor, true, false);
+        Assert.True(SelectionSet.Contains(tree));
+        LayerManager.SetLayerFrozen(1, false);
+        LayerManager.SetLayerHidden(1, false);
+        Assert.False(View(tree).isActive());
+        Assert.False(SelectionSet.CanSelect(tree));
+        LayerManager.SetLayerHidden(1, true);
+        Assert.True(View(tree).isActive());
+    }
+
+    [Fact]
+    public void SelectionNotifiesOnlyWhenAsked() {
+        int events = 0;
+        GameContext.EventBus.registerListener<SelectionChangedEvent>(e => events++);
+        EditablePart point = Find("point"), spotBase = Find("base");
+        SelectionSet.Add(point, myEditor, false, false);
+        SelectionSet.AddRange(new List<EditablePart> { point, spotBase }, myEditor, false, true);
+        Assert.Equal(1, events);
+        Assert.Equal(2, SelectionSet.GetCount());
+        SelectionSet.RemoveLayer(0, myEditor, false);
+        Assert.Equal(0, SelectionSet.GetCount());
+        SelectionSet.Add(point, myEditor, false, true);
+        Assert.Equal(2, events);
+    }
+
+    [Fact]
+    public void UndoAndRedoLoadSnapshots() {
+        Click(Find("tree"));
+        Key(KeyCode.Home);
+        Key(KeyCode.Delete);
+        int count = AllEntities().Count;
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(count + 1, AllEntities().Count);
+        Assert.Equal(-2f, Link(Find("tree")).X, 3);
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(2f, Link(Find("tree")).X, 3);
+        Key(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(-2f, Link(Find("tree")).X, 3);
+        Key(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(count, AllEntities().Count);
+        Key(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(count, AllEntities().Count);
+        Assert.Same(myEditor, SceneUtil.getLevelEditor());
+        Assert.True(LevelEditor.editorWindow.isActive());
+    }
+
+    [Fact]
+    public void CtrlSWritesLevelThatLoadsBackTheSame() {
+        Level.setLevelNum(990);
+        Click(Find("tree"));
+        Key(KeyCode.End);
+        Key(KeyCode.LeftControl, KeyCode.S);
+        var before = AllEntities().Select(e => (e.getComponent<NameComponent>(NameComponent.Key).getName().String, LayerOf(e), Link(e).X, Link(e).Y)).ToList();
+        GameContext.Levels.loadLevelAsync(Str.create("Data/Levels/level990"), 0, true, false);
+        Frames(2);
+        Assert.Equal(990, Level.getLevelNum());
+        Assert.Equal(before, AllEntities().Select(e => (e.getComponent<NameComponent>(NameComponent.Key).getName().String, LayerOf(e), Link(e).X, Link(e).Y)).ToList());
+    }
+
+    [Fact]
+    public void SaveFailureShowsItsWindow() {
+        Level.setLevelNum(990);
+        Directory.CreateDirectory(SavedLevel);
+        try {
+            Key(KeyCode.LeftControl, KeyCode.S);
+        } finally {
+            Directory.Delete(SavedLevel);
+        }
+        InfoWindow window = UnityEngine.Object.FindObjectsOfType<InfoWindow>().Single();
+        Assert.Equal("Ошибка при сохранении уровня!", window.getChildByName<ni.game.based.text.TextObjectTMP>("HeadText").getText());
+        myEditor.canSave = false;
+        Key(KeyCode.LeftControl, KeyCode.S);
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<InfoWindow>().Length);
+        Assert.False(File.Exists(SavedLevel));
+    }
+
+    [Fact]
+    public void SavingCompositeWritesAndRegistersAnimation() {
+        string path = "Assets/Resources/Common/Animation/custom/createdInEditor/testgroveMA.txt";
+        Drag(new Vector3(1.5f, 2.5f, 0), new Vector3(2.5f, -4f, 0));
+        Key(KeyCode.LeftControl, KeyCode.P);
+        EditBoxConfirmationWindow window = UnityEngine.Object.FindObjectsOfType<EditBoxConfirmationWindow>().Single();
+        window.getChildByName<TextField>("TextField").setTextAsIs("testgrove");
+        window.getChildByName<NIButton>("ActionButton").onLBClick();
+        try {
+            Assert.True(File.Exists(path));
+            Assert.Equal(2, JsonSerializer.parse(File.ReadAllText(path)).getArray("objects").getItem(0).getArray("parts").size());
+            Assert.Contains(Str.create("testgrove"), AnimatorRegistry.getNames());
+        } finally {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void InsertSelectDragLockAndDeleteDot() {
+        EditablePart tree = Find("tree");
+        Click(tree);
+        Key(KeyCode.Insert);
+        Dot dot = tree.getComponent<DotComponent>(DotComponent.Key).getDots().get(0);
+        Spot spot = myEditor.FindSpot(dot);
+        Assert.Same(dot, myEditor.selectedDot);
+        myEditor.selectedDot = null;
+        Click(tree);
+        Drag(spot.transform.position, Vector3.zero);
+        Assert.Same(dot, myEditor.selectedDot);
+        Drag(spot.transform.position, new Vector3(0.5f, 0.25f, 0));
+        Assert.Equal(0.5f, dot.myPosition.x, 3);
+        Assert.Equal(0.25f, dot.myPosition.y, 3);
+        Assert.Equal(2f, Link(tree).X, 3);
+        LevelEditor.SetDotLocked(dot, true);
+        Drag(spot.transform.position, new Vector3(0.5f, 0.25f, 0));
+        Assert.Equal(0.5f, dot.myPosition.x, 3);
+        Key(KeyCode.Delete);
+        Assert.Equal(0, tree.getComponent<DotComponent>(DotComponent.Key).getDots().size());
+        Assert.Null(myEditor.FindSpot(dot));
+        Assert.True(tree.isAlive());
+    }
+
+    [Fact]
+    public void NextAndPreviousLevelWrap() {
+        LevelEditor.PreviousLevel();
+        Frames(2);
+        Assert.Equal(3, Level.getLevelNum());
+        LevelEditor.NextLevel();
+        Frames(2);
+        Assert.Equal(1, Level.getLevelNum());
+        Assert.True(LevelEditor.editorWindow.isActive());
+    }
+}
+}
