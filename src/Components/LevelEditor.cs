@@ -1220,6 +1220,7 @@ namespace Components
             editorWindow.close();
             GameContext.Cursor.setCursor(0);
             ManuscriptEngine.allowExecution(true);
+            GameTime.setEnabled(true);
             GameContext.getCamera().backgroundColor = Color.black;
             destroy();
         }

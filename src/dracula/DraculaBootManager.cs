@@ -90,7 +90,8 @@ namespace dracula
         private void onLevelLoaded(LevelLoadedEvent evt)
         {
             EELevelObject level = evt.levelObject as EELevelObject;
-            if (level == null)
+            // The level editor's reloads (undo, redo, other levels) start no tutorial or circles.
+            if (level == null || GameContext.isEditMode())
                 return;
             JsonSerializer step = level.getTutorialStep();
             for (int i = 0; i < GameRules.getLayerCount(); i++)

@@ -24,6 +24,7 @@ namespace ni.ui
         private int myPressedButton = -1;
         private Vector3 myPressPoint;
         private Vector3 myLastPoint;
+        private Vector3 myGrabOffset;
         private bool myDragging;
         private int myScreenWidth = Screen.width;
         private int myScreenHeight = Screen.height;
@@ -127,6 +128,7 @@ namespace ni.ui
                     myPressed = hit;
                     myPressedButton = b;
                     myPressPoint = myLastPoint = point;
+                    myGrabOffset = hit != null ? point - hit.transform.position : Vector3.zero;
                     myDragging = false;
                     myRaycastHitsEmpty = hit == null;
                     if (TextField.ourFocused != null && hit != TextField.ourFocused)
@@ -137,9 +139,13 @@ namespace ni.ui
             }
             if (myPressedButton < 0) return;
 
-            Vector3 delta = new Vector3(point.x - myLastPoint.x, point.y - myLastPoint.y, 0f);
-            if (myPressedButton == 0 && myPressed != null && myPressed.isAlive() && myPressed.myDDEnabled && delta != Vector3.zero)
+            // The drag delta is the way from the pressed object (at the grab point) to the mouse: it
+            // adds up while the object stays put, e.g. while its clones are dragged instead.
+            bool dragging = myPressedButton == 0 && myPressed != null && myPressed.isAlive() && myPressed.myDDEnabled && point != myLastPoint;
+            if (dragging)
             {
+                Vector3 delta = point - myPressed.transform.position - myGrabOffset;
+                delta.z = 0f;
                 if (!myDragging)
                 {
                     myDragging = true;
