@@ -59,7 +59,7 @@ namespace dracula
             GameContext.Levels.setWindowOpener(openMap);
             GameContext.Shortcuts.registerShortcutAction(Str.create("animeditor.open"), () => { closeMap(); ComponentStack.EditableObject.open(Str.create("new")); }, () => !GameContext.isEditMode(), false);
             GameContext.Shortcuts.registerShortcutAction(Str.create("editor.open"), openLevelEditor,
-                () => LevelObject.getLevelObject() is EELevelObject && SceneUtil.getLevelEditor() == null, false);
+                () => LevelObject.getLevelObject() is EELevelObject && !GameContext.isEditMode(), false);
             GameContext.Shortcuts.loadBindings("Data/Shortcuts");
             openMap();
         }
