@@ -278,7 +278,7 @@ namespace Components
             levelLoadedListener = GameContext.EventBus.registerListener<LevelLoadedEvent>(evt =>
             {
                 levelLoadedListener.unlisten();
-                SceneUtil.getLevelEditor().SetGuideModelVisible(Preferences.getBool("ShowTechnicalUI", true));
+                SceneUtil.getLevelEditor()?.SetGuideModelVisible(Preferences.getBool("ShowTechnicalUI", true));
             });
             IListenerHolder rubberBandListener = GameContext.EventBus.registerListener<RubberBandSelectionEvent>(OnRubberBandSelection);
             IListenerHolder dotSelectedListener = GameContext.EventBus.registerListener<DotSelectedEvent>(evt =>
@@ -909,7 +909,7 @@ namespace Components
             {
                 IListenerHolder levelLoadedListener = null;
 
-                redoStack.Add(undoStack[index]);
+                redoStack.Insert(0, undoStack[index]);
                 undoStack.RemoveAt(index);
 
                 string fullPathToFile = GameContext.getAppPath() + "/editor/tempLevel/" + undoStack[index - 1];
@@ -1221,6 +1221,7 @@ namespace Components
             editorWindow.close();
             GameContext.Cursor.setCursor(0);
             ManuscriptEngine.allowExecution(true);
+            GameTime.setEnabled(true);
             GameContext.getCamera().backgroundColor = Color.black;
             destroy();
         }

@@ -3,6 +3,8 @@ using A;
 using Components;
 using dracula.ui;
 using Events;
+using LevelLayers;
+using ni.events;
 using ni.game.based;
 using ni.game.logic;
 using ni.game.tutorial;
@@ -56,8 +58,8 @@ namespace dracula
             }, null, false);
             GameContext.Levels.setWindowOpener(openMap);
             GameContext.Shortcuts.registerShortcutAction(Str.create("animeditor.open"), () => { closeMap(); ComponentStack.EditableObject.open(Str.create("new")); }, () => !GameContext.isEditMode(), false);
-            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.open"), openEditor,
-                () => LevelObject.getLevelObject() != null && !GameContext.isEditMode(), false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.open"), openLevelEditor,
+                () => LevelObject.getLevelObject() is EELevelObject && !GameContext.isEditMode(), false);
             GameContext.Shortcuts.loadBindings("Data/Shortcuts");
             openMap();
         }
@@ -88,7 +90,8 @@ namespace dracula
         private void onLevelLoaded(LevelLoadedEvent evt)
         {
             EELevelObject level = evt.levelObject as EELevelObject;
-            if (level == null)
+            // The level editor's reloads (undo, redo, other levels) start no tutorial or circles.
+            if (level == null || GameContext.isEditMode())
                 return;
             JsonSerializer step = level.getTutorialStep();
             for (int i = 0; i < GameRules.getLayerCount(); i++)
@@ -117,14 +120,18 @@ namespace dracula
             window.setup(owner);
         }
 
-        /// <summary>Opens the level editor over the loaded level.</summary>
-        private static void openEditor()
+        /// <summary>Opens the level editor over the loaded level; key presses reach it while it is open.</summary>
+        private void openLevelEditor()
         {
-            LevelEditor editor = new LevelEditor();
-            LevelLayers.SceneUtil.setLevelEditor(editor);
             GameContext.setPlaying(false);
             GameContext.setEditMode(true);
+            LevelEditor editor = new LevelEditor();
+            SceneUtil.setLevelEditor(editor);
+            IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(editor.OnKeyDown);
+            editor.addHandler(keys.unlisten, null);
             editor.ApplyEditMode();
+            // The first snapshot is the state that undo goes back to.
+            editor.SaveSnapshot(false);
         }
 
         private void closeMap()

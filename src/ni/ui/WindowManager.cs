@@ -24,6 +24,7 @@ namespace ni.ui
         private int myPressedButton = -1;
         private Vector3 myPressPoint;
         private Vector3 myLastPoint;
+        private Vector3 myGrabOffset;
         private bool myDragging;
         private int myScreenWidth = Screen.width;
         private int myScreenHeight = Screen.height;
@@ -127,6 +128,7 @@ namespace ni.ui
                     myPressed = hit;
                     myPressedButton = b;
                     myPressPoint = myLastPoint = point;
+                    myGrabOffset = hit != null ? point - hit.transform.position : Vector3.zero;
                     myDragging = false;
                     myRaycastHitsEmpty = hit == null;
                     if (TextField.ourFocused != null && hit != TextField.ourFocused)
@@ -137,9 +139,13 @@ namespace ni.ui
             }
             if (myPressedButton < 0) return;
 
-            Vector3 delta = new Vector3(point.x - myLastPoint.x, point.y - myLastPoint.y, 0f);
-            if (myPressedButton == 0 && myPressed != null && myPressed.isAlive() && myPressed.myDDEnabled && delta != Vector3.zero)
+            // The drag delta is the way from the pressed object (at the grab point) to the mouse: it
+            // adds up while the object stays put, e.g. while its clones are dragged instead.
+            bool dragging = myPressedButton == 0 && myPressed != null && myPressed.isAlive() && myPressed.myDDEnabled && point != myLastPoint;
+            if (dragging)
             {
+                Vector3 delta = point - myPressed.transform.position - myGrabOffset;
+                delta.z = 0f;
                 if (!myDragging)
                 {
                     myDragging = true;
@@ -173,7 +179,10 @@ namespace ni.ui
             }
         }
 
-        /// <summary>The nearest (smallest z, then deepest) active object whose enabled collider contains the point in x and y.</summary>
+        /// <summary>
+        /// The active object whose enabled collider contains the point in x and y: one inside
+        /// another such object before it (a dot's spot on its entity), else the nearest (smallest z, then deepest).
+        /// </summary>
         internal BaseObject pick(Vector3 point)
         {
             if (SuppressColliders) return null;
@@ -189,7 +198,7 @@ namespace ni.ui
                 float z = o.transform.position.z;
                 int depth = 0;
                 for (Transform t = o.transform.parent; t != null; t = t.parent) depth++;
-                if (best == null || z < bestZ || z == bestZ && depth > bestDepth)
+                if (best == null || isInside(o, best) || !isInside(best, o) && (z < bestZ || z == bestZ && depth > bestDepth))
                 {
                     best = o;
                     bestZ = z;
@@ -197,6 +206,15 @@ namespace ni.ui
                 }
             }
             return best;
+        }
+
+        private static bool isInside(BaseObject inner, BaseObject outer)
+        {
+            for (Transform t = inner.transform.parent; t != null; t = t.parent)
+            {
+                if (t == outer.transform) return true;
+            }
+            return false;
         }
     }
 }
