@@ -73,7 +73,7 @@ public class BrainTests {
         Assert.True(runUntil(() => (level = LevelObject.getLevelObject() as EELevelObject) != null));
         EditablePart worker = level.getEntities(1).Find(e => e.getComponent<WorkerComponent>(WorkerComponent.ccl) != null);
         EditablePart tree = level.getEntities(1)[0];
-        Vector2 basePos = new Vector2(-3, 0), treePos = pos(tree);
+        Vector2 basePos = new Vector2(-3, -0.8f), treePos = pos(tree);
         Assert.True(runUntil(() => Vector2.Distance(pos(worker), basePos) < 0.01f), "goes to its base first");
         PlayerLoop.RunFrame(1 / 60f);
 

@@ -24,7 +24,7 @@ namespace ni.game.based
         private const float SPOT_LINK_DISTANCE = 6f;
 
         private static readonly List<Str> ourSpotTypeNames = new List<Str> { Str.create("point"), Str.create("base") };
-        private static readonly string[] ourUnitKeys = { "role", "brain", "workerBase", "highlight" };
+        private static readonly string[] ourUnitKeys = { "role", "brain", "workerBase", "workerDot", "highlight" };
 
         private List<EditablePart>[] myLayers;
         private readonly DotList<EntityBase> mySpots = new DotList<EntityBase>(16);

@@ -84,6 +84,7 @@ namespace ni.game.units
             e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).bzd = new Role(data.getStr("role"));
             WorkerBase workerBase = new WorkerBase();
             workerBase.myWorkerBaseEntity = findByName(level, data.getStr("workerBase"));
+            workerBase.myDot = data.getString("workerDot", null);
             e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent))).ccn = workerBase;
             insertBrain(e, BrainFactory.A(data.getStr("brain")));
         }
