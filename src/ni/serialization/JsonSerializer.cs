@@ -130,10 +130,6 @@ public class JsonSerializer {
             return new JsonSerializer(obj);
         }
 
-        public void addValue(string value) {
-            myArray.Add(value);
-        }
-
         public int size() {
             return myArray.Count;
         }

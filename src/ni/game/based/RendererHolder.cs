@@ -35,20 +35,12 @@ namespace ni.game.based
             myTexture = t;
         }
 
-        public Texture getTexture()
-        {
-            return myTexture;
-        }
 
         public void tiling(float x, float y)
         {
             myTiling = new Vector2(x, y);
         }
 
-        public Vector2 getTiling()
-        {
-            return myTiling;
-        }
 
         public Vector4 getHSBA()
         {

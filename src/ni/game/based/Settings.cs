@@ -16,17 +16,5 @@ namespace ni.game.based
         {
             return PlayerPrefs.GetInt(key, 0);
         }
-
-        public void setString(string key, string value)
-        {
-            PlayerPrefs.SetString(key, value);
-            PlayerPrefs.Save();
-        }
-
-        public void setInt(string key, int value)
-        {
-            PlayerPrefs.SetInt(key, value);
-            PlayerPrefs.Save();
-        }
     }
 }

@@ -27,11 +27,6 @@ public class Bits {
         Array.Clear(myWords, 0, myWords.Length);
     }
 
-    public bool isEmpty() {
-        foreach (var w in myWords) if (w != 0) return false;
-        return true;
-    }
-
     /// <summary>True when every bit set in other is set here.</summary>
     public bool containsAll(Bits other) {
         for (int i = 0; i < other.myWords.Length; i++) {
@@ -39,12 +34,6 @@ public class Bits {
             if ((other.myWords[i] & ~mine) != 0) return false;
         }
         return true;
-    }
-
-    public bool intersects(Bits other) {
-        int n = Math.Min(myWords.Length, other.myWords.Length);
-        for (int i = 0; i < n; i++) if ((myWords[i] & other.myWords[i]) != 0) return true;
-        return false;
     }
 }
 }
