@@ -294,6 +294,8 @@ public class LevelEditorTests : IDisposable {
         Frames(2);
         Assert.Equal(990, Level.getLevelNum());
         Assert.Equal(before, AllEntities().Select(e => (e.getComponent<NameComponent>(NameComponent.Key).getName().String, LayerOf(e), Link(e).X, Link(e).Y)).ToList());
+        Assert.Equal("house1", Level.getTutorialStep().getString("owner", ""));
+        Assert.Equal("bird", Level.getBirdsData().getString("animator", ""));
     }
 
     [Fact]
