@@ -74,10 +74,6 @@ public static class GameContext {
         myEditMode = editMode;
     }
 
-    public static bool isPlaying() {
-        return myPlaying;
-    }
-
     public static void setPlaying(bool playing) {
         myPlaying = playing;
     }
