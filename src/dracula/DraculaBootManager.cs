@@ -28,6 +28,7 @@ namespace dracula
 
         private DraculaMapWindow myMapWindow;
         private string myLevel;
+        private BaseTutorialWindow myTutorial;
 
         private void Start()
         {
@@ -118,6 +119,14 @@ namespace dracula
             GameContext.addObject(window);
             window.myText = step.getString("text", "");
             window.setup(owner);
+            myTutorial = window;
+        }
+
+        /// <summary>The game's own UI over a level, its tutorial step, hides while an editor is open.</summary>
+        public override void showUI(bool show)
+        {
+            if (myTutorial != null && myTutorial.isAlive())
+                myTutorial.setActive(show);
         }
 
         /// <summary>Opens the level editor over the loaded level; key presses reach it while it is open.</summary>

@@ -103,6 +103,7 @@ public class LevelEditorTests : IDisposable {
         Assert.NotNull(myEditor);
         Assert.Same(myEditor, SceneUtil.getEditor());
         Assert.True(GameContext.isEditMode() && LevelEditor.editorWindow.isActive());
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<dracula.ui.FaceTutorialBox>());
         LevelObject played = LevelObject.getLevelObject();
         Level.setLevelNum(990);
         Key(KeyCode.F5);
