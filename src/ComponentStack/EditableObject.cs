@@ -19,7 +19,7 @@ namespace ComponentStack
     /// </summary>
     public class EditableObject : UIWindowBase
     {
-        private static readonly Str myLayoutNid = Str.create("Data/windows/EditableObject");
+        private static readonly Str myLayoutNid = Str.create("Data/Windows/EditableObject");
 
         public NameBar nameBar;
 

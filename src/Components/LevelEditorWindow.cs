@@ -36,7 +36,7 @@ namespace Components
     /// </summary>
     public class LevelEditorWindow : ComponentStackWindow
     {
-        private static readonly Str myLayoutNid = Str.create("Data/windows/LevelEditorWindow");
+        private static readonly Str myLayoutNid = Str.create("Data/Windows/LevelEditorWindow");
         private static readonly Str myNoObjectStr = Str.create("<< Select object >>");
         private static readonly Vector3 myPropertiesPosition = new Vector3(4.6f, 1.2f, 0f);
 
