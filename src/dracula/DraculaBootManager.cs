@@ -161,9 +161,13 @@ namespace dracula
             GameContext.Levels.loadLevelAsync(Str.create("Data/Levels/level" + int.Parse(n).ToString("000")), 0, true, false);
         }
 
+        /// <summary>Plays again the level in place (the one the editor moved to), else the last one played.</summary>
         public override void replayLevel()
         {
-            if (myLevel != null)
+            LevelObject level = LevelObject.getLevelObject();
+            if (level != null)
+                playLevel(level.getLevelNum() + "");
+            else if (myLevel != null)
                 playLevel(myLevel);
         }
     }

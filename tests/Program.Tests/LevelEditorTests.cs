@@ -112,7 +112,7 @@ public class LevelEditorTests : IDisposable {
         Assert.Null(SceneUtil.getLevelEditor());
         Assert.False(GameContext.isEditMode() || LevelEditor.editorWindow.isActive());
         Assert.NotSame(played, LevelObject.getLevelObject());
-        Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
+        Assert.Equal(990, LevelObject.getLevelObject().getLevelNum());
     }
 
     [Fact]
