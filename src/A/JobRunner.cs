@@ -10,10 +10,10 @@ namespace A {
 public class JobRunner {
     private readonly List<RunnerJob> myJobs = new List<RunnerJob>();
 
-    /// <summary>repeat with repeatCount n runs the job n more times, every delay.</summary>
+    /// <summary>repeat with repeatCount n runs the job n times in all, every delay.</summary>
     public RunnerJob invokeLater(float delayMs, ActionCallback cb, string name, bool repeat, int repeatCount) {
         float delay = delayMs / 1000f;
-        var job = new RunnerJob(name, cb, delay, GameTime.E(false) + delay, repeat ? repeatCount : 0);
+        var job = new RunnerJob(name, cb, delay, GameTime.E(false) + delay, repeat ? repeatCount - 1 : 0);
         myJobs.Add(job);
         return job;
     }

@@ -213,6 +213,14 @@ public class MapTests {
         Assert.Null(find<FaceTutorialBox>("FaceTutorialBox"));
         frames(240);
         Assert.Empty(Array.FindAll(house.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_green"));
+
+        // An effect of two circles starts two, 0.8 s apart, and no more.
+        var level = (EELevelObject) LevelObject.getLevelObject();
+        Events.EditablePart worker = level.getEntities(1).Find(e => e.getComponent<Components.AnimationComponent>(Components.AnimationComponent.Key).getAnimator().name == "worker");
+        DraculaUIHelper.addCirclesEffect(worker, SystemStrings.str_red, 2);
+        frames(150);
+        BaseObject view = worker.getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getObject();
+        Assert.Equal(2, Array.FindAll(view.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_red").Length);
     }
 }
 }
