@@ -13,8 +13,8 @@ public static class EntityUtils {
     }
 
     /// <summary>
-    /// A new entity in the same world with copies of the components' plain values, whose view
-    /// is a new object made like the original (same animator, sequence and camera).
+    /// A new entity in the same world with copies of the components' plain values and dots, whose
+    /// view is a new object made like the original (same animator, sequence and camera).
     /// </summary>
     public static EditablePart cloneEntity(EditablePart e) {
         var world = global::A.GameContext.Entities;
@@ -34,6 +34,8 @@ public static class EntityUtils {
             if (component == null) continue;
             var copy = world.A<ComponentType>(component.GetType());
             copy.copyFields(component, false);
+            var dots = component as DotComponent;
+            for (var d = 0; dots != null && d < dots.getDots().size(); d++) ((DotComponent) copy).addDot(dots.getDots().get(d).copy());
             clone.A(copy);
         }
         var link = clone.getComponent<EntityObjectLink>(EntityObjectLink.Key);

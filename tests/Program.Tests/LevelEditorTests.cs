@@ -161,6 +161,9 @@ public class LevelEditorTests : IDisposable {
         Key(KeyCode.LeftControl, KeyCode.V);
         Key(KeyCode.LeftControl, KeyCode.V);
         Assert.Equal(count + 4, AllEntities().Count);
+        Click(Find("house1"));
+        Key(KeyCode.LeftControl, KeyCode.RightArrow);
+        Assert.Equal(3, SelectionSet.GetSingle().getComponent<DotComponent>(DotComponent.Key).getDots().size());
     }
 
     [Fact]

@@ -25,5 +25,11 @@ namespace ni.game.spots
         public bool myIsLocalDot = true;
         public bool myIsVisibleInEditor = true;
         public bool myIsLockMovingInEditor;
+
+        /// <summary>A copy with the same id, for a clone of the dot's entity.</summary>
+        public Dot copy()
+        {
+            return (Dot) MemberwiseClone();
+        }
     }
 }
