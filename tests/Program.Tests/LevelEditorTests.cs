@@ -285,6 +285,8 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal(count, AllEntities().Count);
         Assert.Same(myEditor, SceneUtil.getLevelEditor());
         Assert.True(LevelEditor.editorWindow.isActive());
+        // The editor's reloads start no birds (nor brains).
+        Assert.Null(GameObject.Find("BirdsHolder"));
     }
 
     [Fact]

@@ -42,7 +42,8 @@ namespace ni.game.units
 
         private static void setupLevel(EELevelObject level)
         {
-            if (level == null)
+            // The level editor's reloads (undo, redo, other levels) start no units or birds.
+            if (level == null || GameContext.isEditMode())
             {
                 return;
             }

@@ -49,7 +49,7 @@ namespace ni.game.logic.features
 
         /// <summary>
         /// Runs the actions for the entity, then calls onDone once the feature's duration has
-        /// passed in game time.
+        /// passed.
         /// </summary>
         public void doActions(EditablePart entity, ActionCallback onDone)
         {
