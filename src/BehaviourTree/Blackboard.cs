@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using App.Locking;
 using ni.utils.str;
 
 namespace BehaviourTree {
@@ -15,11 +14,6 @@ public class Blackboard {
 
     public void A(Str key, object value) {
         myValues[key] = value;
-    }
-
-    /// <summary>Stores an action, read back with B and run by RunBlackboardActions.</summary>
-    public void a(Str key, ActionCallback action) {
-        myValues[key] = action;
     }
 }
 }

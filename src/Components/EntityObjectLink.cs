@@ -50,7 +50,6 @@ public class EntityObjectLink : ComponentType {
         I();
     }
 
-    public void setDepth(float d) { Z = d; }
 
     public void SetRotation(float a) { myAngle = a; I(); }
     public void SetRotationY(float a) { myAngleY = a; I(); }

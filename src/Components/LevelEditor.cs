@@ -1554,7 +1554,7 @@ namespace Components
                                     meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
 
                                 Vector3 zero = Vector3.zero;
-                                createdTransform.setDepth(-PositionHelper.getDepth(zero, -0.01f));
+                                createdTransform.Z = -PositionHelper.getDepth(zero, -0.01f);
                                 meshAnimator.removeCollider();
                                 spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
                             }

@@ -17,12 +17,6 @@ namespace LevelLayers
             return ourEditor;
         }
 
-        /// <summary>The same editor as getLevelEditor (the panels' spelling).</summary>
-        public static LevelEditor getEditor()
-        {
-            return ourEditor;
-        }
-
         public static void setLevelEditor(LevelEditor i_editor)
         {
             ourEditor = i_editor;

@@ -101,7 +101,6 @@ public class LevelEditorTests : IDisposable {
     [Fact]
     public void ShortcutOpensEditorOverLevelAndSaveShortcutExitsAndReplays() {
         Assert.NotNull(myEditor);
-        Assert.Same(myEditor, SceneUtil.getEditor());
         Assert.True(GameContext.isEditMode() && LevelEditor.editorWindow.isActive());
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<dracula.ui.FaceTutorialBox>());
         LevelObject played = LevelObject.getLevelObject();

@@ -183,7 +183,7 @@ namespace ni.game.units
                 UnitsManager.setTaskToBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
             }
             // Re-registered on every flight so the arrival callback always targets this bird.
-            bird.getComponent<ActionsComponent>(ActionsComponent.byd).bye.a(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
+            bird.getComponent<ActionsComponent>(ActionsComponent.byd).bye.A(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
             return bird;
         }
     }
