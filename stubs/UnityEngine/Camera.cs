@@ -48,7 +48,6 @@ namespace UnityEngine {
             return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
     }
 
     public class Collider : Component {

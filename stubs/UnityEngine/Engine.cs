@@ -16,7 +16,6 @@ namespace UnityEngine {
     }
 
     public static class Application {
-        public static bool isPlaying => true;
 
         /// <summary>The Assets folder under the working folder.</summary>
         public static string dataPath => Path.Combine(Directory.GetCurrentDirectory(), "Assets");
@@ -84,14 +83,6 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Assertions {
-    /// <summary>As in Unity by default: a failed assertion is logged, not thrown.</summary>
-    public static class Assert {
-        public static void IsTrue(bool condition, string message = null) {
-            if (!condition) Debug.LogError("Assertion failed: " + message);
-        }
-
-        public static void IsNotNull(object value, string message = null) {
-            if (value == null || value is Object o && o == null) Debug.LogError("Assertion failed: value is null. " + message);
-        }
-    }
+    /// <summary>Imported by the game's scripts, which call none of its members.</summary>
+    public static class Assert { }
 }

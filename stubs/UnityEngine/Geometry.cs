@@ -20,7 +20,6 @@ namespace UnityEngine {
 
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
 
         public override string ToString() => "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")";
     }
@@ -32,7 +31,6 @@ namespace UnityEngine {
         public Bounds(Vector3 center, Vector3 size) { this.center = center; myExtents = size * 0.5f; }
 
         public Vector3 size { get => myExtents * 2; set => myExtents = value * 0.5f; }
-        public Vector3 extents { get => myExtents; set => myExtents = value; }
         public Vector3 min => center - myExtents;
         public Vector3 max => center + myExtents;
 
@@ -40,19 +38,6 @@ namespace UnityEngine {
             Vector3 a = min, b = max;
             return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
         }
-
-        public bool Intersects(Bounds o) {
-            Vector3 a = min, b = max, c = o.min, d = o.max;
-            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
-        }
-
-        public void Encapsulate(Vector3 p) { SetMinMax(Min(min, p), Max(max, p)); }
-        public void Encapsulate(Bounds o) { SetMinMax(Min(min, o.min), Max(max, o.max)); }
-
-        public void SetMinMax(Vector3 a, Vector3 b) { myExtents = (b - a) * 0.5f; center = a + myExtents; }
-
-        static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
-        static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
 
         public override string ToString() => "Center: " + center + ", Extents: " + myExtents;
     }

@@ -10,8 +10,6 @@ namespace UnityEngine {
 
         public static bool GetKey(KeyCode key) => ourHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => ourDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => ourUp.Contains(key);
-        public static bool GetMouseButton(int button) => ourMouse[button];
         public static bool GetMouseButtonDown(int button) => ourMouseDown[button];
         public static bool GetMouseButtonUp(int button) => ourMouseUp[button];
 

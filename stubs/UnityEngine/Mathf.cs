@@ -6,7 +6,6 @@ namespace UnityEngine {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float Epsilon = float.Epsilon;
 
         public static float Abs(float v) => Math.Abs(v);
@@ -19,8 +18,6 @@ namespace UnityEngine {
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
-        public static float MoveTowards(float cur, float target, float maxDelta) => Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
         public static float Sign(float v) => v >= 0 ? 1 : -1;
         public static float Sqrt(float v) => (float)Math.Sqrt(v);
         public static float Pow(float v, float p) => (float)Math.Pow(v, p);
@@ -28,19 +25,14 @@ namespace UnityEngine {
         public static float Cos(float v) => (float)Math.Cos(v);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Floor(float v) => (float)Math.Floor(v);
-        public static float Ceil(float v) => (float)Math.Ceiling(v);
         public static float Round(float v) => (float)Math.Round(v, MidpointRounding.ToEven);
-        public static int FloorToInt(float v) => (int)Math.Floor(v);
-        public static int CeilToInt(float v) => (int)Math.Ceiling(v);
         public static int RoundToInt(float v) => (int)Math.Round(v, MidpointRounding.ToEven);
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
         public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
     }
 
     public static class Random {
         static System.Random myRandom = new System.Random();
 
-        public static void InitState(int seed) { myRandom = new System.Random(seed); }
         public static float value => (float)myRandom.NextDouble();
         public static float Range(float min, float max) => min + (max - min) * value;
         /// <summary>Integer in [min, max) as in Unity.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine {
             if (obj != null) obj.destroy();
         }
 
-        public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
         public static T[] FindObjectsOfType<T>() where T : Object {
             var found = new List<T>();

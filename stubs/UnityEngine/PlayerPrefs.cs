@@ -41,10 +41,6 @@ namespace UnityEngine {
         public static void SetString(string key, string value) { set(key, value ?? ""); }
         public static bool HasKey(string key) => values().ContainsKey(key);
 
-        public static void DeleteKey(string key) {
-            if (values().Remove(key)) Save();
-        }
-
         public static void DeleteAll() {
             values().Clear();
             Save();

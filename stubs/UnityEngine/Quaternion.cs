@@ -15,11 +15,6 @@ namespace UnityEngine {
 
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis) {
-            Vector3 n = axis.normalized;
-            return Axis(n.x, n.y, n.z, angle);
-        }
-
         static Quaternion Axis(float ax, float ay, float az, float degrees) {
             float h = degrees * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
             return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(h));
