@@ -5,7 +5,6 @@ using System.Linq;
 using A;
 using Components;
 using ComponentStack;
-using LevelLayers;
 using ni.animation.mesh;
 using ni.game.based;
 using ni.serialization;
@@ -13,6 +12,7 @@ using ni.ui;
 using ni.utils.str;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.Game;
 
 namespace Program.Tests {
 [Collection("Game")]
@@ -20,45 +20,15 @@ public class AnimationEditorTests : IDisposable {
     private static readonly Str Bird = Str.create("bird");
 
     public AnimationEditorTests() {
-        PlayerLoop.Reset();
-        new GameObject("Boot").AddComponent<dracula.DraculaBootManager>();
-        Frames(2);
+        Boot(2);
     }
 
     public void Dispose() {
         PlayerLoop.Reset();
     }
 
-    private static void Frames(int n) {
-        for (int i = 0; i < n; i++) PlayerLoop.RunFrame(1 / 60f);
-    }
-
-    private static void Key(params KeyCode[] keys) {
-        foreach (KeyCode k in keys) Input.SetKeyState(k, true);
-        Frames(1);
-        foreach (KeyCode k in keys) Input.SetKeyState(k, false);
-        Frames(1);
-    }
-
-    private static void ClickAt(float x, float y) {
-        Vector3 s = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
-        Input.mousePosition = new Vector3(s.x, s.y, 0);
-        Frames(1);
-        Input.SetMouseButton(0, true);
-        Frames(1);
-        Input.SetMouseButton(0, false);
-        Frames(1);
-    }
-
     private static void Click(string name) {
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) {
-            if (t.name == name) {
-                Vector3 p = t.GetComponent<Collider>().bounds.center;
-                ClickAt(p.x, p.y);
-                return;
-            }
-        }
-        throw new InvalidOperationException("no " + name);
+        ClickAt((Find<Collider>(name) ?? throw new InvalidOperationException("no " + name)).bounds.center);
     }
 
     private static EditableObject Open() {
@@ -73,7 +43,7 @@ public class AnimationEditorTests : IDisposable {
     /// <summary>Adds the animation "bird" as a part at (x, y), as the Insert key does.</summary>
     private static BaseObject AddBird(EditableObject w, float x, float y) {
         Type(w, "ValueInput", "bird");
-        ClickAt(x, y);
+        ClickAt(new Vector3(x, y));
         Key(KeyCode.Insert);
         List<SequencePart> parts = w.getEditor().GetAnimator().getParts();
         return parts[parts.Count - 1].mySequencePart;
@@ -116,7 +86,7 @@ public class AnimationEditorTests : IDisposable {
         Assert.Equal(new[] { "Main", "bird", "bird0", "bird1" }, e.GetPartNames().ConvertAll(n => n.String));
         Assert.Equal(new Vector3(1, 1, -0.0001f), first.transform.localPosition, new Vector3Near());
 
-        ClickAt(1, 1);
+        ClickAt(new Vector3(1, 1));
         Assert.Same(e.FindPart(Bird), e.GetActivePart());
         Key(KeyCode.RightArrow);
         Key(KeyCode.LeftShift, KeyCode.UpArrow);
@@ -143,7 +113,7 @@ public class AnimationEditorTests : IDisposable {
         Click("AddSequenceButton");
 
         Click("NextButton");
-        ClickAt(1, 1);
+        ClickAt(new Vector3(1, 1));
         Click("InsertKeysButton");
         Assert.Equal(1, KeysAt(idle, 1, Bird));
         Assert.Equal(1, KeysAt(e.GetAnimator().getSequence(Str.create("walk")), 1, Bird));
@@ -158,7 +128,7 @@ public class AnimationEditorTests : IDisposable {
         Click("KeyAllButton");
         Click("NextButton");
         Click("KeyAllButton");
-        ClickAt(1, 1);
+        ClickAt(new Vector3(1, 1));
         Key(KeyCode.LeftShift, KeyCode.RightArrow);
 
         Click("PrevButton");
@@ -194,7 +164,7 @@ public class AnimationEditorTests : IDisposable {
     public void ATechnicalPartDims() {
         EditableObject w = Open();
         BaseObject bird = AddBird(w, 1, 1);
-        ClickAt(1, 1);
+        ClickAt(new Vector3(1, 1));
         Click("TypeButton");
         Assert.Equal(PartTypeEnum.hotzone, bird.PartType);
         Assert.Equal(0.5f, bird.rendererHolder.getHSBA().w);
@@ -208,7 +178,7 @@ public class AnimationEditorTests : IDisposable {
             EditableObject w = Open();
             AddBird(w, 1, 1);
             AddBird(w, -2, -1);
-            ClickAt(-2, -1);
+            ClickAt(new Vector3(-2, -1));
             Click("TypeButton");
             Type(w, "ValueInput", "turn");
             Click("AddCameraSequenceButton");
@@ -294,7 +264,7 @@ public class AnimationEditorTests : IDisposable {
         Click("KeyAllButton");
         Sequence idle = e.GetAnimator().getCurrentSequence();
         KeyFrame stored = idle.myKeyFrames.get(0);
-        ClickAt(1, 1);
+        ClickAt(new Vector3(1, 1));
         Key(KeyCode.RightArrow);
 
         Click("NextButton");

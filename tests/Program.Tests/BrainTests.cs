@@ -17,6 +17,7 @@ using ni.serialization;
 using ni.utils.str;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.Game;
 
 namespace Program.Tests {
 [Collection("Game")]
@@ -24,22 +25,20 @@ public class BrainTests {
     private const NodeStatus OK = NodeStatus.A, FAIL = NodeStatus.a, RUN = NodeStatus.B;
 
     public BrainTests() {
-        PlayerLoop.Reset();
-        new GameObject("Boot").AddComponent<dracula.DraculaBootManager>();
-        PlayerLoop.RunFrame(1 / 60f);
+        Boot(1);
         GameTime.setEnabled(true);
     }
 
     private static bool runUntil(Func<bool> done, float seconds = 10f) {
         for (int i = 0; i < seconds * 60; i++) {
             if (done()) return true;
-            PlayerLoop.RunFrame(1 / 60f);
+            Frames(1);
         }
         return done();
     }
 
     private static Vector2 pos(EditablePart e) {
-        return e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getPosition();
+        return Link(e).getPosition();
     }
 
     private static EditablePart unit(string role = null) {
@@ -70,14 +69,14 @@ public class BrainTests {
     public void ClickedObjectSendsTheWorkerThereAndBackToItsBaseToPark() {
         GameContext.getBoot().playLevel("1");
         EELevelObject level = null;
-        Assert.True(runUntil(() => (level = LevelObject.getLevelObject() as EELevelObject) != null));
+        Assert.True(runUntil(() => (level = Level) != null));
         EditablePart worker = level.getEntities(1).Find(e => e.getComponent<WorkerComponent>(WorkerComponent.ccl) != null);
         EditablePart tree = level.getEntities(1)[0];
         Vector2 basePos = new Vector2(-3, -0.8f), treePos = pos(tree);
         Assert.True(runUntil(() => Vector2.Distance(pos(worker), basePos) < 0.01f), "goes to its base first");
-        PlayerLoop.RunFrame(1 / 60f);
+        Frames(1);
 
-        tree.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().onLBClick();
+        View(tree).onLBClick();
         Assert.True(UnitWorkQueue.isThereWork(SystemStrings.str_worker));
         Assert.True(runUntil(() => Vector2.Distance(pos(worker), treePos) < 0.01f), "walks to the work");
         MeshAnimator animator = worker.getComponent<AnimationComponent>(AnimationComponent.Key).getAnimator();
@@ -90,7 +89,7 @@ public class BrainTests {
         Assert.True(Vector2.Distance(pos(worker), basePos) < 0.01f, "stays parked with no work");
         Assert.False(worker.getComponent<PathComponent>(PathComponent.cae).caf);
 
-        tree.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().onLBClick();
+        View(tree).onLBClick();
         GameContext.Levels.unloadLevel();
         Assert.False(UnitWorkQueue.isThereWork(SystemStrings.str_worker));
     }
@@ -243,7 +242,7 @@ public class BrainTests {
 
         ActorWorkFeature feature = work(role, "bagResult");
         EditablePart target = unit();
-        target.getComponent<EntityObjectLink>(EntityObjectLink.Key).setPosition(new Vector3(4, 2, 0));
+        Link(target).setPosition(new Vector3(4, 2, 0));
         feature.queueWork(target);
         feature.queueWork(target);
         Assert.Equal(OK, new IfThereIsWorkNode().Evaluate(w1, r1));

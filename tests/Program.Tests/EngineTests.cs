@@ -4,7 +4,6 @@ using System.Reflection;
 using A;
 using BehaviourTree;
 using Components;
-using dracula;
 using Events;
 using LevelLayers;
 using ni.animation.mesh;
@@ -12,6 +11,7 @@ using ni.game.based;
 using ni.utils.str;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.Game;
 
 namespace Program.Tests {
 /// <summary>The entity engine as the boot joins it: its factory, pools, families and the seven systems, run over frames.</summary>
@@ -20,9 +20,7 @@ public class EngineTests : IDisposable {
     private readonly EntityFactory E;
 
     public EngineTests() {
-        PlayerLoop.Reset();
-        new GameObject("Boot").AddComponent<DraculaBootManager>();
-        PlayerLoop.RunFrame(1 / 60f);
+        Boot(1);
         E = GameContext.Entities;
     }
 
@@ -30,10 +28,6 @@ public class EngineTests : IDisposable {
         LevelManager.InLevel = false;
         GameTime.setEnabled(true);
         PlayerLoop.Reset();
-    }
-
-    private static void Frames(int n) {
-        for (var i = 0; i < n; i++) PlayerLoop.RunFrame(1 / 60f);
     }
 
     private T C<T>() where T : ComponentType { return E.A<T>(typeof(T)); }

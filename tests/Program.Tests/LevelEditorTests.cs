@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using A;
 using Components;
 using Events;
@@ -15,6 +14,7 @@ using ni.ui;
 using ni.utils.str;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.Game;
 
 namespace Program.Tests {
 [Collection("Game")]
@@ -23,15 +23,8 @@ public class LevelEditorTests : IDisposable {
     private LevelEditor myEditor;
 
     public LevelEditorTests() {
-        PlayerLoop.Reset();
-        // The editor registers its shortcuts once a process; each test has a new context.
-        typeof(LevelEditor).GetField("shortcutsRegistered", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        LevelEditor.editorWindow = null;
-        SceneUtil.onEditorClosed();
-        foreach (string stack in new[] { "undoStack", "redoStack" })
-            ((List<int>) typeof(LevelEditor).GetField(stack, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        new GameObject("Boot").AddComponent<dracula.DraculaBootManager>();
-        Frames(2);
+        ResetLevelEditor();
+        Boot(2);
         GameContext.getBoot().playLevel("1");
         Frames(3);
         Key(KeyCode.F2);
@@ -44,31 +37,12 @@ public class LevelEditorTests : IDisposable {
         PlayerLoop.Reset();
     }
 
-    private static EELevelObject Level => (EELevelObject) LevelObject.getLevelObject();
-
-    private static void Frames(int n) {
-        for (int i = 0; i < n; i++) PlayerLoop.RunFrame(1 / 60f);
-    }
-
-    private static void Key(params KeyCode[] keys) {
-        foreach (KeyCode k in keys) Input.SetKeyState(k, true);
-        Frames(1);
-        foreach (KeyCode k in keys) Input.SetKeyState(k, false);
-        Frames(1);
-    }
-
-    private static void Mouse(Vector3 world) {
-        Vector3 s = Camera.main.WorldToScreenPoint(world);
-        Input.mousePosition = new Vector3(s.x, s.y, 0);
-        Frames(1);
-    }
-
     private static void Drag(Vector3 from, Vector3 by, params KeyCode[] held) {
         foreach (KeyCode k in held) Input.SetKeyState(k, true);
-        Mouse(from);
+        AimAt(from);
         Input.SetMouseButton(0, true);
         Frames(1);
-        Mouse(from + by);
+        AimAt(from + by);
         Input.SetMouseButton(0, false);
         Frames(1);
         foreach (KeyCode k in held) Input.SetKeyState(k, false);
@@ -76,14 +50,6 @@ public class LevelEditorTests : IDisposable {
 
     private static void Click(EditablePart e, params KeyCode[] held) {
         Drag(View(e).transform.position, Vector3.zero, held);
-    }
-
-    private static BaseObject View(EntityBase e) {
-        return e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject();
-    }
-
-    private static EntityObjectLink Link(EntityBase e) {
-        return e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
     }
 
     private static EditablePart Find(string name, int nth = 0) {

@@ -11,7 +11,7 @@ using ni.serialization;
 using ni.ui;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
+using static Program.Tests.Game;
 
 namespace Program.Tests {
 [Collection("Game")]
@@ -20,96 +20,79 @@ public class MapTests {
 
     /// <summary>A fresh boot with the given levels passed (3 stars each), run until the map is up.</summary>
     static void boot(int passed, bool extraMode = false) {
-        PlayerLoop.Reset();
         PlayerPrefs.DeleteAll();
         for (int i = 1; i <= passed; i++) PlayerPrefs.SetInt(Profile + "_STARS_LEVEL_" + i, 3);
         if (extraMode) PlayerPrefs.SetInt(Profile + "_EXTRA_MODE", 1);
-        new GameObject("Boot").AddComponent<dracula.DraculaBootManager>();
-        frames(5);
+        Boot(5);
     }
 
-    static void frames(int n) {
-        for (int i = 0; i < n; i++) PlayerLoop.RunFrame(1 / 60f);
-    }
-
-    static T find<T>(string name) where T : Component {
-        foreach (T c in Object.FindObjectsOfType<T>()) if (c.name == name && c.gameObject.activeInHierarchy) return c;
-        return null;
-    }
-
-    static void hover(BaseObject o) {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(o.getHoverCollider().bounds.center);
-        frames(1);
-    }
+    static void hover(BaseObject o) => AimAt(o.getHoverCollider().bounds.center);
 
     static void click(BaseObject o) {
-        hover(o);
-        Input.SetMouseButton(0, true);
-        frames(1);
-        Input.SetMouseButton(0, false);
-        frames(2);
+        ClickAt(o.getHoverCollider().bounds.center);
+        Frames(1);
     }
 
     static float tutorialVar() => GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).getValue();
 
-    static void closeTutorial() => click(find<DraculaTutorialWindow>("DraculaTutorialWindow"));
+    static void closeTutorial() => click(Find<DraculaTutorialWindow>("DraculaTutorialWindow"));
 
     static bool hasMesh(MeshAnimatorObject o, string mesh) => o.myMeshAnimator != null && o.myMeshAnimator.name == mesh;
 
     [Fact]
     public void MapShowsSavedProgressStarsAndLockedLevels() {
         boot(1);
-        Assert.Equal("Passed 1 of 3", find<TextObjectTMP>("InfoText").getText());
-        var b1 = find<NIButtonMesh>("PlayLevelButton1");
+        Assert.Equal("Passed 1 of 3", Find<TextObjectTMP>("InfoText").getText());
+        var b1 = Find<NIButtonMesh>("PlayLevelButton1");
         Assert.Equal(3, b1.getChildByName<MeshAnimatorObject>("starsIcon").myMeshAnimator.getFrame());
-        Assert.True(hasMesh(find<NIButtonMesh>("PlayLevelButton2"), "mapico2"));
-        Assert.Null(find<TextObjectTMP>("PlayLevelText2"));
-        var b3 = find<NIButtonMesh>("PlayLevelButton3");
+        Assert.True(hasMesh(Find<NIButtonMesh>("PlayLevelButton2"), "mapico2"));
+        Assert.Null(Find<TextObjectTMP>("PlayLevelText2"));
+        var b3 = Find<NIButtonMesh>("PlayLevelButton3");
         Assert.True(hasMesh(b3, "mapico1"));
         Assert.False(b3.getChildByName<MeshAnimatorObject>("starsIcon").gameObject.activeSelf);
         closeTutorial();
         click(b3);
-        frames(2);
-        Assert.NotNull(find<DraculaMapWindow>("DraculaMapWindow"));
+        Frames(2);
+        Assert.NotNull(Find<DraculaMapWindow>("DraculaMapWindow"));
     }
 
     [Fact]
     public void HoveringALevelButtonShowsItsPopupAndLeavingHidesIt() {
         boot(0);
         closeTutorial();
-        hover(find<NIButtonMesh>("PlayLevelButton1"));
-        var popup = find<MapInfoPopup>("MapInfoPopup");
+        hover(Find<NIButtonMesh>("PlayLevelButton1"));
+        var popup = Find<MapInfoPopup>("MapInfoPopup");
         Assert.Equal("Level 1", popup.getChildByName<TextObjectTMP>("PopupText").getText());
-        hover(find<NIButtonMesh>("PlayButton"));
+        hover(Find<NIButtonMesh>("PlayButton"));
         Assert.False(popup.isActive());
     }
 
     [Fact]
     public void BonusButtonsFollowTheProgressThresholds() {
         boot(30, true);
-        Assert.Equal("Passed 30 of 52", find<TextObjectTMP>("InfoText").getText());
-        Assert.True(hasMesh(find<NIButtonMesh>("BonusButton0"), "ointmenticolarge"));
-        Assert.True(hasMesh(find<NIButtonMesh>("BonusButton1"), "impermeabilitypowdericolarge"));
-        Assert.True(hasMesh(find<NIButtonMesh>("BonusButton2"), "defiicons"));
-        Assert.Null(find<TextObjectTMP>("ResourceCount"));
+        Assert.Equal("Passed 30 of 52", Find<TextObjectTMP>("InfoText").getText());
+        Assert.True(hasMesh(Find<NIButtonMesh>("BonusButton0"), "ointmenticolarge"));
+        Assert.True(hasMesh(Find<NIButtonMesh>("BonusButton1"), "impermeabilitypowdericolarge"));
+        Assert.True(hasMesh(Find<NIButtonMesh>("BonusButton2"), "defiicons"));
+        Assert.Null(Find<TextObjectTMP>("ResourceCount"));
 
         boot(49, true);
-        Assert.Null(find<MeshAnimatorObject>("BonusBack0"));
-        Assert.True(hasMesh(find<NIButtonMesh>("BonusButton7"), "youthpotionicolarge"));
-        Assert.Equal("x3", find<TextObjectTMP>("ResourceCount").getText());
+        Assert.Null(Find<MeshAnimatorObject>("BonusBack0"));
+        Assert.True(hasMesh(Find<NIButtonMesh>("BonusButton7"), "youthpotionicolarge"));
+        Assert.Equal("x3", Find<TextObjectTMP>("ResourceCount").getText());
 
         boot(50, true);
-        Assert.Null(find<MeshAnimatorObject>("BonusBack7"));
+        Assert.Null(Find<MeshAnimatorObject>("BonusBack7"));
     }
 
     [Fact]
     public void PlayLoadsTheFirstUnpassedLevelWithEntitiesOnLayers() {
         boot(1);
         closeTutorial();
-        click(find<NIButtonMesh>("PlayButton"));
-        EELevelObject level = (EELevelObject) LevelObject.getLevelObject();
+        click(Find<NIButtonMesh>("PlayButton"));
+        EELevelObject level = Level;
         Assert.Equal(2, level.getLevelNum());
-        Assert.Null(find<DraculaMapWindow>("DraculaMapWindow"));
+        Assert.Null(Find<DraculaMapWindow>("DraculaMapWindow"));
         Assert.Equal("house", level.getChildByName<BaseObject>("Layer0").transform.GetChild(0).name);
         Assert.Equal(1, level.getChildByName<BaseObject>("Layer2").transform.childCount);
         Assert.Single(level.getEntities(1));
@@ -119,7 +102,7 @@ public class MapTests {
     public void ALevelButtonStartsTheFirstUnpassedLevel() {
         boot(1);
         closeTutorial();
-        click(find<NIButtonMesh>("PlayLevelButton1"));
+        click(Find<NIButtonMesh>("PlayLevelButton1"));
         Assert.Equal(2, LevelObject.getLevelObject().getLevelNum());
     }
 
@@ -128,12 +111,12 @@ public class MapTests {
         boot(0);
         int loads = 0;
         GameContext.EventBus.registerListener<LevelLoadedEvent>(e => loads++);
-        var play = find<NIButtonMesh>("PlayButton");
-        var level1 = find<NIButtonMesh>("PlayLevelButton1");
+        var play = Find<NIButtonMesh>("PlayButton");
+        var level1 = Find<NIButtonMesh>("PlayLevelButton1");
         level1.onLBClick();
         level1.onLBClick();
         play.onLBClick();
-        frames(3);
+        Frames(3);
         Assert.Equal(1, loads);
     }
 
@@ -147,7 +130,7 @@ public class MapTests {
             boot(55);
             Console.SetOut(log);
             closeTutorial();
-            click(find<NIButtonMesh>("PlayButton"));
+            click(Find<NIButtonMesh>("PlayButton"));
         } finally {
             Console.SetOut(console);
             rules.SetValue(null, null);
@@ -158,68 +141,68 @@ public class MapTests {
     [Fact]
     public void ATutorialStepShowsItsBoxSizedToItsTextAndClosesOnClick() {
         boot(0);
-        var box = find<DraculaTutorialWindow>("DraculaTutorialWindow");
+        var box = Find<DraculaTutorialWindow>("DraculaTutorialWindow");
         var text = box.getChildByName<TextObjectTMP>("TutorialText");
         Assert.Equal("Press Play to\nstart a level", text.getText());
         Assert.Equal(Mathf.Max(text.getTextWidth() - 0.75f, 3.5f) + 1f, box.getChildByName<Multiline>("TooltipBack").getWindowWidth(), 3);
-        Assert.Equal(find<NIButtonMesh>("PlayButton").transform.position.x, box.transform.position.x);
+        Assert.Equal(Find<NIButtonMesh>("PlayButton").transform.position.x, box.transform.position.x);
         Assert.Equal(1f, tutorialVar());
         closeTutorial();
-        Assert.Null(find<DraculaTutorialWindow>("DraculaTutorialWindow"));
+        Assert.Null(Find<DraculaTutorialWindow>("DraculaTutorialWindow"));
         Assert.Equal(0f, tutorialVar());
     }
 
     [Fact]
     public void MapPopupsStayHiddenWhileATutorialIsActive() {
         boot(30, true);
-        hover(find<NIButtonMesh>("PlayLevelButton1"));
-        Assert.Null(find<MapInfoPopup>("MapInfoPopup"));
+        hover(Find<NIButtonMesh>("PlayLevelButton1"));
+        Assert.Null(Find<MapInfoPopup>("MapInfoPopup"));
         closeTutorial();
-        hover(find<NIButtonMesh>("PlayLevelButton1"));
-        Assert.NotNull(find<MapInfoPopup>("MapInfoPopup"));
+        hover(Find<NIButtonMesh>("PlayLevelButton1"));
+        Assert.NotNull(Find<MapInfoPopup>("MapInfoPopup"));
 
         GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).setValue(1f);
-        Assert.Null(find<MapInfoPopup>("MapInfoPopup"));
-        hover(find<NIButtonMesh>("BonusButton0"));
-        Assert.Null(find<BonusButtonInfoPopup>("BonusButtonInfoPopup"));
+        Assert.Null(Find<MapInfoPopup>("MapInfoPopup"));
+        hover(Find<NIButtonMesh>("BonusButton0"));
+        Assert.Null(Find<BonusButtonInfoPopup>("BonusButtonInfoPopup"));
 
         GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).setValue(0f);
-        hover(find<NIButtonMesh>("PlayButton"));
-        hover(find<NIButtonMesh>("BonusButton0"));
-        Assert.Equal("Ointment", find<BonusButtonInfoPopup>("BonusButtonInfoPopup").getChildByName<TextObjectTMP>("PopupText").getText());
+        hover(Find<NIButtonMesh>("PlayButton"));
+        hover(Find<NIButtonMesh>("BonusButton0"));
+        Assert.Equal("Ointment", Find<BonusButtonInfoPopup>("BonusButtonInfoPopup").getChildByName<TextObjectTMP>("PopupText").getText());
     }
 
     [Fact]
     public void TheOptionsButtonOpensTheOptionsWindow() {
         boot(0);
-        click(find<NIButtonMesh>("OptionsButton"));
-        var options = find<DraculaOptionsWindow>("DraculaOptionsWindow");
+        click(Find<NIButtonMesh>("OptionsButton"));
+        var options = Find<DraculaOptionsWindow>("DraculaOptionsWindow");
         Assert.NotNull(options);
         click(options.getChildByName<NIButton>("CloseButton"));
-        Assert.Null(find<DraculaOptionsWindow>("DraculaOptionsWindow"));
+        Assert.Null(Find<DraculaOptionsWindow>("DraculaOptionsWindow"));
     }
 
     [Fact]
     public void TheCirclesEffectRunsOnTheHighlightedEntityAndStopsOnClick() {
         boot(0);
         closeTutorial();
-        click(find<NIButtonMesh>("PlayButton"));
+        click(Find<NIButtonMesh>("PlayButton"));
         BaseObject house = LevelObject.getLevelObject().getChildByName<BaseObject>("house");
-        frames(60);
+        Frames(60);
         Assert.Equal(2, house.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>().Length - 1);
-        var face = find<FaceTutorialBox>("FaceTutorialBox");
+        var face = Find<FaceTutorialBox>("FaceTutorialBox");
         Assert.Equal("Workers live here", face.getChildByName<TextObjectTMP>("PopupText").getText());
         click(face);
-        Assert.Null(find<FaceTutorialBox>("FaceTutorialBox"));
-        frames(240);
+        Assert.Null(Find<FaceTutorialBox>("FaceTutorialBox"));
+        Frames(240);
         Assert.Empty(Array.FindAll(house.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_green"));
 
         // An effect of two circles starts two, 0.8 s apart, and no more.
-        var level = (EELevelObject) LevelObject.getLevelObject();
+        var level = Level;
         Events.EditablePart worker = level.getEntities(1).Find(e => e.getComponent<Components.AnimationComponent>(Components.AnimationComponent.Key).getAnimator().name == "worker");
         DraculaUIHelper.addCirclesEffect(worker, SystemStrings.str_red, 2);
-        frames(150);
-        BaseObject view = worker.getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getObject();
+        Frames(150);
+        BaseObject view = View(worker);
         Assert.Equal(2, Array.FindAll(view.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_red").Length);
     }
 }

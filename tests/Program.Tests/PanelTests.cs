@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using A;
 using Components;
 using ControlFlowNodes;
-using dracula;
 using Events;
 using LevelLayers;
 using ni.game.based;
@@ -17,35 +15,30 @@ using ni.utils.str;
 using UnityEngine;
 using Widgets;
 using Xunit;
+using static Program.Tests.Game;
 
 namespace Program.Tests {
 [Collection("Game")]
 public class PanelTests {
-    static void frames(int n) { for (int i = 0; i < n; i++) PlayerLoop.RunFrame(1 / 60f); }
-
     /// <summary>Boots, plays level 1 and opens the editor by its boot action, with layer 0 unfrozen.</summary>
     static LevelEditor openEditor(bool clearPrefs = true) {
-        PlayerLoop.Reset();
         if (clearPrefs) PlayerPrefs.DeleteAll();
-        LevelEditor.editorWindow = null;
+        ResetLevelEditor();
         GameTime.setEnabled(true);
         LevelObject.setLevelObject(null);
         LayerManager.SetActiveLayer(0, false);
-        typeof(LevelEditor).GetField("shortcutsRegistered", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        new GameObject("Boot").AddComponent<DraculaBootManager>();
-        frames(3);
+        Boot(3);
         GameContext.getBoot().playLevel("1");
-        frames(3);
+        Frames(3);
         Assert.True(GameContext.Shortcuts.runAction(Str.create("editor.open")));
-        frames(2);
+        Frames(2);
         if (LayerManager.IsLayerFrozen(0)) find<NICheckbox>("FreezeLayerCheckbox").onLBClick();
         return SceneUtil.getLevelEditor();
     }
 
     static T find<T>(string name) where T : Component => LevelEditor.editorWindow.getChildByName<T>(name);
-    static EELevelObject level => (EELevelObject) LevelObject.getLevelObject();
-    static EditablePart entity(int layer, string name) => level.getEntities(layer).First(e => e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().name == name);
-    static void click(EditablePart e) => e.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().onLBClick();
+    static EditablePart entity(int layer, string name) => Level.getEntities(layer).First(e => View(e).name == name);
+    static void click(EditablePart e) => View(e).onLBClick();
 
     /// <summary>The shown panels, top to bottom, with their y.</summary>
     static string stack() => string.Join(" ", find<BaseObject>("Properties").GetComponentsInChildren<FoldableComponent>()
@@ -122,8 +115,8 @@ public class PanelTests {
         click(house);
         find<NIButton>("LayerSpinControl_Up").onLBClick();
         Assert.Equal(1, house.getComponent<LayerData>(LayerData.Key).myLayerIndex);
-        Assert.Contains(house, level.getEntities(1));
-        Assert.DoesNotContain(house, level.getEntities(0));
+        Assert.Contains(house, Level.getEntities(1));
+        Assert.DoesNotContain(house, Level.getEntities(0));
         Assert.Equal(1, LayerManager.GetActiveLayer());
     }
 
@@ -244,7 +237,7 @@ public class PanelTests {
         EditablePart house = entity(0, "house");
         house.getComponent<LabelData>(LabelData.Key).setScaleX(2f);
         var saved = new JsonSerializer();
-        level.serialize(saved);
+        Level.serialize(saved);
         JsonSerializer item = saved.getArray("entities").getItem(0);
         Assert.Equal(2f, item.getFloat("lx", 0f));
         JsonSerializer.Array dots = item.getArray("dots");
