@@ -14,21 +14,19 @@ using UnityEngine;
 namespace ni.game.based
 {
     /// <summary>
-    /// Level object with entities by layer, spot entities and the spot graph. Entities later in a
+    /// Level object with entities by layer and its spot entities. Entities later in a
     /// layer list and on higher layers are drawn in front (smaller Z).
     /// </summary>
     public class EELevelObject : LevelObject
     {
         private const float LAYER_DEPTH = 10f;
         private const float ORDER_DEPTH = 0.01f;
-        private const float SPOT_LINK_DISTANCE = 6f;
 
         private static readonly List<Str> ourSpotTypeNames = new List<Str> { Str.create("point"), Str.create("base") };
         private static readonly string[] ourUnitKeys = { "role", "brain", "workerBase", "workerDot", "highlight" };
 
         private List<EditablePart>[] myLayers;
         private readonly DotList<EntityBase> mySpots = new DotList<EntityBase>(16);
-        private readonly List<List<int>> mySpotLinks = new List<List<int>>();
         private readonly Dictionary<EntityBase, JsonSerializer> myEntityData = new Dictionary<EntityBase, JsonSerializer>();
         private BaseObject[] myLayerObjects;
         private JsonSerializer myTutorialStep;
@@ -244,8 +242,7 @@ namespace ni.game.based
         }
 
         /// <summary>
-        /// Collects the spot entities of all layers and links every two spots that are closer
-        /// than the link distance.
+        /// Collects the spot entities of all layers again.
         /// </summary>
         public void buildGraph()
         {
@@ -254,16 +251,6 @@ namespace ni.game.based
                 foreach (EditablePart e in list)
                     if (e.getComponent<ButtonComponent>(ButtonComponent.Key) != null)
                         mySpots.put(e);
-
-            mySpotLinks.Clear();
-            for (int i = 0; i < mySpots.size(); i++)
-            {
-                List<int> links = new List<int>();
-                for (int j = 0; j < mySpots.size(); j++)
-                    if (j != i && Vector3.Distance(spotPosition(i), spotPosition(j)) < SPOT_LINK_DISTANCE)
-                        links.Add(j);
-                mySpotLinks.Add(links);
-            }
         }
 
         public static List<Str> getSpotTypeNames()
