@@ -9,12 +9,10 @@ namespace LevelLayers {
 /// A family: the component indices it requires and the world's entities that have them all.
 /// </summary>
 public class m {
-    internal readonly int index;
     internal readonly Bits bits;
     internal readonly DotList<EntityBase> entities = new DotList<EntityBase>(16);
 
-    internal m(int index, Bits bits) {
-        this.index = index;
+    internal m(Bits bits) {
         this.bits = bits;
     }
 }
@@ -88,7 +86,7 @@ public abstract class n {
             var bits = myFamilies[i].bits;
             if (bits.containsAll(filter.bits) && filter.bits.containsAll(bits)) return myFamilies[i].entities;
         }
-        var family = new m(myFamilies.Count, filter.bits);
+        var family = new m(filter.bits);
         myFamilies.Add(family);
         for (var i = 0; i < myEntities.size(); i++) {
             changed(myEntities.get(i));
@@ -121,8 +119,6 @@ public abstract class n {
     }
 
     public ComponentRegistry getSystems() { return mySystems; }
-
-    public DotList<EntityBase> getEntities() { return myEntities; }
 }
 
 /// <summary>
