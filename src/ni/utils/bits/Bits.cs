@@ -23,10 +23,6 @@ public class Bits {
         if (word < myWords.Length) myWords[word] &= ~(1UL << (index & 63));
     }
 
-    public void clear() {
-        Array.Clear(myWords, 0, myWords.Length);
-    }
-
     /// <summary>True when every bit set in other is set here.</summary>
     public bool containsAll(Bits other) {
         for (int i = 0; i < other.myWords.Length; i++) {
