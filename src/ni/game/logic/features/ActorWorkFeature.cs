@@ -54,7 +54,7 @@ namespace ni.game.logic.features
         {
             foreach (Str role in myRoles.Keys)
             {
-                UnitWorkQueue.addWork(new Work(this, role, target, DotComponent.getDotPosition(target, myDot)));
+                UnitWorkQueue.addWork(new Work(this, role, DotComponent.getDotPosition(target, myDot)));
             }
         }
     }

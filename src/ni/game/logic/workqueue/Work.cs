@@ -1,11 +1,10 @@
-using Events;
 using ni.game.logic.features;
 using ni.utils.str;
 using UnityEngine;
 namespace ni.game.logic.workqueue
 {
     /// <summary>
-    /// One piece of work for one role: the object to work on and the spot to stand at.
+    /// One piece of work for one role: its feature and the spot to stand at.
     /// </summary>
     public class Work
     {
@@ -13,15 +12,12 @@ namespace ni.game.logic.workqueue
 
         public readonly Str myRole;
 
-        public readonly EditablePart myTarget;
-
         public readonly Vector3 mySpot;
 
-        public Work(ActorWorkFeature feature, Str role, EditablePart target, Vector3 spot)
+        public Work(ActorWorkFeature feature, Str role, Vector3 spot)
         {
             myActorWorkFeature = feature;
             myRole = role;
-            myTarget = target;
             mySpot = spot;
         }
 
