@@ -117,11 +117,7 @@ namespace ni.game.units
             {
                 movement.cao = () => UnitSpeed;
             }
-            w link = e.getComponent<w>(w.ccu);
-            if (link == null)
-            {
-                link = e.getComponent<w>(GameContext.Entities.A<w>(typeof(w)));
-            }
+            w link = e.getComponent<w>(GameContext.Entities.A<w>(typeof(w)));
             Actor actor = BaseObject.createObject<Actor>(null, true);
             actor.name = "brain";
             ActionsComponent actions = e.getComponent<ActionsComponent>(ActionsComponent.byd);
