@@ -53,7 +53,7 @@ namespace Components
         {
             if (! ourGlobalDots.ContainsKey(i_dot.myId))
             {
-                ourGlobalDots[i_dot.myId] = new Dot { myId = i_dot.myId, myData = i_dot.myData, myIsLocalDot = false };
+                ourGlobalDots[i_dot.myId] = new Dot { myId = i_dot.myId, myIsLocalDot = false };
                 updateGlobalDot(i_dot);
             }
         }
