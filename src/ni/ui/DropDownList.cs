@@ -36,11 +36,9 @@ namespace ni.ui
             for (int i = 0; i < items.Count; i++)
             {
                 int index = i;
-                NIButton button = create<NIButton>(name + "_Item" + i);
-                addChild(button, new Vector3(0f, -(i + 1) * ItemHeight, -0.01f));
+                NIButton button = createChild<NIButton>(name + "_Item" + i, new Vector3(0f, -(i + 1) * ItemHeight, -0.01f));
                 button.setSize(ItemWidth, ItemHeight);
                 button.addCollider(null);
-                button.notifyCreated();
                 TextObjectTMP.getOrCreate(button, "Label").setTextAsIs(items[i].String);
                 button.addListener(b =>
                 {

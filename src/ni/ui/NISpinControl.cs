@@ -28,11 +28,9 @@ namespace ni.ui
             {
                 if (b.name.EndsWith(suffix)) return b;
             }
-            NIButton button = create<NIButton>(name + "_" + suffix);
-            addChild(button, new Vector3(x, 0f, -0.01f));
+            NIButton button = createChild<NIButton>(name + "_" + suffix, new Vector3(x, 0f, -0.01f));
             button.setSize(0.3f, 0.3f);
             button.addCollider(null);
-            button.notifyCreated();
             return button;
         }
 

@@ -71,6 +71,15 @@ namespace ni.game.based
             return (BaseObject) new GameObject(i_name).AddComponent(i_type);
         }
 
+        /// <summary>A new child named i_name at the local position pos, its onCreated run.</summary>
+        internal T createChild<T>(string i_name, Vector3 pos) where T : BaseObject
+        {
+            T child = create<T>(i_name);
+            addChild(child, pos);
+            child.notifyCreated();
+            return child;
+        }
+
         internal void notifyCreated()
         {
             onCreated();

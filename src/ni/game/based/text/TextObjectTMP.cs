@@ -56,9 +56,7 @@ namespace ni.game.based.text
             TextObjectTMP text = t != null ? t.GetComponent<TextObjectTMP>() : null;
             if (text == null)
             {
-                text = create<TextObjectTMP>(i_name);
-                owner.addChild(text, new Vector3(0f, 0f, -0.01f));
-                text.notifyCreated();
+                text = owner.createChild<TextObjectTMP>(i_name, new Vector3(0f, 0f, -0.01f));
             }
             return text;
         }
