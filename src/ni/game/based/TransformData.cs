@@ -2,11 +2,10 @@ using UnityEngine;
 
 namespace ni.game.based
 {
-    /// <summary>Transform settings of a BaseObject: 2D scale and a custom z offset for drawing order.</summary>
+    /// <summary>Transform settings of a BaseObject: 2D scale, and a custom z offset that only orders drawing (nothing is drawn).</summary>
     public class TransformData
     {
         private readonly Transform myTransform;
-        private int myZOffset;
 
         public bool useCustomZOffset;
 
@@ -23,12 +22,6 @@ namespace ni.game.based
 
         public void setZOffset(int z)
         {
-            myZOffset = z;
-        }
-
-        public int getZOffset()
-        {
-            return useCustomZOffset ? myZOffset : 0;
         }
     }
 }
