@@ -13,7 +13,6 @@ namespace ni.game.based.ui
         private bool myHasBaseSize;
         private float myBaseWidth;
         private float myBaseHeight;
-        private float myWidth;
 
         public void setPartWidth(int part, float w)
         {
@@ -33,16 +32,16 @@ namespace ni.game.based.ui
                 myBaseWidth = getLocalSize().x;
                 myBaseHeight = getLocalSize().y;
             }
-            myWidth = myBaseWidth;
+            float width = myBaseWidth;
             float height = myBaseHeight;
-            foreach (float w in myPartWidths.Values) myWidth += w;
+            foreach (float w in myPartWidths.Values) width += w;
             foreach (float h in myPartHeights.Values) height += h;
-            setSize(myWidth, height);
+            setSize(width, height);
         }
 
         public float getWindowWidth()
         {
-            return myHasBaseSize ? myWidth : getLocalSize().x;
+            return getLocalSize().x;
         }
     }
 }
