@@ -24,8 +24,6 @@ namespace ni.game.based
         public PartTypeEnum PartType = PartTypeEnum.normal;
         public bool Visible = true;
 
-        protected BaseObject myCalcVars;
-
         private TransformData myTransformData;
         private BoxCollider myCollider;
         private Vector2 mySize;
@@ -69,6 +67,15 @@ namespace ni.game.based
         internal static BaseObject create(Type i_type, string i_name)
         {
             return (BaseObject) new GameObject(i_name).AddComponent(i_type);
+        }
+
+        /// <summary>A new child named i_name at the local position pos, its onCreated run.</summary>
+        internal T createChild<T>(string i_name, Vector3 pos) where T : BaseObject
+        {
+            T child = create<T>(i_name);
+            addChild(child, pos);
+            child.notifyCreated();
+            return child;
         }
 
         internal void notifyCreated()
@@ -273,9 +280,9 @@ namespace ni.game.based
             return t != PartTypeEnum.normal;
         }
 
+        /// <summary>Stand-in: the object whose variables the gizmos show; gizmos are drawing, and nothing is drawn.</summary>
         public void setCalcVars(BaseObject vars)
         {
-            myCalcVars = vars;
         }
 
         /// <summary>Stand-in: gizmos are drawing, and nothing is drawn.</summary>
