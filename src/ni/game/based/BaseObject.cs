@@ -24,6 +24,8 @@ namespace ni.game.based
         public PartTypeEnum PartType = PartTypeEnum.normal;
         public bool Visible = true;
 
+        protected BaseObject myCalcVars;
+
         private TransformData myTransformData;
         private BoxCollider myCollider;
         private Vector2 mySize;
@@ -280,9 +282,9 @@ namespace ni.game.based
             return t != PartTypeEnum.normal;
         }
 
-        /// <summary>Stand-in: the object whose variables the gizmos show; gizmos are drawing, and nothing is drawn.</summary>
         public void setCalcVars(BaseObject vars)
         {
+            myCalcVars = vars;
         }
 
         /// <summary>Stand-in: gizmos are drawing, and nothing is drawn.</summary>
