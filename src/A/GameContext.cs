@@ -28,6 +28,7 @@ public static class GameContext {
     private static BootManager myBoot;
     private static ni.game.logic.GameDataSource myGameDataSource;
     private static bool myEditMode;
+    private static bool myPlaying;
     private static int myLastDotId;
     private static readonly List<BaseObject> myObjects = new List<BaseObject>();
     private static readonly HashSet<BaseObject> myKeptAlive = new HashSet<BaseObject>();
@@ -52,6 +53,7 @@ public static class GameContext {
         IsPaused = false;
         isInputBlocked = false;
         myEditMode = false;
+        myPlaying = false;
         myObjects.Clear();
         myKeptAlive.Clear();
     }
@@ -72,8 +74,8 @@ public static class GameContext {
         myEditMode = editMode;
     }
 
-    /// <summary>Nothing here depends on the playing state, so it is not kept.</summary>
     public static void setPlaying(bool playing) {
+        myPlaying = playing;
     }
 
     public static int nextDotId() {
