@@ -2,12 +2,12 @@ using LevelLayers;
 
 namespace Components {
 /// <summary>
-/// Marks an animated entity for a refresh after its frame changed; nothing here refreshes on the
-/// mark, so it is not kept.
+/// Marks an animated entity for a refresh after its frame changed.
 /// </summary>
 public class UpdateComponent : ComponentType {
     public static readonly int TypeId = indexOf(typeof(UpdateComponent));
+    private bool myDirty;
 
-    public void SetDirty(bool d) { }
+    public void SetDirty(bool d) { myDirty = d; }
 }
 }
