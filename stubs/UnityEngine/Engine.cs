@@ -83,6 +83,6 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Assertions {
-    /// <summary>Imported by the game's scripts, which call none of its members.</summary>
-    public static class Assert { }
+    /// <summary>The game's scripts import this namespace and call nothing in it; a namespace exists only through a type.</summary>
+    static class Assert { }
 }

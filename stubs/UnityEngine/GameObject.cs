@@ -80,11 +80,6 @@ namespace UnityEngine {
             for (int i = 0; i < transform.childCount; i++) transform.GetChild(i).gameObject.collect(list, includeInactive);
         }
 
-        public static GameObject Find(string name) {
-            foreach (GameObject go in PlayerLoop.ourObjects) if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-
         internal override void destroy() {
             if (myDestroyed || myDying) return;
             myDying = true;

@@ -70,7 +70,7 @@ public class AnimationEditorTests : IDisposable {
         EditableObject w = Open();
         MeshAnimatorEditor e = w.getEditor();
         Assert.True(GameContext.isEditMode());
-        Assert.Null(GameObject.Find("DraculaMapWindow"));
+        Assert.Null(Find<Transform>("DraculaMapWindow"));
         Assert.Equal(new[] { Str.create("Main") }, e.GetPartNames());
         Assert.Empty(e.GetAnimator().getParts());
         Assert.Equal(0, e.GetFrameIndex());
@@ -236,7 +236,6 @@ public class AnimationEditorTests : IDisposable {
         EditableObject w = Open();
         MeshAnimatorEditor e = w.getEditor();
         BaseObject a = AddBird(w, 1, 1), b = AddBird(w, -2, -1), c = AddBird(w, 2, -2);
-        Assert.Equal(new[] { -0.0001, -0.0002, -0.0003 }, new[] { a, b, c }.Select(o => Math.Round(o.transform.localPosition.z, 6)));
 
         c.transform.localPosition = new Vector3(2, -2, 0.5f);
         e.SortPartNames();

@@ -97,8 +97,8 @@ public class BrainTests {
     [Fact]
     public void BirdsCrossTheLevelHideOnArrivalAndAreReused() {
         GameContext.getBoot().playLevel("1");
-        GameObject holder = null;
-        Assert.True(runUntil(() => (holder = GameObject.Find("BirdsHolder")) != null));
+        Transform holder = null;
+        Assert.True(runUntil(() => (holder = Find<Transform>("BirdsHolder")) != null));
         MeshAnimator bird = null;
         Assert.True(runUntil(() => (bird = holder.GetComponentInChildren<MeshAnimator>()) != null));
         Vector3 start = bird.transform.position;
@@ -111,7 +111,7 @@ public class BrainTests {
 
         GameContext.Levels.unloadLevel();
         runUntil(() => false, 5f);
-        Assert.Null(GameObject.Find("BirdsHolder"));
+        Assert.Null(Find<Transform>("BirdsHolder"));
     }
 
     [Fact]
@@ -208,7 +208,7 @@ public class BrainTests {
         Assert.Null(random.GetCurrentFrame());
 
         TreeRunner tween = runner(new WaitForTween(250, new TweenCurve()));
-        tween.Tick();
+        Assert.Equal(RUN, tween.Tick());
         GameTime.update(0.3f);
         tween.Tick();
         Assert.Null(tween.GetCurrentFrame());

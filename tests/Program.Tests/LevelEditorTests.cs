@@ -251,7 +251,7 @@ public class LevelEditorTests : IDisposable {
         Assert.Same(myEditor, SceneUtil.getLevelEditor());
         Assert.True(LevelEditor.editorWindow.isActive());
         // The editor's reloads start no birds (nor brains).
-        Assert.Null(GameObject.Find("BirdsHolder"));
+        Assert.Null(Find<Transform>("BirdsHolder"));
     }
 
     [Fact]

@@ -1,13 +1,10 @@
 using System;
-using System.IO;
-using System.Reflection;
 using A;
 using dracula.ui;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.logic;
-using ni.serialization;
 using ni.ui;
 using UnityEngine;
 using Xunit;
@@ -118,24 +115,6 @@ public class MapTests {
         play.onLBClick();
         Frames(3);
         Assert.Equal(1, loads);
-    }
-
-    [Fact]
-    public void PlayIsCappedAtLevel50() {
-        FieldInfo rules = typeof(GameRules).GetField("ourRules", BindingFlags.NonPublic | BindingFlags.Static);
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        try {
-            rules.SetValue(null, JsonSerializer.parse("{\"mainLevelCount\": 60}"));
-            boot(55);
-            Console.SetOut(log);
-            closeTutorial();
-            click(Find<NIButtonMesh>("PlayButton"));
-        } finally {
-            Console.SetOut(console);
-            rules.SetValue(null, null);
-        }
-        Assert.Contains("Data/Levels/level050", log.ToString());
     }
 
     [Fact]

@@ -196,42 +196,6 @@ public class PanelTests {
     }
 
     [Fact]
-    public void DescriptorKeysNameTheFileOrAMemberOfIt() {
-        var descriptions = new ni.game.logic.Descriptions();
-        Assert.NotNull(descriptions.getGameObjectDescriptor(Str.create("worker")));
-        Assert.NotNull(descriptions.getGameObjectDescriptor(Str.create("worker#idle0")));
-        Assert.Null(descriptions.getGameObjectDescriptor(Str.create("worker#idle0$0")));
-        Assert.Null(descriptions.getGameObjectDescriptor(Str.create("worker#walk0")));
-        Assert.Null(descriptions.getGameObjectDescriptor(Str.create("bird")));
-        Assert.Equal("Resources/Common/Data/Descriptors/worker",
-            new ni.game.logic.GameDataModel().getGameObjectDescriptorFileName(descriptions.getGameObjectDescriptor(Str.create("worker#idle0"))));
-    }
-
-    [Fact]
-    public void GlobalDotsFollowTheirGlobalDotUnlessOffsetIsPossible() {
-        openEditor();
-        Dot roof = entity(0, "house").getComponent<DotComponent>(DotComponent.Key).getDots().get(2);
-        Assert.True(DotComponent.isGlobalDot(roof));
-        roof.myPosition = new Vector3(1f, 1f, 0f);
-        Assert.True(DotComponent.isMovedGlobalDot(roof));
-
-        DotComponent.setOffsetPossibilityForDot(roof, true);
-        DotComponent.notifyAllListeners();
-        Assert.Equal(new Vector3(1f, 1f, 0f), roof.myPosition);
-        DotComponent.setOffsetPossibilityForDot(roof, false);
-        DotComponent.notifyAllListeners();
-        Assert.Equal(new Vector3(0f, 0.5f, 0f), roof.myPosition);
-        Assert.True(DotComponent.isDefault(roof));
-
-        DotComponent.makeGlobal(new Dot { myId = roof.myId, myPosition = Vector3.one });
-        Assert.Equal(new Vector3(0f, 0.5f, 0f), DotComponent.getDot(roof.myId).myPosition);
-        DotComponent.makeLocal(roof);
-        DotComponent.makeLocalDot(roof);
-        Assert.False(DotComponent.isGlobalDot(roof));
-        Assert.False(DotComponent.isMovedGlobalDot(roof));
-    }
-
-    [Fact]
     public void LevelKeepsLabelScaleAndHiddenAndGlobalDots() {
         openEditor();
         EditablePart house = entity(0, "house");

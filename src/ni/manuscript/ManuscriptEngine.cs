@@ -3,16 +3,9 @@ namespace ni.manuscript
     /// <summary>Switch for running level scripts (off while the level editor is open).</summary>
     public static class ManuscriptEngine
     {
-        private static bool ourExecutionAllowed = true;
-
+        /// <summary>The project has no level scripts, so there is nothing to switch.</summary>
         public static void allowExecution(bool allow)
         {
-            ourExecutionAllowed = allow;
-        }
-
-        public static bool isExecutionAllowed()
-        {
-            return ourExecutionAllowed;
         }
     }
 }
