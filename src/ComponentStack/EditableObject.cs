@@ -69,7 +69,13 @@ namespace ComponentStack
             MeshAnimatorEditor e = myEditor;
             onButton("LoadButton", () => e.LoadAnimator(Str.create(nameBar.nameInput.getText())));
             onButton("PrevButton", () => { if (IsFrameValid(e.GetFrameIndex() - 1)) e.SetFrame(e.GetFrameIndex() - 1); });
-            onButton("NextButton", () => { if (IsFrameValid(e.GetFrameIndex())) e.SetFrame(e.GetFrameIndex() + 1); });
+            // Next from the last frame opens a new one, keyed with the pose it shows, so what is done there is stored.
+            onButton("NextButton", () =>
+            {
+                if (!IsFrameValid(e.GetFrameIndex())) return;
+                e.SetFrame(e.GetFrameIndex() + 1);
+                if (!IsFrameValid(e.GetFrameIndex())) e.KeyAllParts(e.GetFrameIndex());
+            });
             onButton("KeyAllButton", () => e.KeyAllParts(e.GetFrameIndex()));
             onButton("InsertKeysButton", () =>
             {

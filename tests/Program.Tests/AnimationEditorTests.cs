@@ -116,8 +116,9 @@ public class AnimationEditorTests : IDisposable {
         ClickAt(new Vector3(1, 1));
         Click("InsertKeysButton");
         Assert.Equal(1, KeysAt(idle, 1, Bird));
-        Assert.Equal(1, KeysAt(e.GetAnimator().getSequence(Str.create("walk")), 1, Bird));
-        Assert.Equal(0, KeysAt(idle, 1, Str.create("bird0")));
+        Sequence walk = e.GetAnimator().getSequence(Str.create("walk"));
+        Assert.Equal(1, KeysAt(walk, 1, Bird));
+        Assert.Equal(0, KeysAt(walk, 1, Str.create("bird0")));
     }
 
     [Fact]
@@ -127,7 +128,6 @@ public class AnimationEditorTests : IDisposable {
         BaseObject bird = AddBird(w, 1, 1);
         Click("KeyAllButton");
         Click("NextButton");
-        Click("KeyAllButton");
         ClickAt(new Vector3(1, 1));
         Key(KeyCode.LeftShift, KeyCode.RightArrow);
 
@@ -268,7 +268,7 @@ public class AnimationEditorTests : IDisposable {
         Key(KeyCode.RightArrow);
 
         Click("NextButton");
-        Assert.Equal(1, idle.myKeyFrames.size());
+        Assert.Equal(1, KeysAt(idle, 0, Bird));
         Assert.Same(stored, idle.myKeyFrames.get(0));
         Assert.Equal(1.01f, StoredX(stored), 3);
     }
