@@ -77,6 +77,14 @@ namespace ComponentStack
                 if (!IsFrameValid(e.GetFrameIndex())) e.KeyAllParts(e.GetFrameIndex());
             });
             onButton("KeyAllButton", () => e.KeyAllParts(e.GetFrameIndex()));
+            // The frame then shows the pose of the keys before it (the last frame goes); nothing is stored from the removed pose.
+            onButton("RemoveKeysButton", () =>
+            {
+                int frame = e.GetFrameIndex();
+                e.RemoveKeyFrames(frame);
+                e.SetFrameIndex(-1);
+                e.SetFrame(IsFrameValid(frame) ? frame : frame - 1);
+            });
             onButton("InsertKeysButton", () =>
             {
                 EntityBase part = e.GetActivePart();

@@ -273,6 +273,18 @@ public class AnimationEditorTests : IDisposable {
         Assert.Equal(1.01f, StoredX(stored), 3);
     }
 
+    [Fact]
+    public void RemoveKeysDropsTheLastFrame() {
+        EditableObject w = Open();
+        MeshAnimatorEditor e = w.getEditor();
+        AddBird(w, 1, 1);
+        Click("NextButton");
+        Assert.Equal(1, KeysAt(e.GetAnimator().getCurrentSequence(), 1, Bird));
+        Click("RemoveKeysButton");
+        Assert.Equal(0, KeysAt(e.GetAnimator().getCurrentSequence(), 1, Bird));
+        Assert.Equal(0, e.GetFrameIndex());
+    }
+
     private class Vector3Near : IEqualityComparer<Vector3> {
         public bool Equals(Vector3 x, Vector3 y) { return (x - y).magnitude < 1e-4f; }
         public int GetHashCode(Vector3 v) { return 0; }
