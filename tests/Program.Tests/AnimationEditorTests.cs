@@ -285,6 +285,20 @@ public class AnimationEditorTests : IDisposable {
         Assert.Equal(0, e.GetFrameIndex());
     }
 
+    [Fact]
+    public void AColourKeyIsAppliedOnItsFrame() {
+        EditableObject w = Open();
+        BaseObject bird = AddBird(w, 1, 1);
+        Click("KeyAllButton");
+        Click("NextButton");
+        ClickAt(new Vector3(1, 1));
+        Click("TypeButton");
+        Click("PrevButton");
+        Assert.Equal(1f, bird.rendererHolder.getHSBA().w);
+        Click("NextButton");
+        Assert.Equal(0.5f, bird.rendererHolder.getHSBA().w);
+    }
+
     private class Vector3Near : IEqualityComparer<Vector3> {
         public bool Equals(Vector3 x, Vector3 y) { return (x - y).magnitude < 1e-4f; }
         public int GetHashCode(Vector3 v) { return 0; }

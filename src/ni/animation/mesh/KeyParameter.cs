@@ -82,6 +82,14 @@ public abstract class KeyParameter {
             Tint = json.getFloat("t", 0.0f);
             IsBlending = json.getBool("blend", false);
         }
+
+        public override void apply(BaseObject part) {
+            part.rendererHolder.setHSB(Hue, Saturation, Brightness);
+            part.rendererHolder.setAlpha(Alpha);
+            part.rendererHolder.setRGBT(new Vector4(RedTint, GreenTint, BlueTint, Tint));
+            part.rendererHolder.IsBlending = IsBlending;
+            part.rendererHolder.updateShader();
+        }
     }
 }
 }

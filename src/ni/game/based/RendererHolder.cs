@@ -42,6 +42,16 @@ namespace ni.game.based
         }
 
 
+        public void setHSB(float h, float s, float b)
+        {
+            myHSB = new Vector3(h, s, b);
+        }
+
+        public void setRGBT(Vector4 rgbt)
+        {
+            myRGBT = rgbt;
+        }
+
         public Vector4 getHSBA()
         {
             return new Vector4(myHSB.x, myHSB.y, myHSB.z, myColor.a);
