@@ -2,6 +2,7 @@ using BehaviourTree;
 using Components;
 using ni.animation.mesh;
 using ni.game.based;
+using ni.serialization;
 using ni.utils.str;
 using UnityEngine;
 
@@ -48,8 +49,21 @@ public static class KeyFrameFactory {
         keyFrame.addTweenParameters(color);
     }
 
-    /// <summary>Appends the key frame, replacing one of the same part, frame and camera.</summary>
+    /// <summary>
+    /// Appends the key frame, replacing one of the same part, frame and camera. A sequence with
+    /// cameras plays and saves only its camera slots, so each slot gets a copy instead.
+    /// </summary>
     public static void AddToSequence(KeyFrame keyFrame, Sequence sequence) {
+        if (sequence.myCameras != null) {
+            for (int camera = 0; camera < sequence.myCameras.size(); ++camera) {
+                if (sequence.myCameras.get(camera) != null) {
+                    JsonSerializer json = new JsonSerializer();
+                    keyFrame.serialize(json);
+                    AddToSequence(KeyFrame.deserialize(json), sequence.myCameras.get(camera));
+                }
+            }
+            return;
+        }
         if (sequence.myKeyFrames == null) {
             sequence.myKeyFrames = new FixedSizeList<KeyFrame>(8);
         }

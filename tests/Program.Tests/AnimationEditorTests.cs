@@ -7,6 +7,7 @@ using Components;
 using ComponentStack;
 using ni.animation.mesh;
 using ni.game.based;
+using ni.game.based.text;
 using ni.serialization;
 using ni.ui;
 using ni.utils.str;
@@ -180,13 +181,16 @@ public class AnimationEditorTests : IDisposable {
             AddBird(w, -2, -1);
             ClickAt(new Vector3(-2, -1));
             Click("TypeButton");
+            Click("KeyAllButton");
             Type(w, "ValueInput", "turn");
             Click("AddCameraSequenceButton");
+            string saved = Find<TextObjectTMP>("SequencesLabel").getText();
             Type(w, "NameInput", name);
             Key(KeyCode.LeftControl, KeyCode.S);
             Assert.True(File.Exists(path));
 
             Click("LoadButton");
+            Assert.Equal(saved, Find<TextObjectTMP>("SequencesLabel").getText());
             MeshAnimatorEditor e = w.getEditor();
             MeshAnimator a = e.GetAnimator();
             Assert.Equal(name, a.name);
