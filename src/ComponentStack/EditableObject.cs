@@ -40,7 +40,7 @@ namespace ComponentStack
             window.addChild(layout);
             window.nameBar = new NameBar(window.getChildByName<TextField>("NameInput"));
             window.nameBar.nameInput.setText(i_name.String);
-            window.mySequencesPanel = new SequencesPanel(window, window.getChildByName<TextObjectTMP>("SequencesLabel"));
+            window.mySequencesPanel = new SequencesPanel(window);
             window.myTransformLabel = window.getChildByName<TextObjectTMP>("TransformLabel");
             window.myValueInput = window.getChildByName<TextField>("ValueInput");
             window.listenEvents<FrameChangedEvent>(e => window.updateTransformProperty());

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+using Components;
 using ni.animation.mesh;
 using ni.game.based.text;
 using ni.ui;
@@ -7,7 +8,11 @@ using ni.utils.str;
 
 namespace ComponentStack
 {
-    /// <summary>Lists the sequences of the edited composite, one row each with its key frame count, in a text label.</summary>
+    /// <summary>
+    /// Lists the sequences of the edited composite, one row each with its key frame count, in a text
+    /// label; a list chooses the current sequence and, for a sequence with cameras, a spin control
+    /// its camera and a check box all cameras.
+    /// </summary>
     public class SequencesPanel
     {
         /// <summary>When set, keying and storing a frame covers every camera of a camera sequence.</summary>
@@ -16,11 +21,25 @@ namespace ComponentStack
         private readonly List<ObjectPart> myObjects = new List<ObjectPart>();
         private readonly EditableObject myHost;
         private readonly TextObjectTMP myLabel;
+        private readonly DropDownList mySequencesList;
+        private readonly NISpinControl myCameraSpinControl;
+        private readonly NICheckbox myAllCamerasCheckbox;
 
-        public SequencesPanel(EditableObject i_host, TextObjectTMP i_label)
+        public SequencesPanel(EditableObject i_host)
         {
             myHost = i_host;
-            myLabel = i_label;
+            myLabel = i_host.getChildByName<TextObjectTMP>("SequencesLabel");
+            mySequencesList = i_host.getChildByName<DropDownList>("SequencesList");
+            mySequencesList.setOnSelectItemDelegate(() => select(mySequencesList.getSelectedItemIndex(), myHost.getEditor().GetAnimator().getCameraIndex()));
+            myCameraSpinControl = i_host.getChildByName<NISpinControl>("CameraSpinControl");
+            myCameraSpinControl.setMaxValue(7f, true);
+            myCameraSpinControl.setOnValueChangeDelegate(v => select(mySequencesList.getSelectedItemIndex(), (int) v));
+            myAllCamerasCheckbox = i_host.getChildByName<NICheckbox>("AllCamerasCheckbox");
+            myAllCamerasCheckbox.addListener(b =>
+            {
+                myHost.getEditor().ChildCallback();
+                showAllCameras = myAllCamerasCheckbox.isChecked();
+            });
         }
 
         public List<ObjectPart> GetObjects()
@@ -39,9 +58,11 @@ namespace ComponentStack
             myObjects.Clear();
             MeshAnimator animator = myHost.getEditor().GetAnimator();
             string text = string.Empty;
+            List<Str> names = new List<Str>();
             for (int i = 0; animator != null && i < animator.getSequences().size(); ++i)
             {
                 Str name = animator.getSequences().get(i);
+                names.Add(name);
                 Sequence sequence = animator.getSequence(name);
                 if (sequence.myCameras == null)
                 {
@@ -60,6 +81,43 @@ namespace ComponentStack
                 text += name + " (cameras) " + count + " | ";
             }
             myLabel.setTextAsIs(text);
+            mySequencesList.initialize(names);
+            if (animator == null)
+            {
+                return;
+            }
+            mySequencesList.setSelectedItemIndex(names.IndexOf(animator.getCurrentSequenceName(false)));
+            showCamera(animator);
+        }
+
+        /// <summary>The camera controls show only for a sequence with cameras.</summary>
+        private void showCamera(MeshAnimator i_animator)
+        {
+            myCameraSpinControl.setValue(i_animator.getCameraIndex(), false);
+            myCameraSpinControl.setActive(i_animator.getCamerasCount() > 0);
+            myAllCamerasCheckbox.setActive(i_animator.getCamerasCount() > 0);
+        }
+
+        /// <summary>
+        /// Makes the sequence at i_index and its camera current, from frame 0. The pose on the frame
+        /// being left is stored first; nothing is stored into the new sequence until the user acts.
+        /// </summary>
+        private void select(int i_index, int i_camera)
+        {
+            MeshAnimatorEditor editor = myHost.getEditor();
+            MeshAnimator animator = editor.GetAnimator();
+            Str name = animator.getSequenceName(i_index);
+            if (name == animator.getCurrentSequenceName(false) && i_camera == animator.getCameraIndex())
+            {
+                return;
+            }
+            editor.ChildCallback();
+            editor.SetFrameIndex(-1);
+            animator.setSequence(name);
+            animator.setCameraIndex(i_camera);
+            editor.SetFrame(0);
+            showCamera(animator);
+            myHost.updateTransformProperty();
         }
 
         private static int keys(Sequence i_sequence)

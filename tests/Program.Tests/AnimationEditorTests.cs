@@ -303,6 +303,30 @@ public class AnimationEditorTests : IDisposable {
         Assert.Equal(0.5f, bird.rendererHolder.getHSBA().w);
     }
 
+    [Fact]
+    public void TheSequencesPanelChoosesTheSequenceItsCameraAndAllCameras() {
+        EditableObject w = Open();
+        MeshAnimator a = w.getEditor().GetAnimator();
+        AddBird(w, 1, 1);
+        Type(w, "ValueInput", "turn");
+        Click("AddCameraSequenceButton");
+        ClickAt(new Vector3(1, 1));
+        Key(KeyCode.RightArrow);
+        Click("SequencesList");
+        Click("SequencesList_Item1");
+        Assert.Equal(1.01f, StoredX(a.getSequence(Str.create("idle0")).myKeyFrames.get(0)), 3);
+
+        Click("CameraSpinControl_Up");
+        Click("NextButton");
+        Sequence turn = a.getSequence(Str.create("turn"));
+        Assert.Same(turn.myCameras.get(1), a.getCurrentSequence());
+        Assert.Equal(1, KeysAt(turn.myCameras.get(1), 1, Bird));
+        Assert.Equal(0, KeysAt(turn.myCameras.get(2), 1, Bird));
+        Click("AllCamerasCheckbox");
+        Click("KeyAllButton");
+        Assert.Equal(1, KeysAt(turn.myCameras.get(2), 1, Bird));
+    }
+
     private class Vector3Near : IEqualityComparer<Vector3> {
         public bool Equals(Vector3 x, Vector3 y) { return (x - y).magnitude < 1e-4f; }
         public int GetHashCode(Vector3 v) { return 0; }
