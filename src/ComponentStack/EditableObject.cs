@@ -157,9 +157,12 @@ namespace ComponentStack
 
         private void makeSelectable(EditablePart i_part)
         {
+            // Shift-click adds the part to the selection, or takes it out.
             i_part.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setLBClickListener(() =>
             {
-                myEditor.SelectPart(i_part);
+                if (!GameContext.Ui.isAnyShiftPressed()) myEditor.SelectPart(i_part);
+                else if (myEditor.IsSelected(i_part)) myEditor.DetachPart(i_part);
+                else myEditor.AttachPart(i_part);
                 updateTransformProperty();
             });
         }

@@ -525,6 +525,10 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		}
 	}
 	
+	public bool IsSelected(Events.EditablePart part) {
+		return selectedParts.Contains(part);
+	}
+
 	public void DetachPart(Events.EditablePart part, bool notify = true) {
 		LevelLayers.SelectionVisuals.SetSelectorVisible(part, false, null);
 		selectedParts.Remove(part);
@@ -785,6 +789,8 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			}
 			
 			CreateMissingKeyFrames(sequenceParts);
+			// The parts stand posed by the file's keys; their depth order follows.
+			SortPartNames();
 		} else {
 			Debug.Log("create empty object with name: " + name + " and add as part object with name: "+ name + "\n");
 			

@@ -278,6 +278,30 @@ public class AnimationEditorTests : IDisposable {
     }
 
     [Fact]
+    public void TheSequencesPanelChoosesTheSequenceItsCameraAndAllCameras() {
+        EditableObject w = Open();
+        MeshAnimator a = w.getEditor().GetAnimator();
+        AddBird(w, 1, 1);
+        Type(w, "ValueInput", "turn");
+        Click("AddCameraSequenceButton");
+        ClickAt(new Vector3(1, 1));
+        Key(KeyCode.RightArrow);
+        Click("SequencesList");
+        Click("SequencesList_Item1");
+        Assert.Equal(1.01f, StoredX(a.getSequence(Str.create("idle0")).myKeyFrames.get(0)), 3);
+
+        Click("CameraSpinControl_Up");
+        Click("NextButton");
+        Sequence turn = a.getSequence(Str.create("turn"));
+        Assert.Same(turn.myCameras.get(1), a.getCurrentSequence());
+        Assert.Equal(1, KeysAt(turn.myCameras.get(1), 1, Bird));
+        Assert.Equal(0, KeysAt(turn.myCameras.get(2), 1, Bird));
+        Click("AllCamerasCheckbox");
+        Click("KeyAllButton");
+        Assert.Equal(1, KeysAt(turn.myCameras.get(2), 1, Bird));
+    }
+
+    [Fact]
     public void RemoveKeysDropsTheLastFrame() {
         EditableObject w = Open();
         MeshAnimatorEditor e = w.getEditor();
@@ -304,27 +328,38 @@ public class AnimationEditorTests : IDisposable {
     }
 
     [Fact]
-    public void TheSequencesPanelChoosesTheSequenceItsCameraAndAllCameras() {
-        EditableObject w = Open();
-        MeshAnimator a = w.getEditor().GetAnimator();
-        AddBird(w, 1, 1);
-        Type(w, "ValueInput", "turn");
-        Click("AddCameraSequenceButton");
-        ClickAt(new Vector3(1, 1));
-        Key(KeyCode.RightArrow);
-        Click("SequencesList");
-        Click("SequencesList_Item1");
-        Assert.Equal(1.01f, StoredX(a.getSequence(Str.create("idle0")).myKeyFrames.get(0)), 3);
+    public void ALoadedCompositeListsItsPartsInTheirDepthOrder() {
+        string name = "test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        try {
+            EditableObject w = Open();
+            AddBird(w, 1, 1);
+            AddBird(w, -2, -1).transform.localPosition = new Vector3(-2, -1, 0.5f);
+            Type(w, "NameInput", name);
+            Key(KeyCode.LeftControl, KeyCode.S);
+            Click("LoadButton");
+            Assert.Equal(new[] { "bird0", "Main", "bird" }, w.getEditor().GetPartNames().ConvertAll(n => n.String));
+        } finally {
+            File.Delete(MeshAnimatorEditor.GetAnimationPath(name));
+        }
+    }
 
-        Click("CameraSpinControl_Up");
-        Click("NextButton");
-        Sequence turn = a.getSequence(Str.create("turn"));
-        Assert.Same(turn.myCameras.get(1), a.getCurrentSequence());
-        Assert.Equal(1, KeysAt(turn.myCameras.get(1), 1, Bird));
-        Assert.Equal(0, KeysAt(turn.myCameras.get(2), 1, Bird));
-        Click("AllCamerasCheckbox");
-        Click("KeyAllButton");
-        Assert.Equal(1, KeysAt(turn.myCameras.get(2), 1, Bird));
+    [Fact]
+    public void ShiftClickAddsAPartToTheSelectionOrTakesItOut() {
+        EditableObject w = Open();
+        MeshAnimatorEditor e = w.getEditor();
+        BaseObject a = AddBird(w, 1, 1), b = AddBird(w, -2, -1);
+        ClickAt(new Vector3(1, 1));
+        Input.SetKeyState(KeyCode.LeftShift, true);
+        ClickAt(new Vector3(-2, -1));
+        Input.SetKeyState(KeyCode.LeftShift, false);
+        Assert.Same(e.RootPart, e.GetActivePart());
+        Key(KeyCode.RightArrow);
+        Assert.Equal(new[] { 1.01f, -1.99f }, new[] { a, b }.Select(o => (float) Math.Round(o.transform.localPosition.x, 3)));
+
+        Input.SetKeyState(KeyCode.LeftShift, true);
+        ClickAt(new Vector3(1.01f, 1));
+        Input.SetKeyState(KeyCode.LeftShift, false);
+        Assert.Same(e.FindPart(Str.create("bird0")), e.GetActivePart());
     }
 
     private class Vector3Near : IEqualityComparer<Vector3> {
