@@ -40,7 +40,7 @@ namespace ComponentStack
             window.addChild(layout);
             window.nameBar = new NameBar(window.getChildByName<TextField>("NameInput"));
             window.nameBar.nameInput.setText(i_name.String);
-            window.mySequencesPanel = new SequencesPanel(window, window.getChildByName<TextObjectTMP>("SequencesLabel"));
+            window.mySequencesPanel = new SequencesPanel(window);
             window.myTransformLabel = window.getChildByName<TextObjectTMP>("TransformLabel");
             window.myValueInput = window.getChildByName<TextField>("ValueInput");
             window.listenEvents<FrameChangedEvent>(e => window.updateTransformProperty());
@@ -69,8 +69,22 @@ namespace ComponentStack
             MeshAnimatorEditor e = myEditor;
             onButton("LoadButton", () => e.LoadAnimator(Str.create(nameBar.nameInput.getText())));
             onButton("PrevButton", () => { if (IsFrameValid(e.GetFrameIndex() - 1)) e.SetFrame(e.GetFrameIndex() - 1); });
-            onButton("NextButton", () => { if (IsFrameValid(e.GetFrameIndex())) e.SetFrame(e.GetFrameIndex() + 1); });
+            // Next from the last frame opens a new one, keyed with the pose it shows, so what is done there is stored.
+            onButton("NextButton", () =>
+            {
+                if (!IsFrameValid(e.GetFrameIndex())) return;
+                e.SetFrame(e.GetFrameIndex() + 1);
+                if (!IsFrameValid(e.GetFrameIndex())) e.KeyAllParts(e.GetFrameIndex());
+            });
             onButton("KeyAllButton", () => e.KeyAllParts(e.GetFrameIndex()));
+            // The frame then shows the pose of the keys before it (the last frame goes); nothing is stored from the removed pose.
+            onButton("RemoveKeysButton", () =>
+            {
+                int frame = e.GetFrameIndex();
+                e.RemoveKeyFrames(frame);
+                e.SetFrameIndex(-1);
+                e.SetFrame(IsFrameValid(frame) ? frame : frame - 1);
+            });
             onButton("InsertKeysButton", () =>
             {
                 EntityBase part = e.GetActivePart();
@@ -143,9 +157,12 @@ namespace ComponentStack
 
         private void makeSelectable(EditablePart i_part)
         {
+            // Shift-click adds the part to the selection, or takes it out.
             i_part.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setLBClickListener(() =>
             {
-                myEditor.SelectPart(i_part);
+                if (!GameContext.Ui.isAnyShiftPressed()) myEditor.SelectPart(i_part);
+                else if (myEditor.IsSelected(i_part)) myEditor.DetachPart(i_part);
+                else myEditor.AttachPart(i_part);
                 updateTransformProperty();
             });
         }

@@ -7,6 +7,7 @@ using Components;
 using ComponentStack;
 using ni.animation.mesh;
 using ni.game.based;
+using ni.game.based.text;
 using ni.serialization;
 using ni.ui;
 using ni.utils.str;
@@ -116,8 +117,9 @@ public class AnimationEditorTests : IDisposable {
         ClickAt(new Vector3(1, 1));
         Click("InsertKeysButton");
         Assert.Equal(1, KeysAt(idle, 1, Bird));
-        Assert.Equal(1, KeysAt(e.GetAnimator().getSequence(Str.create("walk")), 1, Bird));
-        Assert.Equal(0, KeysAt(idle, 1, Str.create("bird0")));
+        Sequence walk = e.GetAnimator().getSequence(Str.create("walk"));
+        Assert.Equal(1, KeysAt(walk, 1, Bird));
+        Assert.Equal(0, KeysAt(walk, 1, Str.create("bird0")));
     }
 
     [Fact]
@@ -127,7 +129,6 @@ public class AnimationEditorTests : IDisposable {
         BaseObject bird = AddBird(w, 1, 1);
         Click("KeyAllButton");
         Click("NextButton");
-        Click("KeyAllButton");
         ClickAt(new Vector3(1, 1));
         Key(KeyCode.LeftShift, KeyCode.RightArrow);
 
@@ -180,13 +181,16 @@ public class AnimationEditorTests : IDisposable {
             AddBird(w, -2, -1);
             ClickAt(new Vector3(-2, -1));
             Click("TypeButton");
+            Click("KeyAllButton");
             Type(w, "ValueInput", "turn");
             Click("AddCameraSequenceButton");
+            string saved = Find<TextObjectTMP>("SequencesLabel").getText();
             Type(w, "NameInput", name);
             Key(KeyCode.LeftControl, KeyCode.S);
             Assert.True(File.Exists(path));
 
             Click("LoadButton");
+            Assert.Equal(saved, Find<TextObjectTMP>("SequencesLabel").getText());
             MeshAnimatorEditor e = w.getEditor();
             MeshAnimator a = e.GetAnimator();
             Assert.Equal(name, a.name);
@@ -267,9 +271,94 @@ public class AnimationEditorTests : IDisposable {
         Key(KeyCode.RightArrow);
 
         Click("NextButton");
-        Assert.Equal(1, idle.myKeyFrames.size());
+        Assert.Equal(1, KeysAt(idle, 0, Bird));
         Assert.Same(stored, idle.myKeyFrames.get(0));
         Assert.Equal(1.01f, StoredX(stored), 3);
+    }
+
+    [Fact]
+    public void TheSequencesPanelChoosesTheSequenceItsCameraAndAllCameras() {
+        EditableObject w = Open();
+        MeshAnimator a = w.getEditor().GetAnimator();
+        AddBird(w, 1, 1);
+        Type(w, "ValueInput", "turn");
+        Click("AddCameraSequenceButton");
+        ClickAt(new Vector3(1, 1));
+        Key(KeyCode.RightArrow);
+        Click("SequencesList");
+        Click("SequencesList_Item1");
+        Assert.Equal(1.01f, StoredX(a.getSequence(Str.create("idle0")).myKeyFrames.get(0)), 3);
+
+        Click("CameraSpinControl_Up");
+        Click("NextButton");
+        Sequence turn = a.getSequence(Str.create("turn"));
+        Assert.Same(turn.myCameras.get(1), a.getCurrentSequence());
+        Assert.Equal(1, KeysAt(turn.myCameras.get(1), 1, Bird));
+        Assert.Equal(0, KeysAt(turn.myCameras.get(2), 1, Bird));
+        Click("AllCamerasCheckbox");
+        Click("KeyAllButton");
+        Assert.Equal(1, KeysAt(turn.myCameras.get(2), 1, Bird));
+    }
+
+    [Fact]
+    public void RemoveKeysDropsTheLastFrame() {
+        EditableObject w = Open();
+        MeshAnimatorEditor e = w.getEditor();
+        AddBird(w, 1, 1);
+        Click("NextButton");
+        Assert.Equal(1, KeysAt(e.GetAnimator().getCurrentSequence(), 1, Bird));
+        Click("RemoveKeysButton");
+        Assert.Equal(0, KeysAt(e.GetAnimator().getCurrentSequence(), 1, Bird));
+        Assert.Equal(0, e.GetFrameIndex());
+    }
+
+    [Fact]
+    public void AColourKeyIsAppliedOnItsFrame() {
+        EditableObject w = Open();
+        BaseObject bird = AddBird(w, 1, 1);
+        Click("KeyAllButton");
+        Click("NextButton");
+        ClickAt(new Vector3(1, 1));
+        Click("TypeButton");
+        Click("PrevButton");
+        Assert.Equal(1f, bird.rendererHolder.getHSBA().w);
+        Click("NextButton");
+        Assert.Equal(0.5f, bird.rendererHolder.getHSBA().w);
+    }
+
+    [Fact]
+    public void ALoadedCompositeListsItsPartsInTheirDepthOrder() {
+        string name = "test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        try {
+            EditableObject w = Open();
+            AddBird(w, 1, 1);
+            AddBird(w, -2, -1).transform.localPosition = new Vector3(-2, -1, 0.5f);
+            Type(w, "NameInput", name);
+            Key(KeyCode.LeftControl, KeyCode.S);
+            Click("LoadButton");
+            Assert.Equal(new[] { "bird0", "Main", "bird" }, w.getEditor().GetPartNames().ConvertAll(n => n.String));
+        } finally {
+            File.Delete(MeshAnimatorEditor.GetAnimationPath(name));
+        }
+    }
+
+    [Fact]
+    public void ShiftClickAddsAPartToTheSelectionOrTakesItOut() {
+        EditableObject w = Open();
+        MeshAnimatorEditor e = w.getEditor();
+        BaseObject a = AddBird(w, 1, 1), b = AddBird(w, -2, -1);
+        ClickAt(new Vector3(1, 1));
+        Input.SetKeyState(KeyCode.LeftShift, true);
+        ClickAt(new Vector3(-2, -1));
+        Input.SetKeyState(KeyCode.LeftShift, false);
+        Assert.Same(e.RootPart, e.GetActivePart());
+        Key(KeyCode.RightArrow);
+        Assert.Equal(new[] { 1.01f, -1.99f }, new[] { a, b }.Select(o => (float) Math.Round(o.transform.localPosition.x, 3)));
+
+        Input.SetKeyState(KeyCode.LeftShift, true);
+        ClickAt(new Vector3(1.01f, 1));
+        Input.SetKeyState(KeyCode.LeftShift, false);
+        Assert.Same(e.FindPart(Str.create("bird0")), e.GetActivePart());
     }
 
     private class Vector3Near : IEqualityComparer<Vector3> {
