@@ -961,6 +961,13 @@ namespace Components
             }
         }
 
+        /// <summary>Starts the undo history of the level in place: its first snapshot is the state that undo goes back to.</summary>
+        public void StartHistory()
+        {
+            undoStack.Clear();
+            SaveSnapshot(false);
+        }
+
         public void SaveSnapshot(bool isModified = true)
         {
             this.modified = isModified;

@@ -29,7 +29,7 @@ namespace LevelLayers
 
         /// <summary>
         /// Loads level i_num from the resources and opens the editor over it again once it has
-        /// loaded, keeping the number for a later save.
+        /// loaded, keeping the number for a later save; the level starts its own undo history.
         /// </summary>
         public static void loadLevel(int i_num)
         {
@@ -47,6 +47,7 @@ namespace LevelLayers
                 if (ourEditor != null)
                 {
                     ourEditor.ApplyEditMode();
+                    ourEditor.StartHistory();
                 }
             });
             GameContext.Levels.loadLevelAsync(Str.create("Data/Levels/level" + StringUtils.intToStrWithLeadingZeros(i_num, 3)), 0, true, false);

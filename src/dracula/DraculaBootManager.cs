@@ -129,18 +129,23 @@ namespace dracula
                 myTutorial.setActive(show);
         }
 
-        /// <summary>Opens the level editor over the loaded level; key presses reach it while it is open.</summary>
+        /// <summary>
+        /// Opens the level editor over the loaded level as its file holds it (the editor reloads
+        /// it); key presses reach the editor while it is open.
+        /// </summary>
         private void openLevelEditor()
         {
-            GameContext.setPlaying(false);
-            GameContext.setEditMode(true);
             LevelEditor editor = new LevelEditor();
             SceneUtil.setLevelEditor(editor);
             IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(editor.OnKeyDown);
             editor.addHandler(keys.unlisten, null);
-            editor.ApplyEditMode();
-            // The first snapshot is the state that undo goes back to.
-            editor.SaveSnapshot(false);
+            editor.ReplayLevel();
+            IListenerHolder loaded = null;
+            loaded = GameContext.EventBus.registerListener<LevelLoadedEvent>(evt =>
+            {
+                loaded.unlisten();
+                editor.StartHistory();
+            });
         }
 
         private void closeMap()

@@ -338,5 +338,26 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal(1, Level.getLevelNum());
         Assert.True(LevelEditor.editorWindow.isActive());
     }
+
+    [Fact]
+    public void EachLevelTheEditorMovesToStartsItsOwnHistory() {
+        LevelEditor.NextLevel();
+        Frames(2);
+        SelectionSet.Add(Find("house"), myEditor, true, false);
+        Key(KeyCode.Delete);
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Assert.Equal((2, 3), (Level.getLevelNum(), AllEntities().Count));
+    }
+
+    [Fact]
+    public void EditorOpensOverTheLevelAsItsFileHoldsIt() {
+        myEditor.ExitEditor();
+        GameContext.getBoot().playLevel("1");
+        Frames(30);
+        Assert.NotEqual(-1f, Link(Find("worker")).X);
+        Key(KeyCode.F2);
+        Assert.Equal(-1f, Link(Find("worker")).X);
+    }
 }
 }
