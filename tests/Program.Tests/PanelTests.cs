@@ -109,6 +109,15 @@ public class PanelTests {
     }
 
     [Fact]
+    public void ChoosingADotByItsSpotLaysThePanelsOutOnce() {
+        LevelEditor editor = openEditor();
+        EditablePart house = entity(0, "house");
+        click(house);
+        editor.FindSpot(house.getComponent<DotComponent>(DotComponent.Key).getDots().get(2)).onLBClick();
+        Assert.Equal("DotListComponent@0.0 GlobalDotPanel@-0.6 LayerComponent@-2.2 ScaleComponent@-2.8 DescriptorIndicatorPanel@-3.8", stack());
+    }
+
+    [Fact]
     public void LayerSpinMovesTheEntityToAnotherLayer() {
         openEditor();
         EditablePart house = entity(0, "house");

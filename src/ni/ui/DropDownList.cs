@@ -43,7 +43,12 @@ namespace ni.ui
                 button.addListener(b =>
                 {
                     setOpen(false);
+                    if (index == mySelected) return;
                     setSelectedItemIndex(index);
+                    if (myOnSelectItem != null)
+                    {
+                        myOnSelectItem();
+                    }
                 });
                 button.setActive(myOpen);
                 myButtons.Add(button);
@@ -75,16 +80,12 @@ namespace ni.ui
             return mySelected;
         }
 
-        /// <summary>Selecting another item calls the select delegate.</summary>
+        /// <summary>Shows item i as chosen; only a click on another item calls the select delegate.</summary>
         public void setSelectedItemIndex(int i)
         {
             if (i == mySelected) return;
             mySelected = i;
             showSelected();
-            if (myOnSelectItem != null)
-            {
-                myOnSelectItem();
-            }
         }
 
         public void setOnSelectItemDelegate(ActionCallback d)
