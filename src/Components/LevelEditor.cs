@@ -1152,6 +1152,8 @@ namespace Components
 
         private static void OnSelectionChanged(bool showSelection)
         {
+            // A dot stays chosen only while its entity is the one selected.
+            SceneUtil.getLevelEditor()?.ClearSelectedDot();
             int count = SelectionSet.GetCount();
             // One selected entity also schedules the nearest-spot highlight. An empty selection
             // resets spot frames and clears the properties panel.

@@ -351,6 +351,17 @@ public class LevelEditorTests : IDisposable {
     }
 
     [Fact]
+    public void AChosenDotIsLetGoWhenAnotherEntityIsSelected() {
+        EditablePart house = Find("house1"), tree = Find("tree");
+        Click(house);
+        Drag(myEditor.FindSpot(house.getComponent<DotComponent>(DotComponent.Key).getDots().get(2)).transform.position, Vector3.zero);
+        Click(tree);
+        Assert.Null(myEditor.selectedDot);
+        Key(KeyCode.Delete);
+        Assert.False(tree.isAlive());
+    }
+
+    [Fact]
     public void EditorOpensOverTheLevelAsItsFileHoldsIt() {
         myEditor.ExitEditor();
         GameContext.getBoot().playLevel("1");
