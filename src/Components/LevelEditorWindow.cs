@@ -299,9 +299,13 @@ namespace Components
             LevelEditor editor = SceneUtil.getLevelEditor();
             Dot dot = editor != null && SelectionSet.GetSingle() != null ? editor.selectedDot : null;
             myDotLabel.setTextAsIs(dot != null ? "dot " + dot.myId + "  x " + dot.myPosition.x.ToString("0.00") + "  y " + dot.myPosition.y.ToString("0.00") : string.Empty);
+            if (dot != null && myGlobalDot.isActive())
+            {
+                myGlobalDot.Bind(dot);
+            }
         }
 
-        /// <summary>A dot became global or local: the dots list and the dot label show it again.</summary>
+        /// <summary>A dot became global or local: the dots list, the dot label and the global dot panel show it again.</summary>
         public void notifyDataChangeOnAnyDot()
         {
             EditablePart entity = SelectionSet.GetSingle();

@@ -165,6 +165,7 @@ public class PanelTests {
         Assert.Equal("Global dot (moved)", label.getText());
         find<NIButton>("ResetGlobalButton").onLBClick();
         Assert.Equal(new Vector3(0f, 0.5f, 0f), roof.myPosition);
+        Assert.Equal("Global dot", label.getText());
         find<NIButton>("ResetZeroButton").onLBClick();
         Assert.Equal(Vector3.zero, roof.myPosition);
 
