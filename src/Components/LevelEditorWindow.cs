@@ -108,10 +108,18 @@ namespace Components
             closePopups();
         }
 
+        /// <summary>A panel of the stack; its area and its folded bar take the clicks on them, so none reaches the level behind.</summary>
         private T addPanel<T>() where T : FoldableComponent
         {
             T panel = BaseObject.createObject<T>();
             myProperties.addChild(panel);
+            foreach (UIWindowBaseObject area in panel.GetComponentsInChildren<UIWindowBaseObject>(true))
+            {
+                Vector2 size = area.getWindowSize();
+                area.setSize(size.x, size.y);
+                area.addCollider(null);
+                ((BoxCollider) area.getHoverCollider()).center = new Vector3(0f, -size.y / 2f, 0f);
+            }
             panel.setActive(false);
             return panel;
         }

@@ -118,6 +118,15 @@ public class PanelTests {
     }
 
     [Fact]
+    public void AClickOnAPanelsEmptyAreaKeepsTheSelection() {
+        openEditor();
+        EditablePart house = entity(0, "house");
+        click(house);
+        ClickAt(find<ScaleComponent>("ScaleComponent").transform.position + new Vector3(1.3f, -0.6f, 0f));
+        Assert.Same(house, SelectionSet.GetSingle());
+    }
+
+    [Fact]
     public void LayerSpinMovesTheEntityToAnotherLayer() {
         openEditor();
         EditablePart house = entity(0, "house");
