@@ -1754,7 +1754,7 @@ namespace Components
                 // Each part gets a unique name made of its name and its index. Example: two "rock"
                 // parts become "rock0" and "rock1".
                 string str = partName.ToString() + i;
-                AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer(partName.ToString(), str, PartTypeEnum.normal);
+                AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer((parts[i].getComponent<AnimationComponent>(AnimationComponent.Key)?.getAnimator().getName() ?? partName).ToString(), str, PartTypeEnum.normal);
                 animatorObjectSerializer2.addPart(animatorPartSerializer);
                 JsonSerializer item = array.addItem();
                 CreateKeyFrame(parts[i], basePart, Str.create(str)).serialize(item);

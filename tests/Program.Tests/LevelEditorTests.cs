@@ -289,14 +289,16 @@ public class LevelEditorTests : IDisposable {
     [Fact]
     public void SavingCompositeWritesAndRegistersAnimation() {
         string path = "Assets/Resources/Common/Animation/custom/createdInEditor/testgroveMA.txt";
-        Drag(new Vector3(1.5f, 2.5f, 0), new Vector3(2.5f, -4f, 0));
+        Click(Find("house1"));
+        Click(Find("worker"), KeyCode.LeftShift);
         Key(KeyCode.LeftControl, KeyCode.P);
         EditBoxConfirmationWindow window = UnityEngine.Object.FindObjectsOfType<EditBoxConfirmationWindow>().Single();
         window.getChildByName<TextField>("TextField").setTextAsIs("testgrove");
         window.getChildByName<NIButton>("ActionButton").onLBClick();
         try {
             Assert.True(File.Exists(path));
-            Assert.Equal(2, JsonSerializer.parse(File.ReadAllText(path)).getArray("objects").getItem(0).getArray("parts").size());
+            JsonSerializer.Array parts = JsonSerializer.parse(File.ReadAllText(path)).getArray("objects").getItem(0).getArray("parts");
+            Assert.Equal((2, "house"), (parts.size(), parts.getItem(0).getString("file", "")));
             Assert.Contains(Str.create("testgrove"), AnimatorRegistry.getNames());
         } finally {
             File.Delete(path);
