@@ -11,6 +11,7 @@ using ni.game.based;
 using ni.game.based.text;
 using ni.game.spots;
 using ni.ui;
+using ni.ui.shortcuts;
 using ni.utils.str;
 
 namespace Components
@@ -90,6 +91,15 @@ namespace Components
             getChildByName<NIButton>("NextLevelButton").addListener(b => LevelEditor.NextLevel());
             myFreezeCheckbox.addListener(b => onLayerStateChanged());
             myHideCheckbox.addListener(b => onLayerStateChanged());
+            NICheckbox border = getChildByName<NICheckbox>("BorderCheckbox");
+            border.addListener(b => SceneUtil.getLevelEditor().SetBorderVisible(border.isChecked()));
+            // The editor's actions that keys run (bindings in Data/Shortcuts); the new object is the one chosen in the list.
+            Condition open = () => SceneUtil.getLevelEditor() != null;
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.create.at.mouse"), () => SceneUtil.getLevelEditor().CreateEntityAtMouse(getSelectedObjectName()),
+                () => open() && getSelectedObjectName() != null, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.temp.save"), () => SceneUtil.getLevelEditor().SaveTempLevel(), open, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.temp.load"), () => SceneUtil.getLevelEditor().LoadTempLevel(), open, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.temp.delete"), () => SceneUtil.getLevelEditor().DeleteTempLevel(), open, false);
 
             myProperties = BaseObject.createObject<BaseObject>();
             myProperties.name = "Properties";

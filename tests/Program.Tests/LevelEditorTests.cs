@@ -372,5 +372,31 @@ public class LevelEditorTests : IDisposable {
         Key(KeyCode.F2);
         Assert.Equal(-1f, Link(Find("worker")).X);
     }
+
+    [Fact]
+    public void KeysPlaceTheChosenObjectAtTheMouseAndSaveLoadAndDeleteTheTempLevel() {
+        string temp = "Assets/Resources/Common/Data/Levels/tempLevel.txt";
+        LevelEditor.editorWindow.getChildByName<DropDownList>("ObjectsList").setSelectedItemIndex(AnimatorRegistry.getNames().IndexOf(Str.create("house")) + 1);
+        AimAt(new Vector3(-5f, 3f, 0f));
+        Key(KeyCode.N);
+        Assert.Equal(-5f, Link(SelectionSet.GetSingle()).X, 3);
+        Assert.Equal(3f, Link(SelectionSet.GetSingle()).Y, 3);
+        int count = AllEntities().Count;
+        Key(KeyCode.F6);
+        Key(KeyCode.Delete);
+        Key(KeyCode.F7);
+        Assert.Equal(count, AllEntities().Count);
+        Key(KeyCode.F8);
+        Assert.False(File.Exists(temp));
+    }
+
+    [Fact]
+    public void BorderCheckboxShowsAndHidesTheBorder() {
+        NICheckbox border = LevelEditor.editorWindow.getChildByName<NICheckbox>("BorderCheckbox");
+        border.onLBClick();
+        Assert.NotNull(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
+        border.onLBClick();
+        Assert.Null(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
+    }
 }
 }
