@@ -961,6 +961,13 @@ namespace Components
             }
         }
 
+        /// <summary>Starts the undo history of the level in place: its first snapshot is the state that undo goes back to.</summary>
+        public void StartHistory()
+        {
+            undoStack.Clear();
+            SaveSnapshot(false);
+        }
+
         public void SaveSnapshot(bool isModified = true)
         {
             this.modified = isModified;
@@ -1145,6 +1152,8 @@ namespace Components
 
         private static void OnSelectionChanged(bool showSelection)
         {
+            // A dot stays chosen only while its entity is the one selected.
+            SceneUtil.getLevelEditor()?.ClearSelectedDot();
             int count = SelectionSet.GetCount();
             // One selected entity also schedules the nearest-spot highlight. An empty selection
             // resets spot frames and clears the properties panel.
@@ -1745,7 +1754,7 @@ namespace Components
                 // Each part gets a unique name made of its name and its index. Example: two "rock"
                 // parts become "rock0" and "rock1".
                 string str = partName.ToString() + i;
-                AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer(partName.ToString(), str, PartTypeEnum.normal);
+                AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer((parts[i].getComponent<AnimationComponent>(AnimationComponent.Key)?.getAnimator().getName() ?? partName).ToString(), str, PartTypeEnum.normal);
                 animatorObjectSerializer2.addPart(animatorPartSerializer);
                 JsonSerializer item = array.addItem();
                 CreateKeyFrame(parts[i], basePart, Str.create(str)).serialize(item);

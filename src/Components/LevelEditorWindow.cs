@@ -11,6 +11,7 @@ using ni.game.based;
 using ni.game.based.text;
 using ni.game.spots;
 using ni.ui;
+using ni.ui.shortcuts;
 using ni.utils.str;
 
 namespace Components
@@ -90,6 +91,15 @@ namespace Components
             getChildByName<NIButton>("NextLevelButton").addListener(b => LevelEditor.NextLevel());
             myFreezeCheckbox.addListener(b => onLayerStateChanged());
             myHideCheckbox.addListener(b => onLayerStateChanged());
+            NICheckbox border = getChildByName<NICheckbox>("BorderCheckbox");
+            border.addListener(b => SceneUtil.getLevelEditor().SetBorderVisible(border.isChecked()));
+            // The editor's actions that keys run (bindings in Data/Shortcuts); the new object is the one chosen in the list.
+            Condition open = () => SceneUtil.getLevelEditor() != null;
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.create.at.mouse"), () => SceneUtil.getLevelEditor().CreateEntityAtMouse(getSelectedObjectName()),
+                () => open() && getSelectedObjectName() != null, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.temp.save"), () => SceneUtil.getLevelEditor().SaveTempLevel(), open, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.temp.load"), () => SceneUtil.getLevelEditor().LoadTempLevel(), open, false);
+            GameContext.Shortcuts.registerShortcutAction(Str.create("editor.temp.delete"), () => SceneUtil.getLevelEditor().DeleteTempLevel(), open, false);
 
             myProperties = BaseObject.createObject<BaseObject>();
             myProperties.name = "Properties";
@@ -108,10 +118,18 @@ namespace Components
             closePopups();
         }
 
+        /// <summary>A panel of the stack; its area and its folded bar take the clicks on them, so none reaches the level behind.</summary>
         private T addPanel<T>() where T : FoldableComponent
         {
             T panel = BaseObject.createObject<T>();
             myProperties.addChild(panel);
+            foreach (UIWindowBaseObject area in panel.GetComponentsInChildren<UIWindowBaseObject>(true))
+            {
+                Vector2 size = area.getWindowSize();
+                area.setSize(size.x, size.y);
+                area.addCollider(null);
+                ((BoxCollider) area.getHoverCollider()).center = new Vector3(0f, -size.y / 2f, 0f);
+            }
             panel.setActive(false);
             return panel;
         }
@@ -299,9 +317,13 @@ namespace Components
             LevelEditor editor = SceneUtil.getLevelEditor();
             Dot dot = editor != null && SelectionSet.GetSingle() != null ? editor.selectedDot : null;
             myDotLabel.setTextAsIs(dot != null ? "dot " + dot.myId + "  x " + dot.myPosition.x.ToString("0.00") + "  y " + dot.myPosition.y.ToString("0.00") : string.Empty);
+            if (dot != null && myGlobalDot.isActive())
+            {
+                myGlobalDot.Bind(dot);
+            }
         }
 
-        /// <summary>A dot became global or local: the dots list and the dot label show it again.</summary>
+        /// <summary>A dot became global or local: the dots list, the dot label and the global dot panel show it again.</summary>
         public void notifyDataChangeOnAnyDot()
         {
             EditablePart entity = SelectionSet.GetSingle();

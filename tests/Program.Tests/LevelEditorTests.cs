@@ -289,14 +289,16 @@ public class LevelEditorTests : IDisposable {
     [Fact]
     public void SavingCompositeWritesAndRegistersAnimation() {
         string path = "Assets/Resources/Common/Animation/custom/createdInEditor/testgroveMA.txt";
-        Drag(new Vector3(1.5f, 2.5f, 0), new Vector3(2.5f, -4f, 0));
+        Click(Find("house1"));
+        Click(Find("worker"), KeyCode.LeftShift);
         Key(KeyCode.LeftControl, KeyCode.P);
         EditBoxConfirmationWindow window = UnityEngine.Object.FindObjectsOfType<EditBoxConfirmationWindow>().Single();
         window.getChildByName<TextField>("TextField").setTextAsIs("testgrove");
         window.getChildByName<NIButton>("ActionButton").onLBClick();
         try {
             Assert.True(File.Exists(path));
-            Assert.Equal(2, JsonSerializer.parse(File.ReadAllText(path)).getArray("objects").getItem(0).getArray("parts").size());
+            JsonSerializer.Array parts = JsonSerializer.parse(File.ReadAllText(path)).getArray("objects").getItem(0).getArray("parts");
+            Assert.Equal((2, "house"), (parts.size(), parts.getItem(0).getString("file", "")));
             Assert.Contains(Str.create("testgrove"), AnimatorRegistry.getNames());
         } finally {
             File.Delete(path);
@@ -337,6 +339,64 @@ public class LevelEditorTests : IDisposable {
         Frames(2);
         Assert.Equal(1, Level.getLevelNum());
         Assert.True(LevelEditor.editorWindow.isActive());
+    }
+
+    [Fact]
+    public void EachLevelTheEditorMovesToStartsItsOwnHistory() {
+        LevelEditor.NextLevel();
+        Frames(2);
+        SelectionSet.Add(Find("house"), myEditor, true, false);
+        Key(KeyCode.Delete);
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Assert.Equal((2, 3), (Level.getLevelNum(), AllEntities().Count));
+    }
+
+    [Fact]
+    public void AChosenDotIsLetGoWhenAnotherEntityIsSelected() {
+        EditablePart house = Find("house1"), tree = Find("tree");
+        Click(house);
+        Drag(myEditor.FindSpot(house.getComponent<DotComponent>(DotComponent.Key).getDots().get(2)).transform.position, Vector3.zero);
+        Click(tree);
+        Assert.Null(myEditor.selectedDot);
+        Key(KeyCode.Delete);
+        Assert.False(tree.isAlive());
+    }
+
+    [Fact]
+    public void EditorOpensOverTheLevelAsItsFileHoldsIt() {
+        myEditor.ExitEditor();
+        GameContext.getBoot().playLevel("1");
+        Frames(30);
+        Assert.NotEqual(-1f, Link(Find("worker")).X);
+        Key(KeyCode.F2);
+        Assert.Equal(-1f, Link(Find("worker")).X);
+    }
+
+    [Fact]
+    public void KeysPlaceTheChosenObjectAtTheMouseAndSaveLoadAndDeleteTheTempLevel() {
+        string temp = "Assets/Resources/Common/Data/Levels/tempLevel.txt";
+        LevelEditor.editorWindow.getChildByName<DropDownList>("ObjectsList").setSelectedItemIndex(AnimatorRegistry.getNames().IndexOf(Str.create("house")) + 1);
+        AimAt(new Vector3(-5f, 3f, 0f));
+        Key(KeyCode.N);
+        Assert.Equal(-5f, Link(SelectionSet.GetSingle()).X, 3);
+        Assert.Equal(3f, Link(SelectionSet.GetSingle()).Y, 3);
+        int count = AllEntities().Count;
+        Key(KeyCode.F6);
+        Key(KeyCode.Delete);
+        Key(KeyCode.F7);
+        Assert.Equal(count, AllEntities().Count);
+        Key(KeyCode.F8);
+        Assert.False(File.Exists(temp));
+    }
+
+    [Fact]
+    public void BorderCheckboxShowsAndHidesTheBorder() {
+        NICheckbox border = LevelEditor.editorWindow.getChildByName<NICheckbox>("BorderCheckbox");
+        border.onLBClick();
+        Assert.NotNull(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
+        border.onLBClick();
+        Assert.Null(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
     }
 }
 }

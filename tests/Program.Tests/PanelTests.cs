@@ -109,6 +109,24 @@ public class PanelTests {
     }
 
     [Fact]
+    public void ChoosingADotByItsSpotLaysThePanelsOutOnce() {
+        LevelEditor editor = openEditor();
+        EditablePart house = entity(0, "house");
+        click(house);
+        editor.FindSpot(house.getComponent<DotComponent>(DotComponent.Key).getDots().get(2)).onLBClick();
+        Assert.Equal("DotListComponent@0.0 GlobalDotPanel@-0.6 LayerComponent@-2.2 ScaleComponent@-2.8 DescriptorIndicatorPanel@-3.8", stack());
+    }
+
+    [Fact]
+    public void AClickOnAPanelsEmptyAreaKeepsTheSelection() {
+        openEditor();
+        EditablePart house = entity(0, "house");
+        click(house);
+        ClickAt(find<ScaleComponent>("ScaleComponent").transform.position + new Vector3(1.3f, -0.6f, 0f));
+        Assert.Same(house, SelectionSet.GetSingle());
+    }
+
+    [Fact]
     public void LayerSpinMovesTheEntityToAnotherLayer() {
         openEditor();
         EditablePart house = entity(0, "house");
@@ -156,6 +174,7 @@ public class PanelTests {
         Assert.Equal("Global dot (moved)", label.getText());
         find<NIButton>("ResetGlobalButton").onLBClick();
         Assert.Equal(new Vector3(0f, 0.5f, 0f), roof.myPosition);
+        Assert.Equal("Global dot", label.getText());
         find<NIButton>("ResetZeroButton").onLBClick();
         Assert.Equal(Vector3.zero, roof.myPosition);
 
