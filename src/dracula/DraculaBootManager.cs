@@ -6,7 +6,6 @@ using Events;
 using LevelLayers;
 using ni.events;
 using ni.game.based;
-using ni.game.logic;
 using ni.game.tutorial;
 using ni.serialization;
 using ni.ui;
@@ -48,11 +47,12 @@ namespace dracula
             // The map closes once the chosen level is in place.
             GameContext.EventBus.registerListener<LevelLoadedEvent>(evt => closeMap());
             GameContext.EventBus.registerListener<LevelLoadedEvent>(onLevelLoaded);
-            // Actions of the map layout's buttons (BUTTON_ACTION).
-            GameContext.Shortcuts.registerShortcutAction(Str.create("PlayNextLevel"), delegate
+            // Actions of the map layout's buttons (BUTTON_ACTION): PlayLevelN plays level N.
+            for (int n = 1; n <= Math.Max(GameRules.getTotalLevelsInGame(), GameRules.getTotalLevelsInExtraMode()); n++)
             {
-                playLevel(Math.Min(LogicHelper.getFirstNotPassedStandardLevel(), 50) + "");
-            }, null, false);
+                string level = n + "";
+                GameContext.Shortcuts.registerShortcutAction(Str.create("PlayLevel" + level), () => playLevel(level), null, false);
+            }
             GameContext.Shortcuts.registerShortcutAction(Str.create("OpenOptions"), delegate
             {
                 GameContext.Ui.openWindow<DraculaOptionsWindow>(OPTIONS_WINDOW, WindowType.System);

@@ -99,11 +99,11 @@ public class MapTests {
     }
 
     [Fact]
-    public void ALevelButtonStartsTheFirstUnpassedLevel() {
+    public void ALevelButtonPlaysItsOwnLevel() {
         boot(1);
         closeTutorial();
         click(Find<NIButtonMesh>("PlayLevelButton1"));
-        Assert.Equal(2, LevelObject.getLevelObject().getLevelNum());
+        Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
     }
 
     [Fact]
