@@ -191,6 +191,7 @@ public class MapTests {
         Frames(60);
         Assert.Equal(2, house.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>().Length - 1);
         var face = Find<FaceTutorialBox>("FaceTutorialBox");
+        Assert.Equal(house.transform.position.x, face.transform.position.x);
         Assert.Equal("Workers live here", face.getChildByName<TextObjectTMP>("PopupText").getText());
         click(face);
         Assert.Null(Find<FaceTutorialBox>("FaceTutorialBox"));

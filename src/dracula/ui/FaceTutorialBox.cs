@@ -28,6 +28,7 @@ namespace dracula.ui
 
         public override void setup(BaseObject tooltipOwner)
         {
+            onSetup(tooltipOwner);
             BaseObject face = getContent();
             
             addChild(face);

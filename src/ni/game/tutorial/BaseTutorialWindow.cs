@@ -44,9 +44,6 @@ namespace ni.game.tutorial
         protected virtual void onSetup(BaseObject tooltipOwner)
         {
             myOwner = tooltipOwner;
-            BaseObject content = getContent();
-            if (content != null)
-                addChild(content);
             myTooltipMainWindowAsMeshAnimator = getChildByName<Multiline>("TooltipBack");
             myTutorialText = getChildByName<TextObjectTMP>("TutorialText");
             myMouseIcon = getChildByName<BaseObject>("MouseIcon");
