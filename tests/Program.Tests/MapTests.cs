@@ -206,5 +206,23 @@ public class MapTests {
         BaseObject view = View(worker);
         Assert.Equal(2, Array.FindAll(view.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_red").Length);
     }
+
+    [Fact]
+    public void TheCirclesEffectEndsWithItsLevel() {
+        boot(0);
+        closeTutorial();
+        click(Find<NIButtonMesh>("PlayButton"));
+        for (int reload = 0; reload < 2; reload++) {
+            Frames(60);
+            Key(KeyCode.F3);
+            click(Find<NIButton>("ExitButton"));
+        }
+        Frames(180);
+        Assert.NotEmpty(circles("house"));
+        Assert.Empty(circles("worker"));
+    }
+
+    static ni.animation.mesh.MeshAnimator[] circles(string owner) =>
+        Array.FindAll(Level.getChildByName<BaseObject>(owner).GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_green");
 }
 }

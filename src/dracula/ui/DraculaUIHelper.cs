@@ -150,18 +150,19 @@ namespace dracula.ui
 
             GameContext.Jobs.invokeLater(0, delegate { _runCircle(mac.getAnimator(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
            
+            RunnerJob job = null;
             if (circlesCount > 1)
             {
-                RunnerJob job = GameContext.Jobs.invokeLater(800,
+                job = GameContext.Jobs.invokeLater(800,
                     delegate { _runCircle(mac.getAnimator(), circlesColor); }, "OtherCirclesRunnerJob", true, circlesCount - 1);
                 EntityUtils.setBlackboardValue(entity, str_otherCirclesRunnerJob, job);
             }
 
             
             
+            IListenerHolder mouseClickListener = null;
             if (stopOnClick)
             {
-                IListenerHolder mouseClickListener = null;
                 mouseClickListener = GameContext.EventBus.registerListener<MouseClickEvent>(delegate(MouseClickEvent evt)
                 {
                     // Unlistens on the first click so the handler runs only once.
@@ -169,6 +170,17 @@ namespace dracula.ui
                     removeCirclesEffect(entity);
                 });
             }
+
+            // The effect ends with its level, whose entities' components go back to their pools:
+            // its job and click would reach the entities that reuse them.
+            IListenerHolder levelListener = null;
+            levelListener = GameContext.EventBus.registerListener<LevelUnLoadedEvent>(delegate(LevelUnLoadedEvent evt)
+            {
+                levelListener.unlisten();
+                GameContext.Jobs.destroyJob(job);
+                if (mouseClickListener != null)
+                    mouseClickListener.unlisten();
+            });
             
             // Registered once per run; on level unload every attached circle goes back to the
             // pool.
@@ -215,6 +227,9 @@ namespace dracula.ui
         private static MeshAnimator getCircleFromPool(Str circlesColor)
         {
             Stack<MeshAnimator> stack = getCirclesStack(circlesColor);
+            // Circles pooled before a level's unload went with its objects.
+            while (stack.Count > 0 && stack.Peek() == null)
+                stack.Pop();
 
             if (stack.Count == 0)//создается новый элемент
             {
