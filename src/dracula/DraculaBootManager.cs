@@ -143,10 +143,13 @@ namespace dracula
             editor.SaveSnapshot(false);
         }
 
+        /// <summary>Closes the map and its tutorial step.</summary>
         private void closeMap()
         {
             if (myMapWindow != null)
             {
+                if (myTutorial != null)
+                    myTutorial.destroy();
                 myMapWindow.destroy();
                 myMapWindow = null;
             }

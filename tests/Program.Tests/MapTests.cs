@@ -173,6 +173,15 @@ public class MapTests {
     }
 
     [Fact]
+    public void TheMapsTutorialStepGoesWithTheMap() {
+        boot(0);
+        Key(KeyCode.F3);
+        Assert.Null(Find<DraculaTutorialWindow>("DraculaTutorialWindow"));
+        click(Find<NIButton>("ExitButton"));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DraculaTutorialWindow>());
+    }
+
+    [Fact]
     public void TheOptionsButtonOpensTheOptionsWindow() {
         boot(0);
         click(Find<NIButtonMesh>("OptionsButton"));
