@@ -57,13 +57,18 @@ public class MapTests {
     }
 
     [Fact]
-    public void HoveringALevelButtonShowsItsPopupAndLeavingHidesIt() {
+    public void HoveringALevelButtonFadesItsPopupInAndLeavingFadesItOut() {
         boot(0);
         closeTutorial();
         hover(Find<NIButtonMesh>("PlayLevelButton1"));
         var popup = Find<MapInfoPopup>("MapInfoPopup");
         Assert.Equal("Level 1", popup.getChildByName<TextObjectTMP>("PopupText").getText());
+        Assert.Equal(0f, popup.rendererHolder.getColor().a);
+        Frames(16);
+        Assert.Equal(1f, popup.rendererHolder.getColor().a);
         hover(Find<NIButtonMesh>("PlayButton"));
+        Assert.True(popup.isActive());
+        Frames(16);
         Assert.False(popup.isActive());
     }
 
