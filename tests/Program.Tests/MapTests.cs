@@ -54,13 +54,18 @@ public class MapTests {
     }
 
     [Fact]
-    public void HoveringALevelButtonShowsItsPopupAndLeavingHidesIt() {
+    public void HoveringALevelButtonFadesItsPopupInAndLeavingFadesItOut() {
         boot(0);
         closeTutorial();
         hover(Find<NIButtonMesh>("PlayLevelButton1"));
         var popup = Find<MapInfoPopup>("MapInfoPopup");
         Assert.Equal("Level 1", popup.getChildByName<TextObjectTMP>("PopupText").getText());
+        Assert.Equal(0f, popup.rendererHolder.getColor().a);
+        Frames(16);
+        Assert.Equal(1f, popup.rendererHolder.getColor().a);
         hover(Find<NIButtonMesh>("PlayButton"));
+        Assert.True(popup.isActive());
+        Frames(16);
         Assert.False(popup.isActive());
     }
 
@@ -96,11 +101,11 @@ public class MapTests {
     }
 
     [Fact]
-    public void ALevelButtonStartsTheFirstUnpassedLevel() {
+    public void ALevelButtonPlaysItsOwnLevel() {
         boot(1);
         closeTutorial();
         click(Find<NIButtonMesh>("PlayLevelButton1"));
-        Assert.Equal(2, LevelObject.getLevelObject().getLevelNum());
+        Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
     }
 
     [Fact]
@@ -152,6 +157,15 @@ public class MapTests {
     }
 
     [Fact]
+    public void TheMapsTutorialStepGoesWithTheMap() {
+        boot(0);
+        Key(KeyCode.F3);
+        Assert.Null(Find<DraculaTutorialWindow>("DraculaTutorialWindow"));
+        click(Find<NIButton>("ExitButton"));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DraculaTutorialWindow>());
+    }
+
+    [Fact]
     public void TheOptionsButtonOpensTheOptionsWindow() {
         boot(0);
         click(Find<NIButtonMesh>("OptionsButton"));
@@ -170,6 +184,7 @@ public class MapTests {
         Frames(60);
         Assert.Equal(2, house.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>().Length - 1);
         var face = Find<FaceTutorialBox>("FaceTutorialBox");
+        Assert.Equal(house.transform.position.x, face.transform.position.x);
         Assert.Equal("Workers live here", face.getChildByName<TextObjectTMP>("PopupText").getText());
         click(face);
         Assert.Null(Find<FaceTutorialBox>("FaceTutorialBox"));
@@ -184,5 +199,23 @@ public class MapTests {
         BaseObject view = View(worker);
         Assert.Equal(2, Array.FindAll(view.GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_red").Length);
     }
+
+    [Fact]
+    public void TheCirclesEffectEndsWithItsLevel() {
+        boot(0);
+        closeTutorial();
+        click(Find<NIButtonMesh>("PlayButton"));
+        for (int reload = 0; reload < 2; reload++) {
+            Frames(60);
+            Key(KeyCode.F3);
+            click(Find<NIButton>("ExitButton"));
+        }
+        Frames(180);
+        Assert.NotEmpty(circles("house"));
+        Assert.Empty(circles("worker"));
+    }
+
+    static ni.animation.mesh.MeshAnimator[] circles(string owner) =>
+        Array.FindAll(Level.getChildByName<BaseObject>(owner).GetComponentsInChildren<ni.animation.mesh.MeshAnimator>(), m => m.name == "circle_green");
 }
 }
