@@ -609,9 +609,10 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			return;
 		}
 		
-		// Goes backwards because Delete removes the part from selectedParts during the loop.
+		// Goes over a copy: Delete takes the part out of selectedParts, and updatePartsZ empties it.
+		Events.EditablePart[] selection = selectedParts.ToArray();
 		for (int i=selectedParts.Count-1; i>=0; --i) {
-			Events.EditablePart part = selectedParts[i];
+			Events.EditablePart part = selection[i];
 
 			HandlePartKey(keyEvent, part);
 		}

@@ -359,6 +359,12 @@ public class AnimationEditorTests : IDisposable {
         ClickAt(new Vector3(1.01f, 1));
         Input.SetKeyState(KeyCode.LeftShift, false);
         Assert.Same(e.FindPart(Str.create("bird0")), e.GetActivePart());
+
+        Input.SetKeyState(KeyCode.LeftShift, true);
+        ClickAt(new Vector3(1.01f, 1));
+        Input.SetKeyState(KeyCode.LeftShift, false);
+        Key(KeyCode.Delete);
+        Assert.Empty(e.GetAnimator().getParts());
     }
 
     private class Vector3Near : IEqualityComparer<Vector3> {
