@@ -204,7 +204,11 @@ public class MapTests {
     public void TheCirclesEffectEndsWithItsLevel() {
         boot(0);
         closeTutorial();
-        click(Find<NIButtonMesh>("PlayButton"));
+        // F3 on the frame the level loads: not even its first circle is made.
+        ClickAt(Find<NIButtonMesh>("PlayButton").getHoverCollider().bounds.center);
+        Key(KeyCode.F3);
+        Assert.Null(Find<ni.animation.mesh.MeshAnimator>("circle_green"));
+        click(Find<NIButton>("ExitButton"));
         for (int reload = 0; reload < 2; reload++) {
             Frames(60);
             Key(KeyCode.F3);

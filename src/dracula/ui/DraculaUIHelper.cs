@@ -148,7 +148,7 @@ namespace dracula.ui
 
             AnimationComponent mac = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
 
-            GameContext.Jobs.invokeLater(0, delegate { _runCircle(mac.getAnimator(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
+            RunnerJob firstJob = GameContext.Jobs.invokeLater(0, delegate { _runCircle(mac.getAnimator(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
            
             RunnerJob job = null;
             if (circlesCount > 1)
@@ -172,11 +172,13 @@ namespace dracula.ui
             }
 
             // The effect ends with its level, whose entities' components go back to their pools:
-            // its job and click would reach the entities that reuse them.
+            // its jobs (the first circle's too, when the level goes on the frame it came) and click
+            // would reach the entities that reuse them.
             IListenerHolder levelListener = null;
             levelListener = GameContext.EventBus.registerListener<LevelUnLoadedEvent>(delegate(LevelUnLoadedEvent evt)
             {
                 levelListener.unlisten();
+                GameContext.Jobs.destroyJob(firstJob);
                 GameContext.Jobs.destroyJob(job);
                 if (mouseClickListener != null)
                     mouseClickListener.unlisten();
