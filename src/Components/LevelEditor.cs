@@ -1198,6 +1198,8 @@ namespace Components
 
                 editorWindow.showNow();
                 editorWindow.refreshLayers();
+                // A ticked Border box shows the border over each level the editor opens again.
+                SetBorderVisible(editorWindow.getChildByName<NICheckbox>("BorderCheckbox").isChecked());
                 rubberBand = PositionHelper.getOrAddComponent<RubberBand>(editorWindow);
                 PositionHelper.getOrAddComponent<WorkScreen4x3>(editorWindow);
                 EELevelObject levelObject = LevelObject.getLevelObject() as EELevelObject;

@@ -395,6 +395,9 @@ public class LevelEditorTests : IDisposable {
         NICheckbox border = LevelEditor.editorWindow.getChildByName<NICheckbox>("BorderCheckbox");
         border.onLBClick();
         Assert.NotNull(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
+        LevelEditor.NextLevel();
+        Frames(2);
+        Assert.NotNull(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
         border.onLBClick();
         Assert.Null(Find<ni.ui.borders.BorderTiled>("EditorBorder"));
     }
