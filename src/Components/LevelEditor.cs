@@ -1267,6 +1267,7 @@ namespace Components
                 {
                     levelLoadedListener.unlisten();
                     ApplyEditMode();
+                    StartHistory();
                 });
             }
         }

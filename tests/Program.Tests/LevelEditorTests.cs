@@ -386,6 +386,12 @@ public class LevelEditorTests : IDisposable {
         Key(KeyCode.Delete);
         Key(KeyCode.F7);
         Assert.Equal(count, AllEntities().Count);
+        // The temp level starts its own history: an undo there goes back to it.
+        SelectionSet.Add(Find("tree"), myEditor, true, false);
+        Key(KeyCode.Delete);
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(count, AllEntities().Count);
         Key(KeyCode.F8);
         Assert.False(File.Exists(temp));
     }
