@@ -175,7 +175,7 @@ namespace Components
                         levelObject.updateZOrder();
                     }
                 }
-            }, null, false);
+            }, () => SceneUtil.getLevelEditor() != null, false);
             GameContext.Shortcuts.registerShortcutAction(Str.create("part.add"), () =>
             {
                 List<EditablePart> parts = new List<EditablePart>(10);
@@ -212,7 +212,7 @@ namespace Components
                         levelObject.updateZOrder();
                     }
                 }
-            }, null, false);
+            }, () => SceneUtil.getLevelEditor() != null, false);
             GameContext.Shortcuts.registerShortcutAction(Str.create("save.level"), () =>
             {
                 // The level is saved, the editor is closed and the level is replayed, in that
@@ -220,7 +220,7 @@ namespace Components
                 SceneUtil.getLevelEditor().SaveLevel(null);
                 SceneUtil.getLevelEditor().ExitEditor();
                 GameContext.getBoot().replayLevel();
-            }, null, false);
+            }, () => SceneUtil.getLevelEditor() != null, false);
             GameContext.Shortcuts.registerShortcutAction(Str.create("editor.move.upinlayer"), () =>
             {
                 EntityBase selectedEntity = SelectionSet.GetSingle();
@@ -242,7 +242,7 @@ namespace Components
                 SceneUtil.getLevelEditor().zoom = 1f;
                 LevelObject.getLevelObject().transform.localScale = new Vector3(SceneUtil.getLevelEditor().zoom, SceneUtil.getLevelEditor().zoom, 1f);
                 LevelObject.getLevelObject().transform.localPosition = new Vector3(0f, 0f, LevelObject.getLevelObject().transform.localPosition.z);
-            }, () => GameContext.isEditMode() && !IsBusy, true);
+            }, () => GameContext.isEditMode() && SceneUtil.getLevelEditor() != null && !IsBusy, true);
             GameContext.Shortcuts.registerShortcutAction(zoomOutShortcut, () =>
             {
                 // Each step changes zoom by 0.05, with a floor of 0.05 so the scale never reaches
@@ -254,13 +254,13 @@ namespace Components
                 LevelObject.getLevelObject().transform.localScale = new Vector3(SceneUtil.getLevelEditor().zoom, SceneUtil.getLevelEditor().zoom, 1f);
                 // The graph is rebuilt in a later job, after the new scale is applied.
                 GameContext.Jobs.invokeLater(0, () => ((EELevelObject) LevelObject.getLevelObject()).buildGraph(), "BuildGraphJob", false, 0);
-            }, () => GameContext.isEditMode() && !IsBusy, true);
+            }, () => GameContext.isEditMode() && SceneUtil.getLevelEditor() != null && !IsBusy, true);
             GameContext.Shortcuts.registerShortcutAction(zoomInShortcut, () =>
             {
                 SceneUtil.getLevelEditor().zoom += 0.05f;
                 LevelObject.getLevelObject().transform.localScale = new Vector3(SceneUtil.getLevelEditor().zoom, SceneUtil.getLevelEditor().zoom, 1f);
                 GameContext.Jobs.invokeLater(0, () => ((EELevelObject) LevelObject.getLevelObject()).buildGraph(), "BuildGraphJob", false, 0);
-            }, () => GameContext.isEditMode() && !IsBusy, true);
+            }, () => GameContext.isEditMode() && SceneUtil.getLevelEditor() != null && !IsBusy, true);
         }
 
         public LevelEditor() : base(null)

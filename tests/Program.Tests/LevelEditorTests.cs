@@ -78,6 +78,17 @@ public class LevelEditorTests : IDisposable {
         Assert.False(GameContext.isEditMode() || LevelEditor.editorWindow.isActive());
         Assert.NotSame(played, LevelObject.getLevelObject());
         Assert.Equal(990, LevelObject.getLevelObject().getLevelNum());
+
+        // The editor's keys do nothing while the level plays.
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try {
+            foreach (KeyCode k in new[] { KeyCode.F5, KeyCode.Equals, KeyCode.Minus, KeyCode.Backspace, KeyCode.PageDown }) Key(k);
+        } finally {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Error", log.ToString());
     }
 
     [Fact]
