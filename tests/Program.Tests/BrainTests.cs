@@ -112,6 +112,7 @@ public class BrainTests {
         GameContext.Levels.unloadLevel();
         runUntil(() => false, 5f);
         Assert.Null(Find<Transform>("BirdsHolder"));
+        Assert.Equal(0, GameContext.Entities.getSystems().GetComponent<PathFollowSystem>(typeof(PathFollowSystem)).GetEntities().size());
     }
 
     [Fact]

@@ -73,6 +73,7 @@ namespace ni.game.units
                     // Birds are hidden and the list is cleared, so later calls create new
                     // entities.
                     bird.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setActive(false);
+                    GameContext.Entities.a(bird);
                 }
             }
             myBirds.Clear();
