@@ -134,10 +134,12 @@ namespace Components
             return panel;
         }
 
+        /// <summary>Shows the window over a level the editor (re)opens, with no selection, so no panel of the level before stays.</summary>
         public void showNow()
         {
             setActive(true);
             showMode();
+            clearProperties();
         }
 
         public void close()

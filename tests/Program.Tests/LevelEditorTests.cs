@@ -343,9 +343,12 @@ public class LevelEditorTests : IDisposable {
 
     [Fact]
     public void NextAndPreviousLevelWrap() {
+        Click(Find("house1"));
         LevelEditor.PreviousLevel();
         Frames(2);
         Assert.Equal(3, Level.getLevelNum());
+        // The house's panels go with its level.
+        Assert.Empty(LevelEditor.editorWindow.GetComponentsInChildren<FoldableComponent>());
         LevelEditor.NextLevel();
         Frames(2);
         Assert.Equal(1, Level.getLevelNum());
