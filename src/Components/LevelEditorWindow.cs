@@ -308,10 +308,14 @@ namespace Components
                 + (layer != null ? "  layer " + layer.myLayerIndex : string.Empty) : string.Empty);
         }
 
-        /// <summary>Keeps the transform label up to date while the selection moves or changes layer and order.</summary>
+        /// <summary>Keeps the transform label and the layer spin up to date while the selection moves or changes layer (keys) and order.</summary>
         private void Update()
         {
             updateTransformProperty();
+            if (SelectionSet.GetSingle() != null && myLayerPanel.isActive())
+            {
+                myLayerPanel.Refresh(SelectionSet.GetSingle());
+            }
         }
 
         public void updateSelectedDotPosition()

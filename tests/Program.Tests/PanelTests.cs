@@ -136,6 +136,9 @@ public class PanelTests {
         Assert.Contains(house, Level.getEntities(1));
         Assert.DoesNotContain(house, Level.getEntities(0));
         Assert.Equal(1, LayerManager.GetActiveLayer());
+        // A layer key moves it on: the spin follows.
+        Key(KeyCode.LeftAlt, KeyCode.Equals);
+        Assert.Equal(2f, find<NISpinControl>("LayerSpinControl").getValue());
     }
 
     [Fact]
