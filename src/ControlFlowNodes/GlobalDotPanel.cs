@@ -167,6 +167,7 @@ namespace ControlFlowNodes
             myGlobalDataLabel.setTextAsIs(DotComponent.isGlobalDot(i_dot) ? i_dot.myData.String : string.Empty);
 
             myResetButton.setActive(DotComponent.isGlobalDot(i_dot));
+            myResetButton.setEnabled(DotComponent.isGlobalDot(i_dot));
         }
 
         private void updateGlobalLabel(Dot i_dot)

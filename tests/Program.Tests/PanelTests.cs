@@ -189,6 +189,15 @@ public class PanelTests {
         find<NICheckbox>("GlobalDotCheckbox").onLBClick();
         Assert.True(DotComponent.isGlobalDot(roof));
         Assert.Equal(Vector3.zero, DotComponent.getDot(roof.myId).myPosition);
+
+        // Another dot made global, then local, leaves Reset working on the next global dot.
+        choose(find<DropDownList>("DotsList"), 1);
+        find<NICheckbox>("GlobalDotCheckbox").onLBClick();
+        find<NICheckbox>("GlobalDotCheckbox").onLBClick();
+        choose(find<DropDownList>("DotsList"), 3);
+        roof.myPosition = Vector3.one;
+        find<NIButton>("ResetGlobalButton").onLBClick();
+        Assert.Equal(Vector3.zero, roof.myPosition);
     }
 
     [Fact]
