@@ -127,6 +127,17 @@ public class PanelTests {
     }
 
     [Fact]
+    public void TheOpenObjectsListTakesTheClicksOverThePanels() {
+        openEditor();
+        click(entity(0, "house"));
+        find<NIButton>("ModeButton").onLBClick();
+        DropDownList list = find<DropDownList>("ObjectsList");
+        list.onLBClick();
+        ClickAt(find<NIButton>("ObjectsList_Item9").transform.position);
+        Assert.Equal(9, list.getSelectedItemIndex());
+    }
+
+    [Fact]
     public void LayerSpinMovesTheEntityToAnotherLayer() {
         openEditor();
         EditablePart house = entity(0, "house");
