@@ -419,7 +419,7 @@ namespace Components
                 }
             }
 
-            SelectionSet.RemoveAll(this, false);
+            SelectionSet.RemoveAll(this, true);
         }
 
         private void PasteClipboard()

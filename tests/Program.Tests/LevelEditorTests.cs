@@ -134,6 +134,8 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal(-0.5f, Link(SelectionSet.GetSingle()).Y, 3);
         Key(KeyCode.LeftControl, KeyCode.C);
         Assert.Equal(count + 2, AllEntities().Count);
+        // The copy leaves nothing selected, and no panel of it.
+        Assert.Empty(LevelEditor.editorWindow.GetComponentsInChildren<FoldableComponent>());
         Key(KeyCode.LeftControl, KeyCode.V);
         Key(KeyCode.LeftControl, KeyCode.V);
         Assert.Equal(count + 4, AllEntities().Count);
