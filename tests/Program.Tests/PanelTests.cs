@@ -127,6 +127,17 @@ public class PanelTests {
     }
 
     [Fact]
+    public void TheOpenObjectsListTakesTheClicksOverThePanels() {
+        openEditor();
+        click(entity(0, "house"));
+        find<NIButton>("ModeButton").onLBClick();
+        DropDownList list = find<DropDownList>("ObjectsList");
+        list.onLBClick();
+        ClickAt(find<NIButton>("ObjectsList_Item9").transform.position);
+        Assert.Equal(9, list.getSelectedItemIndex());
+    }
+
+    [Fact]
     public void LayerSpinMovesTheEntityToAnotherLayer() {
         openEditor();
         EditablePart house = entity(0, "house");
@@ -136,6 +147,9 @@ public class PanelTests {
         Assert.Contains(house, Level.getEntities(1));
         Assert.DoesNotContain(house, Level.getEntities(0));
         Assert.Equal(1, LayerManager.GetActiveLayer());
+        // A layer key moves it on: the spin follows.
+        Key(KeyCode.LeftAlt, KeyCode.Equals);
+        Assert.Equal(2f, find<NISpinControl>("LayerSpinControl").getValue());
     }
 
     [Fact]
@@ -186,6 +200,15 @@ public class PanelTests {
         find<NICheckbox>("GlobalDotCheckbox").onLBClick();
         Assert.True(DotComponent.isGlobalDot(roof));
         Assert.Equal(Vector3.zero, DotComponent.getDot(roof.myId).myPosition);
+
+        // Another dot made global, then local, leaves Reset working on the next global dot.
+        choose(find<DropDownList>("DotsList"), 1);
+        find<NICheckbox>("GlobalDotCheckbox").onLBClick();
+        find<NICheckbox>("GlobalDotCheckbox").onLBClick();
+        choose(find<DropDownList>("DotsList"), 3);
+        roof.myPosition = Vector3.one;
+        find<NIButton>("ResetGlobalButton").onLBClick();
+        Assert.Equal(Vector3.zero, roof.myPosition);
     }
 
     [Fact]
