@@ -1249,6 +1249,7 @@ namespace Components
             {
                 levelLoadedListener.unlisten();
                 ApplyEditMode();
+                StartHistory();
             });
         }
 

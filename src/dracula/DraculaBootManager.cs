@@ -140,12 +140,6 @@ namespace dracula
             IListenerHolder keys = GameContext.EventBus.registerListener<KeyDownEvent>(editor.OnKeyDown);
             editor.addHandler(keys.unlisten, null);
             editor.ReplayLevel();
-            IListenerHolder loaded = null;
-            loaded = GameContext.EventBus.registerListener<LevelLoadedEvent>(evt =>
-            {
-                loaded.unlisten();
-                editor.StartHistory();
-            });
         }
 
         /// <summary>Closes the map and its tutorial step.</summary>
