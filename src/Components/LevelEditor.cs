@@ -1255,7 +1255,7 @@ namespace Components
 
         public void LoadTempLevel()
         {
-            SelectionSet.RemoveAll(this, false);
+            SelectionSet.RemoveAll(this, true);
             GameContext.setPlaying(false);
             if (LevelObject.getLevelObject() != null)
             {

@@ -178,10 +178,10 @@ public class LevelEditorTests : IDisposable {
     public void LayerKeysStayInBoundsAndSwapAndOrder() {
         EditablePart worker = Find("worker");
         Click(worker);
-        Key(KeyCode.Alpha3);
-        Assert.Equal(3, LayerOf(worker));
+        Key(KeyCode.Alpha9);
+        Assert.Equal(9, LayerOf(worker));
         Key(KeyCode.LeftAlt, KeyCode.Equals);
-        Assert.Equal(3, LayerOf(worker));
+        Assert.Equal(9, LayerOf(worker));
         Key(KeyCode.Alpha0);
         Key(KeyCode.LeftAlt, KeyCode.Minus);
         Assert.Equal(0, LayerOf(worker));
@@ -410,6 +410,11 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal(count, AllEntities().Count);
         Key(KeyCode.F8);
         Assert.False(File.Exists(temp));
+        // With no temp level, F7 leaves the level as it was, with nothing selected and no panel up.
+        SelectionSet.Add(Find("tree"), myEditor, true, true);
+        Key(KeyCode.F7);
+        Assert.Equal(count, AllEntities().Count);
+        Assert.Empty(LevelEditor.editorWindow.GetComponentsInChildren<FoldableComponent>());
     }
 
     [Fact]
