@@ -295,7 +295,8 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal("Ошибка при сохранении уровня!", window.getChildByName<ni.game.based.text.TextObjectTMP>("HeadText").getText());
         myEditor.canSave = false;
         Key(KeyCode.LeftControl, KeyCode.S);
-        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<InfoWindow>().Length);
+        // The open info window shows the new message; no second one opens.
+        Assert.Equal("Уровень не может быть сохранен!", UnityEngine.Object.FindObjectsOfType<InfoWindow>().Single().getChildByName<ni.game.based.text.TextObjectTMP>("HeadText").getText());
         Assert.False(File.Exists(SavedLevel));
     }
 

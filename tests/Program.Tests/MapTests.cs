@@ -171,6 +171,12 @@ public class MapTests {
         click(Find<NIButtonMesh>("OptionsButton"));
         var options = Find<DraculaOptionsWindow>("DraculaOptionsWindow");
         Assert.NotNull(options);
+        // While it is open, the button opens no second one, and the level button under it takes no click.
+        click(Find<NIButtonMesh>("OptionsButton"));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DraculaOptionsWindow>());
+        click(Find<NIButtonMesh>("PlayLevelButton1"));
+        Frames(2);
+        Assert.NotNull(Find<NIButtonMesh>("PlayLevelButton1"));
         click(options.getChildByName<NIButton>("CloseButton"));
         Assert.Null(Find<DraculaOptionsWindow>("DraculaOptionsWindow"));
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -19,6 +20,7 @@ namespace ni.ui
         /// <summary>Mouse travel (world units) from press to release beyond which a release is not a click.</summary>
         private const float ClickSlop = 0.01f;
 
+        private readonly Dictionary<string, BaseObject> mySystemWindows = new Dictionary<string, BaseObject>();
         private BaseObject myHovered;
         private BaseObject myPressed;
         private int myPressedButton = -1;
@@ -41,14 +43,29 @@ namespace ni.ui
             return openWindow<T>(path, type);
         }
 
-        /// <summary>Makes a T window, builds its children from the layout at path, then runs onCreated.</summary>
+        /// <summary>
+        /// Makes a T window, builds its children from the layout at path, then runs onCreated.
+        /// A System window opened over others takes the clicks on its area, and while one is
+        /// open from path, that one is given again.
+        /// </summary>
         public T openWindow<T>(Str path, WindowType type) where T : BaseObject
         {
+            BaseObject open;
+            if (type == WindowType.System && mySystemWindows.TryGetValue(path.String, out open) && open.isAlive())
+            {
+                return (T) open;
+            }
             T window = createWindow<T>(type);
             UIWindowBaseObject ui = window as UIWindowBaseObject;
             if (ui != null)
             {
                 ui.loadFromFile(path);
+                if (type == WindowType.System)
+                {
+                    mySystemWindows[path.String] = ui;
+                    ui.setSize(ui.getWindowSize().x, ui.getWindowSize().y);
+                    ui.addCollider(null);
+                }
             }
             else
             {
