@@ -50,6 +50,7 @@ namespace ComponentStack
             {
                 if (e.myKeyCode == KeyCode.Insert) window.addPart(Str.create(window.myValueInput.getText()));
                 else window.myEditor.OnKeyDown(e);
+                window.mySequencesPanel.Refresh();
                 window.updateTransformProperty();
             });
             window.myEditor = new MeshAnimatorEditor(() =>

@@ -116,7 +116,7 @@ namespace ComponentStack
             animator.setSequence(name);
             animator.setCameraIndex(i_camera);
             editor.SetFrame(0);
-            showCamera(animator);
+            Refresh();
             myHost.updateTransformProperty();
         }
 

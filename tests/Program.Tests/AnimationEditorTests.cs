@@ -120,6 +120,9 @@ public class AnimationEditorTests : IDisposable {
         Sequence walk = e.GetAnimator().getSequence(Str.create("walk"));
         Assert.Equal(1, KeysAt(walk, 1, Bird));
         Assert.Equal(0, KeysAt(walk, 1, Str.create("bird0")));
+        // A key that removes keyed parts shows the new counts at once.
+        Key(KeyCode.Delete);
+        Assert.Equal("idle0 2 | walk 1 | ", Find<TextObjectTMP>("SequencesLabel").getText());
     }
 
     [Fact]
@@ -288,6 +291,7 @@ public class AnimationEditorTests : IDisposable {
         Click("SequencesList");
         Click("SequencesList_Item1");
         Assert.Equal(1.01f, StoredX(a.getSequence(Str.create("idle0")).myKeyFrames.get(0)), 3);
+        Assert.StartsWith("idle0 1 | ", Find<TextObjectTMP>("SequencesLabel").getText());
 
         Click("CameraSpinControl_Up");
         Click("NextButton");
