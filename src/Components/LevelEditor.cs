@@ -1270,6 +1270,9 @@ namespace Components
                     ApplyEditMode();
                     StartHistory();
                 });
+                // A load that fails sends no LevelLoadedEvent, so the listener also goes once the
+                // load job has run; a later load (an undo's) does not run it.
+                GameContext.Jobs.invokeLater(0, () => levelLoadedListener.unlisten(), "TempLevelLoadedJob", false, 0);
             }
         }
 

@@ -416,6 +416,14 @@ public class LevelEditorTests : IDisposable {
         Key(KeyCode.F7);
         Assert.Equal(count, AllEntities().Count);
         Assert.Empty(LevelEditor.editorWindow.GetComponentsInChildren<FoldableComponent>());
+        // and undo and redo go on as before it.
+        SelectionSet.Add(Find("tree"), myEditor, true, false);
+        Key(KeyCode.Delete);
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Key(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+        Frames(2);
+        Assert.Equal(count - 1, AllEntities().Count);
     }
 
     [Fact]
