@@ -139,7 +139,7 @@ public class PanelTests {
 
     [Fact]
     public void LayerSpinMovesTheEntityToAnotherLayer() {
-        openEditor();
+        LevelEditor editor = openEditor();
         EditablePart house = entity(0, "house");
         click(house);
         find<NIButton>("LayerSpinControl_Up").onLBClick();
@@ -150,6 +150,16 @@ public class PanelTests {
         // A layer key moves it on: the spin follows.
         Key(KeyCode.LeftAlt, KeyCode.Equals);
         Assert.Equal(2f, find<NISpinControl>("LayerSpinControl").getValue());
+        // Up on the last layer changes nothing: the house stays behind the worker.
+        Key(KeyCode.Alpha9);
+        SelectionSet.RemoveAll(editor, false);
+        SelectionSet.Add(entity(1, "worker"), editor, true);
+        Key(KeyCode.Alpha9);
+        SelectionSet.RemoveAll(editor, false);
+        SelectionSet.Add(house, editor, true);
+        float z = Link(house).Z;
+        find<NIButton>("LayerSpinControl_Up").onLBClick();
+        Assert.Equal(z, Link(house).Z);
     }
 
     [Fact]

@@ -49,11 +49,13 @@ namespace ni.ui
             myOnValueChange = d;
         }
 
+        /// <summary>notify reports the new value only when it differs from the one before.</summary>
         public void setValue(float v, bool notify)
         {
+            float old = myValue;
             myValue = Mathf.Clamp(v, 0f, myMaxValue);
             showValue();
-            if (notify && myOnValueChange != null)
+            if (notify && myOnValueChange != null && myValue != old)
             {
                 myOnValueChange(myValue);
             }
