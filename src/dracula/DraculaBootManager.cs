@@ -28,6 +28,7 @@ namespace dracula
         private DraculaMapWindow myMapWindow;
         private string myLevel;
         private BaseTutorialWindow myTutorial;
+        private DraculaOptionsWindow myOptionsWindow;
 
         private void Start()
         {
@@ -55,7 +56,7 @@ namespace dracula
             }
             GameContext.Shortcuts.registerShortcutAction(Str.create("OpenOptions"), delegate
             {
-                GameContext.Ui.openWindow<DraculaOptionsWindow>(OPTIONS_WINDOW, WindowType.System);
+                myOptionsWindow = GameContext.Ui.openWindow<DraculaOptionsWindow>(OPTIONS_WINDOW, WindowType.System);
             }, null, false);
             GameContext.Levels.setWindowOpener(openMap);
             GameContext.Shortcuts.registerShortcutAction(Str.create("animeditor.open"), () => { closeMap(); ComponentStack.EditableObject.open(Str.create("new")); }, () => !GameContext.isEditMode(), false);
@@ -149,6 +150,9 @@ namespace dracula
             {
                 if (myTutorial != null)
                     myTutorial.destroy();
+                // The options window is opened from the map, and goes with it.
+                if (myOptionsWindow != null)
+                    myOptionsWindow.destroy();
                 myMapWindow.destroy();
                 myMapWindow = null;
             }

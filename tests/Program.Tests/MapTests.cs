@@ -179,6 +179,12 @@ public class MapTests {
         Assert.NotNull(Find<NIButtonMesh>("PlayLevelButton1"));
         click(options.getChildByName<NIButton>("CloseButton"));
         Assert.Null(Find<DraculaOptionsWindow>("DraculaOptionsWindow"));
+        // It goes with the map.
+        click(Find<NIButtonMesh>("OptionsButton"));
+        closeTutorial();
+        click(Find<NIButtonMesh>("PlayButton"));
+        Frames(2);
+        Assert.Null(Find<DraculaOptionsWindow>("DraculaOptionsWindow"));
     }
 
     [Fact]
