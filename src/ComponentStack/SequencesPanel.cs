@@ -39,6 +39,7 @@ namespace ComponentStack
             {
                 myHost.getEditor().ChildCallback();
                 showAllCameras = myAllCamerasCheckbox.isChecked();
+                Refresh();
             });
         }
 

@@ -299,7 +299,9 @@ public class AnimationEditorTests : IDisposable {
         Assert.Same(turn.myCameras.get(1), a.getCurrentSequence());
         Assert.Equal(1, KeysAt(turn.myCameras.get(1), 1, Bird));
         Assert.Equal(0, KeysAt(turn.myCameras.get(2), 1, Bird));
+        AddBird(w, -1, -1);
         Click("AllCamerasCheckbox");
+        Assert.Equal("idle0 1 | turn (cameras) 10 | ", Find<TextObjectTMP>("SequencesLabel").getText());
         Click("KeyAllButton");
         Assert.Equal(1, KeysAt(turn.myCameras.get(2), 1, Bird));
     }
