@@ -165,9 +165,11 @@ namespace dracula.ui
             {
                 mouseClickListener = GameContext.EventBus.registerListener<MouseClickEvent>(delegate(MouseClickEvent evt)
                 {
-                    // Unlistens on the first click so the handler runs only once.
+                    // Unlistens on the first click so the handler runs only once; a later effect
+                    // on the entity is not this click's to cancel.
                     mouseClickListener.unlisten();
-                    removeCirclesEffect(entity);
+                    if (EntityUtils.getObjectFromBlackboard(entity, str_otherCirclesRunnerJob) == job)
+                        removeCirclesEffect(entity);
                 });
             }
 

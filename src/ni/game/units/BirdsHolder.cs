@@ -70,9 +70,9 @@ namespace ni.game.units
                 EditablePart bird = myBirds[i];
                 if (bird.isAlive())
                 {
-                    // Birds are hidden and the list is cleared, so later calls create new
+                    // Birds are destroyed and the list is cleared, so later calls create new
                     // entities.
-                    bird.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setActive(false);
+                    bird.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().destroy();
                     GameContext.Entities.a(bird);
                 }
             }
