@@ -367,6 +367,17 @@ public class LevelEditorTests : IDisposable {
         Key(KeyCode.LeftControl, KeyCode.Z);
         Frames(2);
         Assert.Equal((2, 3), (Level.getLevelNum(), AllEntities().Count));
+        // and so does a level it is opened over again: an undo there loads none of level 2.
+        myEditor.ExitEditor();
+        GameContext.getBoot().playLevel("1");
+        Frames(3);
+        Key(KeyCode.F2);
+        int count = AllEntities().Count;
+        SelectionSet.Add(Find("tree"), SceneUtil.getLevelEditor(), true, false);
+        Key(KeyCode.Delete);
+        Key(KeyCode.LeftControl, KeyCode.Z);
+        Frames(2);
+        Assert.Equal((1, count), (Level.getLevelNum(), AllEntities().Count));
     }
 
     [Fact]
