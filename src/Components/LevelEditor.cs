@@ -1010,7 +1010,7 @@ namespace Components
                             if (!SelectionSet.Contains(entity))
                                 SelectionSet.Add(entity, this, false, true);
                             else
-                                SelectionSet.RemoveAll(this, true);
+                                SelectionSet.Remove(entity, this, true);
                         }
                         else if (SelectionSet.CanSelect(entity))
                         {
