@@ -211,6 +211,9 @@ public class AnimationEditorTests : IDisposable {
     [Fact]
     public void APlainAnimationBecomesOnePartAndTheCompositeCopiesItsSequences() {
         EditableObject w = Open();
+        // Loading from frame 1 of another animation stores nothing at frame 1 of the loaded one.
+        AddBird(w, 1, 1);
+        Click("NextButton");
         Type(w, "NameInput", "bird");
         Click("LoadButton");
         MeshAnimatorEditor e = w.getEditor();
