@@ -672,7 +672,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	}
 	/// <summary>
 	/// The link is switched on to be editable just for the move, so the change goes through the
-	/// link to the object, and is then locked again. Shift makes the step 10 times bigger.
+	/// link to the object, and then goes back to what it was. Shift makes the step 10 times bigger.
 	/// </summary>
 	private void MovePart(LevelLayers.EntityBase part, bool fast, float offsetX, float offsetY) {
 		if (fast) {
@@ -681,11 +681,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		}
 
 		EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+		bool editable = link.isEditable;
 		link.isEditable = true;
 			link.X += offsetX;
 			// x and y move by 0.01 per key press, or 0.1 with shift.
 			link.Y += offsetY;
-		link.isEditable = false;
+		link.isEditable = editable;
 	}
 	
 	public void SetPartsAlpha(bool active) {
