@@ -52,6 +52,10 @@ namespace ControlFlowNodes
                 {
                     int i_value = (int)val;
                     EditablePart e = SelectionSet.GetSingle();
+                    if (e == null)
+                    {
+                        return;
+                    }
                     // The target layer becomes active before the entity moves. The entity then
                     // takes on that layer's frozen and visible state, and the z order is rebuilt.
                     LayerManager.SetActiveLayer(i_value, true);

@@ -48,9 +48,9 @@ namespace ControlFlowNodes
             mySCX.setOnValueChangeDelegate(
                 delegate(float val)
                 {               
-                    // GetSingle returns null unless exactly one entity is selected, and this line
-                    // dereferences it without a check.
-                    LabelData lt = SelectionSet.GetSingle().getComponent<LabelData>(LabelData.Key);
+                    // GetSingle returns null unless exactly one entity is selected, and then there
+                    // is no label to scale.
+                    LabelData lt = SelectionSet.GetSingle()?.getComponent<LabelData>(LabelData.Key);
 
                     if (lt != null)
                     {
@@ -63,7 +63,7 @@ namespace ControlFlowNodes
             mySCY.setOnValueChangeDelegate(
                 delegate(float val)
                 {
-                    LabelData lt = SelectionSet.GetSingle().getComponent<LabelData>(LabelData.Key);
+                    LabelData lt = SelectionSet.GetSingle()?.getComponent<LabelData>(LabelData.Key);
 
                     if (lt != null)
                     {

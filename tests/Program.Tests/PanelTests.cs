@@ -160,6 +160,10 @@ public class PanelTests {
         float z = Link(house).Z;
         find<NIButton>("LayerSpinControl_Up").onLBClick();
         Assert.Equal(z, Link(house).Z);
+        // With nothing selected the spin moves nothing.
+        SelectionSet.RemoveAll(editor, true);
+        find<NISpinControl>("LayerSpinControl").setValue(0f, true);
+        Assert.DoesNotContain(null, Level.getEntities(0));
     }
 
     [Fact]
@@ -181,6 +185,12 @@ public class PanelTests {
         Assert.Equal(0, written);
         Assert.True(updated);
         Assert.Equal("3", find<TextObjectTMP>("ScaleYSpin_Value").getText());
+
+        // With nothing selected the spins scale no label.
+        SelectionSet.RemoveAll(SceneUtil.getLevelEditor(), true);
+        find<NISpinControl>("ScaleXSpin").setValue(5f, true);
+        find<NISpinControl>("ScaleYSpin").setValue(5f, true);
+        Assert.Equal((2f, 3f), (label.getScaleX(), label.getScaleY()));
     }
 
     [Fact]
