@@ -69,16 +69,16 @@ namespace LevelLayers
 
         public static void Add(EditablePart entity, SpotBuilder builder, bool force = false, bool notify = true)
         {
-            // force skips the layer check. The selector and hotzone are applied again even when
-            // the entity is already selected.
+            // force skips the layer check. An entity already selected keeps the selector and
+            // hotzone it has, so Remove finds just one to take away.
             if (force || CanSelect(entity))
             {
                 if (!entities.Contains(entity))
                 {
                     entities.Add(entity);
+                    SelectionVisuals.SetSelectorVisible(entity, true, builder);
+                    SelectionVisuals.SetHotzoneAlpha(entity, true);
                 }
-                SelectionVisuals.SetSelectorVisible(entity, true, builder);
-                SelectionVisuals.SetHotzoneAlpha(entity, true);
             }
 
             // The event fires even if nothing was added.

@@ -235,6 +235,7 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal(2, SelectionSet.GetCount());
         SelectionSet.RemoveLayer(0, myEditor, false);
         Assert.Equal(0, SelectionSet.GetCount());
+        Assert.Null(point.getComponent<ButtonComponent>(ButtonComponent.Key).myShapeModel.getChildByName<Spot>("selector"));
         SelectionSet.Add(point, myEditor, false, true);
         Assert.Equal(2, events);
     }
