@@ -123,12 +123,12 @@ namespace LevelLayers
 
         /// <summary>
         /// Destroys existing spots from last to first before clearing, then adds one spot per dot.
-        /// i_painter is used before its null check, so it must not be null here.
+        /// With no painter there are no spots, and nothing is done.
         /// </summary>
         public static void RebuildSpots(EntityBase i_il, SpotBuilder i_painter)
         {
             var dotsList = i_il.getComponent<DotComponent>(DotComponent.Key);
-            if (dotsList != null)
+            if (dotsList != null && i_painter != null)
             {
                 FixedSizeList<Spot> mySpots = i_painter.getDotSpots();
                 for (int i = mySpots.size() - 1; i >= 0; --i)
@@ -153,12 +153,13 @@ namespace LevelLayers
 
         /// <summary>
         /// Adds a spot for each dot when showing. When hiding, destroys all of the painter's spots,
-        /// including spots belonging to other entities.
+        /// including spots belonging to other entities. With no painter there are no spots, and
+        /// nothing is done.
         /// </summary>
         public static void SetDotsShown(EntityBase i_il, bool i_add, SpotBuilder i_painter)
         {
             var dotsList = i_il.getComponent<DotComponent>(DotComponent.Key);
-            if (dotsList != null)
+            if (dotsList != null && i_painter != null)
             {
                 var dotsData = dotsList.getDots();
 

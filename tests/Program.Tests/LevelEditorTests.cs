@@ -238,6 +238,9 @@ public class LevelEditorTests : IDisposable {
         Assert.Null(point.getComponent<ButtonComponent>(ButtonComponent.Key).myShapeModel.getChildByName<Spot>("selector"));
         SelectionSet.Add(point, myEditor, false, true);
         Assert.Equal(2, events);
+        // Without a painter, an animated entity with dots is selected and let go with no dot spots.
+        SelectionVisuals.SetSelectorVisible(Find("house1"), true, null);
+        SelectionVisuals.SetSelectorVisible(Find("house1"), false, null);
     }
 
     [Fact]
