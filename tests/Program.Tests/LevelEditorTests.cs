@@ -235,8 +235,12 @@ public class LevelEditorTests : IDisposable {
         Assert.Equal(2, SelectionSet.GetCount());
         SelectionSet.RemoveLayer(0, myEditor, false);
         Assert.Equal(0, SelectionSet.GetCount());
+        Assert.Null(point.getComponent<ButtonComponent>(ButtonComponent.Key).myShapeModel.getChildByName<Spot>("selector"));
         SelectionSet.Add(point, myEditor, false, true);
         Assert.Equal(2, events);
+        // Without a painter, an animated entity with dots is selected and let go with no dot spots.
+        SelectionVisuals.SetSelectorVisible(Find("house1"), true, null);
+        SelectionVisuals.SetSelectorVisible(Find("house1"), false, null);
     }
 
     [Fact]
