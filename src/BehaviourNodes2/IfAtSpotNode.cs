@@ -21,9 +21,9 @@ public class IfAtSpotNode : Node {
                 if (nameComponent == null || nameComponent.getName() != myTargetClass) continue;
                 
                 var offset = spots.get(i).getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition() - h.getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition();
-                // The loop stops at the first spot with the matching name. A squared distance of
-                // 0.5 or more, about 0.71 units, fails without trying other matching spots.
-                if (offset.sqrMagnitude >= 0.5f) break;
+                // A matching spot at a squared distance of 0.5 or more, about 0.71 units, is
+                // passed over for the next one.
+                if (offset.sqrMagnitude >= 0.5f) continue;
 
                 return NodeStatus.A;
             }

@@ -89,6 +89,13 @@ public class BrainTests {
         Assert.True(Vector2.Distance(pos(worker), basePos) < 0.01f, "stays parked with no work");
         Assert.False(worker.getComponent<PathComponent>(PathComponent.cae).caf);
 
+        // A unit at a base spot after the first one is at a base spot too.
+        EditablePart secondBase = EELevelObject.createEntityForSpot(1), visitor = unit();
+        level.addEntity(0, secondBase);
+        Link(secondBase).setPosition(new Vector3(2, -2, 0));
+        Link(visitor).setPosition(new Vector3(2, -2, 0));
+        Assert.Equal(OK, new IfAtSpotNode(Str.create("base")).Evaluate(visitor, null));
+
         View(tree).onLBClick();
         GameContext.Levels.unloadLevel();
         Assert.False(UnitWorkQueue.isThereWork(SystemStrings.str_worker));
