@@ -20,12 +20,16 @@ namespace BehaviourNodes
         public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
         {
             TreeRunner.ExecutionFrame repeaterData = runner.GetCurrentFrame();
+            // A status on resume is the pending child finishing, which counts as one run.
             runner.PushFrame(this.child);
             NodeStatus w = this.child.Evaluate(entity, runner, NodeStatus.B);
             if (this.repeatCount == -1)
             {
-                // With -1 the child's frame is never popped, so each evaluation pushes another
-                // one.
+                // With -1 a finished child's frame is popped and the node stays pending.
+                if (w != NodeStatus.B)
+                {
+                    runner.PopFrame(this.child);
+                }
                 return NodeStatus.B;
             }
             if (w != NodeStatus.B)

@@ -189,6 +189,11 @@ public class BrainTests {
         Assert.Equal(RUN, repeat.Tick());
         Assert.Equal(RUN, repeat.Tick());
         Assert.Equal(new[] { "r", "r" }, signals);
+        // -1 runs the child once a tick without end.
+        signals.Clear();
+        TreeRunner forever = runner(new RepeatNode(new SignalActorNode("r"), -1), null, signals);
+        for (int i = 0; i < 3; i++) Assert.Equal(RUN, forever.Tick());
+        Assert.Equal(new[] { "r", "r", "r" }, signals);
         NodeRegistry library = new NodeRegistry();
         library.Register(Str.create("f"), fail());
         Assert.Equal(OK, runner(new NegationDecorator(new NodeReference(library, Str.create("f")))).Tick());
