@@ -21,6 +21,10 @@ namespace BehaviourNodes
         {
             TreeRunner.ExecutionFrame repeaterData = runner.GetCurrentFrame();
             // A status on resume is the pending child finishing, which counts as one run.
+            if (status != NodeStatus.B && ++repeaterData.counter == this.repeatCount)
+            {
+                return NodeStatus.A;
+            }
             runner.PushFrame(this.child);
             NodeStatus w = this.child.Evaluate(entity, runner, NodeStatus.B);
             if (this.repeatCount == -1)

@@ -189,11 +189,14 @@ public class BrainTests {
         Assert.Equal(RUN, repeat.Tick());
         Assert.Equal(RUN, repeat.Tick());
         Assert.Equal(new[] { "r", "r" }, signals);
-        // -1 runs the child once a tick without end.
+        // -1 runs the child once a tick without end; a pending child's finish counts as a run.
         signals.Clear();
         TreeRunner forever = runner(new RepeatNode(new SignalActorNode("r"), -1), null, signals);
         for (int i = 0; i < 3; i++) Assert.Equal(RUN, forever.Tick());
         Assert.Equal(new[] { "r", "r", "r" }, signals);
+        TreeRunner pendingRepeat = runner(new RepeatNode(new CountLimit(1), 2));
+        for (int i = 0; i < 3; i++) pendingRepeat.Tick();
+        Assert.Null(pendingRepeat.GetCurrentFrame());
         NodeRegistry library = new NodeRegistry();
         library.Register(Str.create("f"), fail());
         Assert.Equal(OK, runner(new NegationDecorator(new NodeReference(library, Str.create("f")))).Tick());
