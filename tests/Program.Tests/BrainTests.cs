@@ -89,6 +89,13 @@ public class BrainTests {
         Assert.True(Vector2.Distance(pos(worker), basePos) < 0.01f, "stays parked with no work");
         Assert.False(worker.getComponent<PathComponent>(PathComponent.cae).caf);
 
+        // A unit at a base spot after the first one is at a base spot too.
+        EditablePart secondBase = EELevelObject.createEntityForSpot(1), visitor = unit();
+        level.addEntity(0, secondBase);
+        Link(secondBase).setPosition(new Vector3(2, -2, 0));
+        Link(visitor).setPosition(new Vector3(2, -2, 0));
+        Assert.Equal(OK, new IfAtSpotNode(Str.create("base")).Evaluate(visitor, null));
+
         View(tree).onLBClick();
         GameContext.Levels.unloadLevel();
         Assert.False(UnitWorkQueue.isThereWork(SystemStrings.str_worker));
@@ -182,6 +189,14 @@ public class BrainTests {
         Assert.Equal(RUN, repeat.Tick());
         Assert.Equal(RUN, repeat.Tick());
         Assert.Equal(new[] { "r", "r" }, signals);
+        // -1 runs the child once a tick without end; a pending child's finish counts as a run.
+        signals.Clear();
+        TreeRunner forever = runner(new RepeatNode(new SignalActorNode("r"), -1), null, signals);
+        for (int i = 0; i < 3; i++) Assert.Equal(RUN, forever.Tick());
+        Assert.Equal(new[] { "r", "r", "r" }, signals);
+        TreeRunner pendingRepeat = runner(new RepeatNode(new CountLimit(1), 2));
+        for (int i = 0; i < 3; i++) pendingRepeat.Tick();
+        Assert.Null(pendingRepeat.GetCurrentFrame());
         NodeRegistry library = new NodeRegistry();
         library.Register(Str.create("f"), fail());
         Assert.Equal(OK, runner(new NegationDecorator(new NodeReference(library, Str.create("f")))).Tick());
