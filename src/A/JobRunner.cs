@@ -4,7 +4,7 @@ using ni.game.based;
 
 namespace A {
 /// <summary>
-/// Runs callbacks after a delay, on real time (GameTime.E(false)), so editor jobs run while game
+/// Runs callbacks after a delay, on real time (GameTime.getTime(false)), so editor jobs run while game
 /// time is stopped. A job added during update runs on a later update.
 /// </summary>
 public class JobRunner {

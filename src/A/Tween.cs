@@ -3,7 +3,7 @@ using App.Locking;
 
 namespace A {
 /// <summary>
-/// Drives a value from 0 to 1 over its duration on real time (GameTime.E(false)) once TweenRunner
+/// Drives a value from 0 to 1 over its duration on real time (GameTime.getTime(false)) once TweenRunner
 /// runs it; repeats start again from 0. destroy stops it without calling the completion callback.
 /// </summary>
 public class Tween {

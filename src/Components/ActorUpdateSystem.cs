@@ -9,7 +9,7 @@ public class ActorUpdateSystem : EntitySystem {
 
     protected override void ProcessEntity(EntityBase h, float p) {
         var actor = h.getComponent<w>(w.ccu);
-        // Only actors flagged ccw whose object is active in the hierarchy get _update.
+        // Only actors flagged isEnabled whose object is active in the hierarchy get _update.
         if (actor.ccw && actor.ccv.isActiveDeeply()) {
             actor.ccv._update();
         }

@@ -3,7 +3,7 @@ using ni.animation.mesh;
 
 namespace Components {
 /// <summary>
-/// The entity's animator. bzo: the camera follows the facing (CameraFollowSystem).
+/// The entity's animator. followRotation: the camera follows the facing (CameraFollowSystem).
 /// </summary>
 public class AnimationComponent : ComponentType {
     public static readonly int Key = indexOf(typeof(AnimationComponent));

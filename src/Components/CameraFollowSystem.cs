@@ -30,9 +30,10 @@ public class CameraFollowSystem : EntitySystem {
         if (orientation.cab) {
             num = RotationComponent.A(orientation.caa, getCamerasCount);
             var cameraIndex = meshAnimator.getCameraIndex();
-            // While cab is set, the camera is kept if it matches the index for caa or for caa ±
-            // 0.05. This stops flipping between neighbouring cameras near a boundary.
-            if (cameraIndex == num || cameraIndex == RotationComponent.A(orientation.caa + 0.05f, getCamerasCount) || cameraIndex == RotationComponent.A(orientation.caa - 0.05f, getCamerasCount)) return;
+            // While keepCameraNearBoundary is set, the camera is kept if it matches the index for
+            // facingAngle or for facingAngle ± 0.05. This stops flipping between neighbouring
+            // cameras near a boundary.
+            if (cameraIndex == num || cameraIndex == RotationComponent.A(orientation.caa + AngleTolerance, getCamerasCount) || cameraIndex == RotationComponent.A(orientation.caa - AngleTolerance, getCamerasCount)) return;
         } else num = orientation.A(getCamerasCount);
         meshAnimator.setCameraIndex(num);
     }

@@ -10,7 +10,7 @@ namespace Components {
 public class EntityObjectLink : ComponentType {
     public static readonly int Key = indexOf(typeof(EntityObjectLink));
 
-    /// <summary>SafeUpdateSystem calls I() every frame while this is set.</summary>
+    /// <summary>SafeUpdateSystem calls applyTransform() every frame while this is set.</summary>
     public bool cbw = true;
 
     /// <summary>While set, changes reach the object; parts driven by an animation clear it.</summary>

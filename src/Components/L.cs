@@ -2,7 +2,7 @@ using LevelLayers;
 
 namespace Components {
 /// <summary>
-/// Level-update component: byg.B() runs every frame while in a level.
+/// Level-update component: updatable.update() runs every frame while in a level.
 /// </summary>
 public class L : ComponentType {
     public static readonly int byf = indexOf(typeof(L));

@@ -9,7 +9,7 @@ public class LevelUpdateSystem : EntitySystem {
             .a()) { }
 
     public override void update(float h) {
-        // Outside a level no L component is updated at all.
+        // Outside a level no LevelUpdateComponent is updated at all.
         if (!LevelManager.InLevel) return;
 
         base.update(h);

@@ -3,7 +3,7 @@ using LevelLayers;
 
 namespace Components {
 /// <summary>
-/// cao gives the current speed (path units per 1/60 s).
+/// speed: the current speed (path units per 1/60 s).
 /// </summary>
 public class MovementComponent : ComponentType {
     public static readonly int can = indexOf(typeof(MovementComponent));

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace Components {
 /// <summary>
-/// A path to follow (PathFollowSystem): caf following, cag points, a next point, cai stop check,
-/// caj called at the end.
+/// A path to follow (PathFollowSystem): isFollowing, points, nextIndex (the next point), stopCheck,
+/// onEnd called at the end.
 /// </summary>
 public class PathComponent : ComponentType {
     public static readonly int cae = indexOf(typeof(PathComponent));

@@ -10,7 +10,7 @@ public class PathFollowSystem : EntitySystem {
         .a()) { }
 
     protected override void ProcessEntity(EntityBase entity, float dt) {
-        // For units with cbh, the GameTime delta replaces the delta passed in.
+        // For units with useGameTime, the GameTime delta replaces the delta passed in.
         if (entity.getComponent<UnitComponent>(UnitComponent.cbg).cbh) dt = global::A.GameTime.B();
 
         var path = entity.getComponent<PathComponent>(PathComponent.cae);
@@ -18,7 +18,7 @@ public class PathFollowSystem : EntitySystem {
             var list = path.cag;
             var index = path.a;
             // The path ends when the index passes the last point or the stop check returns true.
-            // caf is cleared before the completion callback runs.
+            // isFollowing is cleared before the completion callback runs.
             if (index >= list.Count || path.cai != null && path.cai.Invoke()) {
                 path.caf = false;
                 path.caj?.Invoke();
@@ -54,23 +54,22 @@ public class PathFollowSystem : EntitySystem {
                 var vector9 = vector2.normalized * num;
                 var component = entity.getComponent<RotationComponent>(RotationComponent.bzy);
                 if (component != null) {
-                    // The y difference is doubled only for the facing angle caa, not for movement.
+                    // The y difference is doubled only for facingAngle, not for movement.
                     var vector10 = new Vector2(vector8.x - vector4.x, (vector8.y - vector4.y) * 2f);
                     component.caa = BehaviourTree.M.A(vector10);
                     // With a zero step the unscaled direction is passed, so facing still updates.
                     if (NIMathUtils.equal(num, 0f)) component.A(vector2.normalized);
-                    else component.A((Vector3) vector9);
+                    else component.A(vector9);
                 }
-                var x = vector4.x + vector9.x;
                 var num2 = vector4.y + vector9.y;
-                vector3.X = x;
+                vector3.X = vector4.x + vector9.x;
                 vector3.Y = num2;
                 // Depth follows the previous point's z, offset by y/10000.
                 vector3.Z = vector7.z + num2 / 10000f;
                 return;
             }
-            // Every remaining point is within reach, so the unit snaps to the last one. caf stays
-            // true, so the next frame ends the path.
+            // Every remaining point is within reach, so the unit snaps to the last one. isFollowing
+            // stays true, so the next frame ends the path.
             var vector11 = list[list.Count - 1];
             var y = vector11.y;
             vector3.X = vector11.x;

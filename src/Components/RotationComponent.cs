@@ -3,9 +3,9 @@ using UnityEngine;
 
 namespace Components {
 /// <summary>
-/// The facing angle caa (radians), from which the animator's camera is chosen: the cameras are
-/// spread evenly over the full turn, camera 0 at angle 0. cab keeps the current camera near a
-/// boundary (CameraFollowSystem).
+/// facingAngle, the facing angle (radians), from which the animator's camera is chosen: the
+/// cameras are spread evenly over the full turn, camera 0 at angle 0. keepCameraNearBoundary
+/// keeps the current camera near a boundary (CameraFollowSystem).
 /// </summary>
 public class RotationComponent : ComponentType {
     public static readonly int bzy = indexOf(typeof(RotationComponent));

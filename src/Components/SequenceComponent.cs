@@ -4,8 +4,8 @@ using ni.animation.mesh;
 
 namespace Components {
 /// <summary>
-/// Timed sequence control: byj is updated each frame while byk (TimedComponentSystem). A(...)
-/// runs a sequence switch; the switch callback ends it with e().
+/// Timed sequence control: updatable is updated each frame while isEnabled (TimedComponentSystem).
+/// switchSequence(...) runs a sequence switch; the switch callback ends it with endSwitch().
 /// </summary>
 public class SequenceComponent : ComponentType {
     public static readonly int byh = indexOf(typeof(SequenceComponent));

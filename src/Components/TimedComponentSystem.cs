@@ -20,7 +20,7 @@ public class TimedComponentSystem : EntitySystem {
     
     protected override void ProcessEntity(EntityBase h, float p) {
         var component = h.getComponent<SequenceComponent>(SequenceComponent.byh);
-        // Only components flagged byk whose object is active in the hierarchy are updated.
+        // Only components flagged isEnabled whose object is active in the hierarchy are updated.
         if (component.byk && component.byj.isActiveDeeply()) {
             component.byj.update(myTime, myDeltaTime);
         }

@@ -2,7 +2,7 @@ using LevelLayers;
 
 namespace Components {
 /// <summary>
-/// A unit; cbh: it moves by the game-time delta (PathFollowSystem).
+/// A unit; useGameTime: it moves by the game-time delta (PathFollowSystem).
 /// </summary>
 public class UnitComponent : ComponentType {
     public static readonly int cbg = indexOf(typeof(UnitComponent));

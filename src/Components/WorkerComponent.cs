@@ -3,7 +3,7 @@ using ni.game.logic.workqueue;
 
 namespace Components {
 /// <summary>
-/// A worker's current work (ccm), its base (ccn) and whether the work was cancelled (ccp).
+/// A worker's current work, its base (workerBase) and whether the work was cancelled (isCancelled).
 /// </summary>
 public class WorkerComponent : ComponentType {
     public static readonly int ccl = indexOf(typeof(WorkerComponent));

@@ -2,7 +2,7 @@ using LevelLayers;
 
 namespace Components {
 /// <summary>
-/// Actor component: ccv is updated each frame while ccw (ActorUpdateSystem).
+/// Actor component: actor is updated each frame while isEnabled (ActorUpdateSystem).
 /// </summary>
 public class w : ComponentType {
     public static readonly int ccu = indexOf(typeof(w));

@@ -10,7 +10,7 @@ public class EditablePart : EntityBase {
 
     public EditablePart(EntityBase h, long p) : base(p) {
         myEntity = h;
-        // The wrapper and the wrapped entity both get the same id p before the wrapped entity is
+        // The wrapper and the wrapped entity both get the same id before the wrapped entity is
         // linked back to this wrapper.
         base.A(p);
         myEntity.A(p);

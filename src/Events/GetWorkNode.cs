@@ -13,7 +13,7 @@ public class GetWorkNode : Node {
         var myWorkerBaseDataEntity = h.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc);
         var role = myWorkerBaseDataEntity.bzd.getRole();
         
-        // While work is held, not flagged ccp, and its result for this role is bagResult, no new
+        // While work is held, not flagged isCancelled, and its result for this role is bagResult, no new
         // work is requested.
         if (workProcessor.ccm != null && !workProcessor.ccp && workProcessor.ccm.getActorData(role).myResult == ni.game.logic.SystemStrings.str_bagResult) {
             return NodeStatus.a;
