@@ -15,7 +15,7 @@ namespace BehaviourNodes
         /// </summary>
         public FixedDelay(int time, Node checkTask = null) : base("Delay")
         {
-            this.delay = (float)time / 1000f;
+            this.delay = time / 1000f;
             this.checkNode = checkTask;
         }
 

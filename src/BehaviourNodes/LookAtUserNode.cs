@@ -21,7 +21,7 @@ namespace BehaviourNodes
 		public LookAtUserNode(int time) : base("LookAtUserNode")
 		{
 			// Milliseconds; 250 gives 0.25 seconds between steps.
-			this.interval = (float)time / 1000f;
+			this.interval = time / 1000f;
 		}
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
@@ -42,24 +42,24 @@ namespace BehaviourNodes
 			{
 				orientation += 6.2831855f;
 			}
-			if (NIMathUtils.equal(4.712389f, orientation))
+			if (NIMathUtils.equal(TargetOrientation, orientation))
 			{
 				return NodeStatus.A;
 			}
-			if (4.712389f - orientation > 0f)
+			if (TargetOrientation - orientation > 0f)
 			{
-				orientation += 0.3926991f;
-				if (orientation > 4.712389f)
+				orientation += RotationStep;
+				if (orientation > TargetOrientation)
 				{
-					orientation = 4.712389f;
+					orientation = TargetOrientation;
 				}
 			}
 			else
 			{
-				orientation -= 0.3926991f;
-				if (orientation < 4.712389f)
+				orientation -= RotationStep;
+				if (orientation < TargetOrientation)
 				{
-					orientation = 4.712389f;
+					orientation = TargetOrientation;
 				}
 			}
 			rotation.caa = orientation;

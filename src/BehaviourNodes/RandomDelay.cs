@@ -13,7 +13,7 @@ namespace BehaviourNodes
 		private Node checkNode;
 
 		/// <summary>
-		/// The delay is drawn between delayMin - delayMax and delayMin + delayMax milliseconds;
+		/// The delay is drawn between delay - deviation and delay + deviation milliseconds;
 		/// 1000 and 200 give 0.8 to 1.2 seconds.
 		/// </summary>
 		public RandomDelay(int delayMin, int delayMax, Node checkTask = null) : base("Delay")

@@ -9,7 +9,7 @@ public class IfThereIsWorkNode : Node {
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
         var MY_WORKER = k.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc);
-        // An entity without an m component returns a instead of throwing.
+        // An entity without a RoleComponent returns a instead of throwing.
         if (MY_WORKER != null && UnitWorkQueue.isThereWork(MY_WORKER.bzd.getRole())) return NodeStatus.A;
         return NodeStatus.a;
     }

@@ -9,7 +9,7 @@ public class IfWorkCancelledNode : Node {
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
         var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
-        // Returns A whenever ccp is set on the W component, and a otherwise.
+        // Returns A whenever ccp is set on the WorkerComponent, and a otherwise.
         if (w.ccp) return NodeStatus.A;
         return NodeStatus.a;
     }

@@ -9,7 +9,7 @@ public class ReturnToBaseNode : Node {
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
         var workProcessor = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
-        // Without W or ccn nothing is sent, but the node still returns A.
+        // Without a WorkerComponent or ccn nothing is sent, but the node still returns A.
         if (workProcessor != null && workProcessor.ccn != null) {
             // A new Str is created from myDot on every call.
             UnitsManager.sendCharacterToBase(k, workProcessor.ccn.myWorkerBaseEntity, ni.utils.str.Str.create(workProcessor.ccn.myDot));
