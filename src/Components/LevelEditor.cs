@@ -1397,9 +1397,7 @@ namespace Components
             Spot spot = this.FindSpot(dot);
             if (spot != null)
             {
-                float x = dot.myPosition.x;
-                float y = dot.myPosition.y;
-                spot.transform.localPosition = new Vector3(x, y, dot.myPosition.z);
+                spot.transform.localPosition = new Vector3(dot.myPosition.x, dot.myPosition.y, dot.myPosition.z);
             }
         }
 
@@ -1565,12 +1563,11 @@ namespace Components
                                 MeshAnimator meshAnimator = (MeshAnimator) createdTransform.getObject();
                                 spot.addChild(meshAnimator, default(Vector3), false);
                                 if (selfFlipComponent != null)
-                                    selfFlipComponent.setAngle(dot.myAngle * 0.017453292f);
+                                    selfFlipComponent.setAngle(dot.myAngle * Mathf.Deg2Rad);
                                 else
-                                    meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
+                                    meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
 
-                                Vector3 zero = Vector3.zero;
-                                createdTransform.Z = -PositionHelper.getDepth(zero, -0.01f);
+                                createdTransform.Z = -PositionHelper.getDepth(Vector3.zero, -0.01f);
                                 meshAnimator.removeCollider();
                                 spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
                             }
@@ -1613,7 +1610,7 @@ namespace Components
 
                             MeshAnimator meshAnimator = (MeshAnimator) createdTransform.getObject();
                             spot.addChild(meshAnimator, default(Vector3), false);
-                            meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * 0.017453292f, meshAnimator.getCamerasCount()));
+                            meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
                             // The preview's Z is the grid layer Z plus the source entity's Z, the
                             // action's Z offset and the dot's Z.
                             float num = LevelObject.getLevelObject().GridgroundLayer.transform.position.z + sourceTransform.Z + createObjectAction.getZOffset() + dot.myPosition.z;
@@ -1665,9 +1662,7 @@ namespace Components
                 // keeps its original Z.
                 if (!IsDotLocked(dot))
                 {
-                    float x = spot.transform.localPosition.x;
-                    float y = spot.transform.localPosition.y;
-                    dot.myPosition = new Vector3(x, y, dot.myPosition.z);
+                    dot.myPosition = new Vector3(spot.transform.localPosition.x, spot.transform.localPosition.y, dot.myPosition.z);
 
                     GameContext.EventBus.fireEvent(new DotMovedEvent(dot));
                     spot.setFrame(GetSpotFrame(dot));
