@@ -20,7 +20,7 @@ public class ComponentRegistry {
     public Q Add<T>(Q s) where T : Q {
         var type = s.GetType();
         // The lookup uses the runtime type of s, not T.
-        var p = (Q) GetComponent<T>(type);
+        var p = GetComponent<T>(type);
         if (p != null) Remove(p);
         myComponents.put(s);
         myComponentsByType.Add(type, s);
@@ -48,7 +48,7 @@ public class ComponentRegistry {
     
     public class PriorityComparer : IComparer<Q> {
         public int Compare(Q h, Q p) {
-            // Ascending by bwi. Equal priorities compare as 0, so their order depends on the sort.
+            // Ascending by priority. Equal priorities compare as 0, so their order depends on the sort.
             if (h.bwi <= p.bwi) return h.bwi == p.bwi ? 0 : -1;
             return 1;
         }

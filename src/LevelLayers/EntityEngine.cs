@@ -54,7 +54,7 @@ public abstract class n {
         changed(e);
     }
 
-    /// <summary>Removes the entity from the world and releases it (see B).</summary>
+    /// <summary>Removes the entity from the world and releases it (see releaseEntity).</summary>
     public virtual void a(EntityBase e) {
         var registered = e.myWorld == this;
         if (registered) {
@@ -122,15 +122,15 @@ public abstract class n {
 }
 
 /// <summary>
-/// Base of systems. bwi is the priority; a system whose processing flag is off (A(false)) is
-/// skipped by the world until A(true).
+/// Base of systems, with their priority; a system whose processing flag is off (setProcessing(false))
+/// is skipped by the world until setProcessing(true).
 /// </summary>
 public abstract class Q {
     public readonly int bwi;
     private bool myProcessing = true;
 
     protected Q(int priority) {
-        bwi = priority;
+        this.bwi = priority;
     }
 
     /// <summary>Called when the system is added to a world.</summary>
@@ -176,12 +176,12 @@ public class v : ObjectsPool, ICreator {
     public object create() { return new A(this); }
     public string getAllocatorName() { return string.Empty; }
 
-    /// <summary>A pooled entity; bwg is its pool.</summary>
+    /// <summary>A pooled entity, which keeps its pool.</summary>
     public class A : EntityBase {
         public readonly v bwg;
 
         public A(v pool) : base(-1L) {
-            bwg = pool;
+            this.bwg = pool;
         }
 
         protected override void release(ComponentType h) {

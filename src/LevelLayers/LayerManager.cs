@@ -89,8 +89,7 @@ namespace LevelLayers
 			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
 			// Layer state changes only when the current level object is an EELevelObject.
 			// Otherwise the call does nothing and the stored flag stays unchanged.
-			bool flag = eelevelObject == null;
-			if (!flag)
+			if (eelevelObject != null)
 			{
 				LayerManager.layerFrozen.Set(aa, ab);
 				List<EditablePart> entities = eelevelObject.getEntities(aa);
@@ -104,12 +103,10 @@ namespace LevelLayers
 		public static void SetEntityFrozen(EditablePart aa, bool ab)
 		{
 			EntityObjectLink v = aa.getComponent<EntityObjectLink>(EntityObjectLink.Key);
-			bool flag = v != null;
-			if (flag)
+			if (v != null)
 			{
 				BaseObject baseObject = v.getObject();
-				bool flag2 = ab;
-				if (flag2)
+				if (ab)
 				{
 					// A frozen entity loses its collider, and unfreezing adds one back.
 					baseObject.removeCollider();
@@ -120,12 +117,10 @@ namespace LevelLayers
 				}
 			}
 			ButtonComponent s = aa.getComponent<ButtonComponent>(ButtonComponent.Key);
-			bool flag3 = s != null;
-			if (flag3)
+			if (s != null)
 			{
 				Spot spot = s.spot;
-				bool flag4 = ab;
-				if (flag4)
+				if (ab)
 				{
 					spot.removeCollider();
 				}
@@ -151,8 +146,7 @@ namespace LevelLayers
 		public static void SetLayerHidden(int aa, bool ab)
 		{
 			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
-			bool flag = eelevelObject == null;
-			if (!flag)
+			if (eelevelObject != null)
 			{
 				LayerManager.layerVisible.Set(aa, ab);
 				List<EditablePart> entities = eelevelObject.getEntities(aa);
@@ -166,14 +160,12 @@ namespace LevelLayers
 		public static void SetEntityVisible(EditablePart aa, bool ab)
 		{
 			EntityObjectLink v = aa.getComponent<EntityObjectLink>(EntityObjectLink.Key);
-			bool flag = v != null;
-			if (flag)
+			if (v != null)
 			{
 				v.getObject().setActive(ab);
 			}
 			ButtonComponent s = aa.getComponent<ButtonComponent>(ButtonComponent.Key);
-			bool flag2 = s != null;
-			if (flag2)
+			if (s != null)
 			{
 				// A spot is shown only if its layer is visible and the global show-spots setting
 				// is on, which defaults to true.
@@ -184,8 +176,7 @@ namespace LevelLayers
 		public static void FreezeAllEntities()
 		{
 			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
-			bool flag = eelevelObject == null;
-			if (!flag)
+			if (eelevelObject != null)
 			{
 				for (int i = 0; i < GameRules.getLayerCount(); i++)
 				{
