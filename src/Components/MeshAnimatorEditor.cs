@@ -148,7 +148,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 						if (addToObjects) {
 							// For camera sequences, the panel object is expected to be a camera
 							// host whose child objects are indexed by camera.
-							LevelLayers.KeyFrameFactory.AddToSequence(keyFrame, ((ComponentStack.ObjectPart)((ComponentStack.CameraHostObject)objects[i]).GetObjects()[camera]).GetSequence());
+							LevelLayers.KeyFrameFactory.AddToSequence(keyFrame, ((ComponentStack.CameraHostObject)objects[i]).GetObjects()[camera].GetSequence());
 						}
 					}
 				}
@@ -265,10 +265,8 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		
 		for (int i=0; i<sequenceParts.Count; ++i) {
 			Str partName = sequenceParts[i].mySequenceName;
-
-			Str sequenceName = sequenceParts[i].mySequenceName;
 			
-			sequence.loadKeyFrames(GetFrameIndex(), sequenceName, found);
+			sequence.loadKeyFrames(GetFrameIndex(), partName, found);
 			
 			if (found.IsEmpty()) {
 				keyFrame = LevelLayers.KeyFrameFactory.Create(partName, partsByName.get(partName), GetFrameIndex());
@@ -612,9 +610,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		// Goes over a copy: Delete takes the part out of selectedParts, and updatePartsZ empties it.
 		Events.EditablePart[] selection = selectedParts.ToArray();
 		for (int i=selectedParts.Count-1; i>=0; --i) {
-			Events.EditablePart part = selection[i];
-
-			HandlePartKey(keyEvent, part);
+			HandlePartKey(keyEvent, selection[i]);
 		}
 	}
 	private void HandlePartKey(KeyDownEvent keyEvent, Events.EditablePart part) {
@@ -871,8 +867,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		    			copy.myCameras.Set(camera, new Sequence());
 		    			copy.myCameras.get(camera).myFPS = 30.0f;
 		    			copy.myCameras.get(camera).myFrames = new Frame[1];
-		    			Frame frame = new Frame();
-		    			copy.myCameras.get(camera).myFrames[0] = frame;
+		    			copy.myCameras.get(camera).myFrames[0] = new Frame();
 		    			if (sequence.myCameras.get(camera).myFrames != null) {
 							copy.myCameras.get(camera).myFramesCountForComposite = sequence.myCameras.get(camera).myFrames.Length;
 						}
@@ -883,8 +878,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
     			Sequence copy = new Sequence();
     			copy.myFPS = 30.0f;
     			copy.myFrames = new Frame[1];
-    			Frame frame = new Frame();
-    			copy.myFrames[0] = frame;
+    			copy.myFrames[0] = new Frame();
     			if (sequence.myFrames != null) {
 					copy.myFramesCountForComposite = sequence.myFrames.Length;
 				}
@@ -1087,8 +1081,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	
 	private static Sequence CreateSingleFrameSequence() {
 		Sequence sequence = new Sequence(){myFrames = new Frame[1]};
-		Frame frame = new Frame();
-		sequence.myFrames[0] = frame;
+		sequence.myFrames[0] = new Frame();
 		return sequence;
 	}
 	

@@ -12,7 +12,7 @@ public abstract class KeyParameter {
     }
 
     public static KeyParameter deserialize(JsonSerializer json) {
-        KeyParameter parameter = json.getString("type", "") == "color" ? (KeyParameter)new ColorParameter() : new TransformParameter();
+        KeyParameter parameter = json.getString("type", "") == "color" ? new ColorParameter() : new TransformParameter();
         parameter.read(json);
         return parameter;
     }
