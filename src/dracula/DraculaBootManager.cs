@@ -115,7 +115,7 @@ namespace dracula
         private void showTutorial(JsonSerializer step, BaseObject owner)
         {
             BaseTutorialWindow window = step.getBool("face", false)
-                ? (BaseTutorialWindow) GameContext.Ui.openWindow<FaceTutorialBox>(FACE_TUTORIAL_BOX, WindowType.Tooltip)
+                ? GameContext.Ui.openWindow<FaceTutorialBox>(FACE_TUTORIAL_BOX, WindowType.Tooltip)
                 : GameContext.Ui.openWindow<DraculaTutorialWindow>(TUTORIAL_WINDOW, WindowType.Tooltip);
             GameContext.addObject(window);
             window.myText = step.getString("text", "");

@@ -289,7 +289,7 @@ namespace dracula.ui
             // variable would keep calling into a destroyed window.
             ulong tutorialVarListenerId = tutorialVar.addValueListener(delegate (CalcVarBase calcVar, float oldValue, float newValue) 
             {
-                if(TypeConvert.asFloat(newValue) > 0){
+                if(newValue > 0){
                     myMapInfoPopup.hidePopup(true);
                     myBonusButtonInfoPopup.hidePopup(true);
                     myIsBonusButtonInfoPopupShowEnabled = false;
