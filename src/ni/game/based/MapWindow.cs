@@ -1,3 +1,4 @@
+using ni.camera;
 using ni.ui;
 using UnityEngine;
 
@@ -54,7 +55,7 @@ namespace ni.game.based
                 return;
             Camera camera = Camera.main;
             float halfH = camera != null ? camera.orthographicSize : 5f;
-            float halfW = camera != null ? halfH * camera.aspect : halfH * 4f / 3f;
+            float halfW = camera != null ? halfH * camera.aspect : halfH * CameraUtils.ASPECT_4_BY_3;
             float maxX = Mathf.Max(0f, myScrollableSize.x / 2 - halfW);
             float maxY = Mathf.Max(0f, myScrollableSize.y / 2 - halfH);
             Vector3 p = myScrollableLayer.transform.localPosition;
