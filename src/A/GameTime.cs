@@ -10,12 +10,12 @@ public static class GameTime {
     private static bool myEnabled = true;
 
     /// <summary>Now: game time when flag is true, real time otherwise.</summary>
-    public static float E(bool flag) {
-        return flag ? myTime : myRealTime;
+    public static float getTime(bool gameTime) {
+        return gameTime ? myTime : myRealTime;
     }
 
     /// <summary>Game-time delta of the last frame.</summary>
-    public static float B() {
+    public static float getDelta() {
         return myDelta;
     }
 

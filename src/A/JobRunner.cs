@@ -13,7 +13,7 @@ public class JobRunner {
     /// <summary>repeat with repeatCount n runs the job n times in all, every delay.</summary>
     public RunnerJob invokeLater(float delayMs, ActionCallback cb, string name, bool repeat, int repeatCount) {
         float delay = delayMs / 1000f;
-        var job = new RunnerJob(name, cb, delay, GameTime.E(false) + delay, repeat ? repeatCount - 1 : 0);
+        var job = new RunnerJob(name, cb, delay, GameTime.getTime(false) + delay, repeat ? repeatCount - 1 : 0);
         myJobs.Add(job);
         return job;
     }
@@ -26,7 +26,7 @@ public class JobRunner {
 
     /// <summary>Called by the boot each frame.</summary>
     public void update() {
-        float now = GameTime.E(false);
+        float now = GameTime.getTime(false);
         foreach (var job in myJobs.ToArray()) {
             if (job.cancelled || job.dueTime > now) continue;
             if (job.repeatLeft > 0) {

@@ -34,14 +34,14 @@ public class Tween {
 
     /// <summary>Called by TweenRunner.run.</summary>
     public void start() {
-        myStartTime = GameTime.E(false);
+        myStartTime = GameTime.getTime(false);
         myApply(0f);
     }
 
     /// <summary>Called by TweenRunner each frame.</summary>
     public void update() {
         if (myFinished) return;
-        float elapsed = GameTime.E(false) - myStartTime;
+        float elapsed = GameTime.getTime(false) - myStartTime;
         while (elapsed >= myDuration && myRepeatsLeft > 0) {
             myRepeatsLeft--;
             myStartTime += myDuration;

@@ -31,9 +31,9 @@ namespace BehaviourNodes
             // time.
             if (data2.endTime == 0f)
             {
-                data2.endTime = GameTime.E(true) + this.delay;
+                data2.endTime = GameTime.getTime(true) + this.delay;
             }
-            if (GameTime.E(true) < data2.endTime)
+            if (GameTime.getTime(true) < data2.endTime)
             {
                 return NodeStatus.B;
             }

@@ -29,14 +29,14 @@ namespace BehaviourNodes
 			TreeRunner.ExecutionFrame data = runner.GetCurrentFrame();
 			if (NIMathUtils.zero(data.endTime))
 			{
-				data.endTime = GameTime.E(true) + this.interval;
+				data.endTime = GameTime.getTime(true) + this.interval;
 			}
-			if (data.endTime - GameTime.E(true) >= 0f)
+			if (data.endTime - GameTime.getTime(true) >= 0f)
 			{
 				return NodeStatus.B;
 			}
-			RotationComponent rotation = entity.getComponent<RotationComponent>(RotationComponent.bzy);
-			float orientation = rotation.caa;
+			RotationComponent rotation = entity.getComponent<RotationComponent>(RotationComponent.Key);
+			float orientation = rotation.facingAngle;
 			// Wraps a negative angle into 0 to 2π before comparing.
 			if (orientation < 0f)
 			{
@@ -62,9 +62,9 @@ namespace BehaviourNodes
 					orientation = TargetOrientation;
 				}
 			}
-			rotation.caa = orientation;
+			rotation.facingAngle = orientation;
 			// The next step waits a whole interval again.
-			data.endTime = GameTime.E(true) + this.interval;
+			data.endTime = GameTime.getTime(true) + this.interval;
 			return NodeStatus.B;
 		}
 	}

@@ -34,31 +34,31 @@ namespace BehaviourNodes
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
-			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.byd);
+			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.Key);
 			// Only the completed-work state starts an animation, and it is replaced at once so it
 			// starts only one time.
-			if (data.bye.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey)
+			if (data.blackboard.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey)
 			{
-				data.bye.A(SystemStrings.str_workingProcess, animationRunningKey);
+				data.blackboard.A(SystemStrings.str_workingProcess, animationRunningKey);
 				AnimationComponent meshComponent = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
-				SequenceComponent sequenceComponent = entity.getComponent<SequenceComponent>(SequenceComponent.byh);
-				sequenceComponent.A(new ActionCallback(delegate ()
+				SequenceComponent sequenceComponent = entity.getComponent<SequenceComponent>(SequenceComponent.Key);
+				sequenceComponent.switchSequence(new ActionCallback(delegate ()
 				{
 					// The index is drawn inside the callback, so it is chosen when the sequence
 					// switch runs, not when this node runs.
 					int index = NIMathUtils.randomNormal(0, this.sequences.Length);
 					EntityUtils.setCamera(entity, 6);
 					meshComponent.getAnimator().setSequence(this.sequences[index], SequenceSwitchType.Normal);
-					sequenceComponent.e();
+					sequenceComponent.endSwitch();
 				}), SequenceSwitchType.Normal);
 				meshComponent.getAnimator().setEndAnimationHook(new ActionCallback(delegate ()
 				{
-					data.bye.A(SystemStrings.str_workingProcess, animationCompleteKey);
+					data.blackboard.A(SystemStrings.str_workingProcess, animationCompleteKey);
 				}));
 			}
 
 			// Any other state, including stopped or work still running, keeps the node pending.
-			if (data.bye.B(SystemStrings.str_workingProcess) == null || data.bye.B(SystemStrings.str_workingProcess) == animationCompleteKey)
+			if (data.blackboard.B(SystemStrings.str_workingProcess) == null || data.blackboard.B(SystemStrings.str_workingProcess) == animationCompleteKey)
 			{
 				return NodeStatus.A;
 			}

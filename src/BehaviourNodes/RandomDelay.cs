@@ -34,9 +34,9 @@ namespace BehaviourNodes
 			if (data.endTime == 0f)
 			{
 				float time = NIMathUtils.randomNormal(delayMin - delayMax, delayMin + delayMax) / 1000f;
-				data.endTime = GameTime.E(true) + time;
+				data.endTime = GameTime.getTime(true) + time;
 			}
-			if (GameTime.E(true) < data.endTime)
+			if (GameTime.getTime(true) < data.endTime)
 			{
 				return NodeStatus.B;
 			}

@@ -20,8 +20,8 @@ namespace BehaviourNodes
         public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
         {
             // The entity must have this component; a missing one is not checked here.
-            RoleComponent actor = entity.getComponent<RoleComponent>(RoleComponent.bzc);
-            if (actor.bzd.getRole() == this.role)
+            RoleComponent actor = entity.getComponent<RoleComponent>(RoleComponent.Key);
+            if (actor.role.getRole() == this.role)
             {
                 return NodeStatus.A;
             }

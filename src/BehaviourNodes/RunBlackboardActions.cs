@@ -20,10 +20,10 @@ namespace BehaviourNodes
 
         public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
         {
-            ActionsComponent actions = entity.getComponent<ActionsComponent>(ActionsComponent.byd);
+            ActionsComponent actions = entity.getComponent<ActionsComponent>(ActionsComponent.Key);
             if (actions != null)
             {
-                ActionCallback action = (ActionCallback)actions.bye.B(this.actionsKey);
+                ActionCallback action = (ActionCallback)actions.blackboard.B(this.actionsKey);
                 if (action != null)
                 {
                     action();

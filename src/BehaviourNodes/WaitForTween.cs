@@ -22,11 +22,11 @@ namespace BehaviourNodes
             TreeRunner.ExecutionFrame data = runner.GetCurrentFrame();
             if (data.endTime == 0f)
             {
-                data.endTime = GameTime.E(true) + this.duration;
+                data.endTime = GameTime.getTime(true) + this.duration;
             }
 
             // Pending while time remains, including the exact deadline.
-            if (data.endTime - GameTime.E(true) >= 0f)
+            if (data.endTime - GameTime.getTime(true) >= 0f)
             {
                 return NodeStatus.B;
             }

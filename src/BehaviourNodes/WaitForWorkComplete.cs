@@ -24,32 +24,32 @@ namespace BehaviourNodes
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
-			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.byd);
-			if (data.bye.B(SystemStrings.str_workingProcess) == SystemStrings.str_stopped)
+			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.Key);
+			if (data.blackboard.B(SystemStrings.str_workingProcess) == SystemStrings.str_stopped)
 			{
 				// Marked running before any actions start, so later evaluations do not start them
 				// again while the callback is outstanding.
-				data.bye.A(SystemStrings.str_workingProcess, actionsRunningKey);
-				ActorWorkFeature awf = entity.getComponent<WorkerComponent>(WorkerComponent.ccl).ccm.myActorWorkFeature;
-				Str role = entity.getComponent<RoleComponent>(RoleComponent.bzc).bzd.getRole();
+				data.blackboard.A(SystemStrings.str_workingProcess, actionsRunningKey);
+				ActorWorkFeature awf = entity.getComponent<WorkerComponent>(WorkerComponent.Key).work.myActorWorkFeature;
+				Str role = entity.getComponent<RoleComponent>(RoleComponent.Key).role.getRole();
 				FeatureBase worker = awf.getWorkCompletedWorkerFeature(role);
 				if (worker != null)
 				{
 					worker.doActions(entity, new ActionCallback(delegate ()
 					{
 						// Runs when the worker actions finish; the next evaluation then returns A.
-						data.bye.A(SystemStrings.str_workingProcess, ActionsCompleteKey);
+						data.blackboard.A(SystemStrings.str_workingProcess, ActionsCompleteKey);
 					}));
 				}
 				else
 				{
 					// Without a completion worker the step finishes at once.
-					data.bye.A(SystemStrings.str_workingProcess, ActionsCompleteKey);
+					data.blackboard.A(SystemStrings.str_workingProcess, ActionsCompleteKey);
 					return NodeStatus.A;
 				}
 			}
 
-			if (data.bye.B(SystemStrings.str_workingProcess) == null || data.bye.B(SystemStrings.str_workingProcess) == ActionsCompleteKey)
+			if (data.blackboard.B(SystemStrings.str_workingProcess) == null || data.blackboard.B(SystemStrings.str_workingProcess) == ActionsCompleteKey)
 			{
 				return NodeStatus.A;
 			}

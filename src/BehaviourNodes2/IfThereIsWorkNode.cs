@@ -8,9 +8,9 @@ public class IfThereIsWorkNode : Node {
     public IfThereIsWorkNode() : base("IfThereIsWork") { }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var MY_WORKER = k.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc);
+        var MY_WORKER = k.getComponent<Components.RoleComponent>(Components.RoleComponent.Key);
         // An entity without a RoleComponent returns a instead of throwing.
-        if (MY_WORKER != null && UnitWorkQueue.isThereWork(MY_WORKER.bzd.getRole())) return NodeStatus.A;
+        if (MY_WORKER != null && UnitWorkQueue.isThereWork(MY_WORKER.role.getRole())) return NodeStatus.A;
         return NodeStatus.a;
     }
 }

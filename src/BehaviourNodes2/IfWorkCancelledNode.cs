@@ -8,9 +8,9 @@ public class IfWorkCancelledNode : Node {
     public IfWorkCancelledNode() : base("IfWorkCancelled") { }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
-        // Returns A whenever ccp is set on the WorkerComponent, and a otherwise.
-        if (w.ccp) return NodeStatus.A;
+        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
+        // Returns A whenever isCancelled is set on the WorkerComponent, and a otherwise.
+        if (w.isCancelled) return NodeStatus.A;
         return NodeStatus.a;
     }
 }

@@ -10,11 +10,11 @@ public class IsWorkResultNode : Node {
     public IsWorkResultNode(Str a) : base("IsWorkResult") { myResult = a; }
 
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
-        var role = k.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc).bzd.getRole();
-        // With no current work (ccm null) the node returns a; otherwise it compares this role's
+        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
+        var role = k.getComponent<Components.RoleComponent>(Components.RoleComponent.Key).role.getRole();
+        // With no current work (work null) the node returns a; otherwise it compares this role's
         // result.
-        if (w.ccm != null && w.ccm.getActorData(role).myResult == myResult) {
+        if (w.work != null && w.work.getActorData(role).myResult == myResult) {
             return NodeStatus.A;
         }
         return NodeStatus.a;

@@ -11,7 +11,7 @@ public class SetFollowFlagNode : Node {
     public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
         // True makes PathFollowSystem resume from the saved index; false stops it without running
         // the completion callback.
-        k.getComponent<Components.PathComponent>(Components.PathComponent.cae).caf = myFollow;
+        k.getComponent<Components.PathComponent>(Components.PathComponent.Key).isFollowing = myFollow;
         return NodeStatus.A;
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace BehaviourTree {
 public static class M {
-    /// <summary>Facing angle of a direction, in radians (atan2), as RotationComponent.caa keeps it.</summary>
+    /// <summary>Facing angle of a direction, in radians (atan2), as RotationComponent.facingAngle keeps it.</summary>
     public static float A(Vector2 v) {
         return (float) Math.Atan2(v.y, v.x);
     }

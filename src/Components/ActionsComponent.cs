@@ -6,7 +6,7 @@ namespace Components {
 /// The entity's blackboard: values and actions by key, shared by its brain's nodes.
 /// </summary>
 public class ActionsComponent : ComponentType {
-    public static readonly int byd = indexOf(typeof(ActionsComponent));
-    public Blackboard bye = new Blackboard();
+    public static readonly int Key = indexOf(typeof(ActionsComponent));
+    public Blackboard blackboard = new Blackboard();
 }
 }

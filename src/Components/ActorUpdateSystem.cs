@@ -4,14 +4,14 @@ using LevelLayers;
 namespace Components {
 public class ActorUpdateSystem : EntitySystem {
     public ActorUpdateSystem() :
-        base(global::A.GameContext.Entities.A(typeof(w))
+        base(global::A.GameContext.Entities.A(typeof(ActorComponent))
             .a()) { }
 
-    protected override void ProcessEntity(EntityBase h, float p) {
-        var actor = h.getComponent<w>(w.ccu);
+    protected override void ProcessEntity(EntityBase entity, float deltaTime) {
+        var component = entity.getComponent<ActorComponent>(ActorComponent.Key);
         // Only actors flagged isEnabled whose object is active in the hierarchy get _update.
-        if (actor.ccw && actor.ccv.isActiveDeeply()) {
-            actor.ccv._update();
+        if (component.isEnabled && component.actor.isActiveDeeply()) {
+            component.actor._update();
         }
     }
 }

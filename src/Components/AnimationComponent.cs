@@ -7,12 +7,12 @@ namespace Components {
 /// </summary>
 public class AnimationComponent : ComponentType {
     public static readonly int Key = indexOf(typeof(AnimationComponent));
-    public bool bzo = true;
+    public bool followRotation = true;
     public bool autoPlay = true;
     private MeshAnimator myAnimator;
 
     public MeshAnimator getAnimator() { return myAnimator; }
 
-    public void SetAnimator(MeshAnimator a) { myAnimator = a; }
+    public void SetAnimator(MeshAnimator animator) { myAnimator = animator; }
 }
 }

@@ -13,29 +13,29 @@ public class CameraFollowSystem : EntitySystem {
         base(global::A.GameContext.Entities.A(typeof(RotationComponent), typeof(AnimationComponent))
             .a()) { }
 
-    protected override void ProcessEntity(EntityBase h, float p) {
-        var animation = h.getComponent<AnimationComponent>(AnimationComponent.Key);
+    protected override void ProcessEntity(EntityBase entity, float deltaTime) {
+        var animation = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
         // Entities that are not animating, have no active animator or have no orientation are
         // skipped.
-        if (!animation.bzo) return;
+        if (!animation.followRotation) return;
         
         var meshAnimator = animation.getAnimator();
         if (meshAnimator == null || !meshAnimator.isActiveDeeply()) return;
         
-        var orientation = h.getComponent<RotationComponent>(RotationComponent.bzy);
+        var orientation = entity.getComponent<RotationComponent>(RotationComponent.Key);
         if (orientation == null) return;
 
-        int getCamerasCount = meshAnimator.getCamerasCount();
-        int num;
-        if (orientation.cab) {
-            num = RotationComponent.A(orientation.caa, getCamerasCount);
+        int camerasCount = meshAnimator.getCamerasCount();
+        int targetIndex;
+        if (orientation.keepCameraNearBoundary) {
+            targetIndex = RotationComponent.cameraIndexOf(orientation.facingAngle, camerasCount);
             var cameraIndex = meshAnimator.getCameraIndex();
             // While keepCameraNearBoundary is set, the camera is kept if it matches the index for
             // facingAngle or for facingAngle ± 0.05. This stops flipping between neighbouring
             // cameras near a boundary.
-            if (cameraIndex == num || cameraIndex == RotationComponent.A(orientation.caa + AngleTolerance, getCamerasCount) || cameraIndex == RotationComponent.A(orientation.caa - AngleTolerance, getCamerasCount)) return;
-        } else num = orientation.A(getCamerasCount);
-        meshAnimator.setCameraIndex(num);
+            if (cameraIndex == targetIndex || cameraIndex == RotationComponent.cameraIndexOf(orientation.facingAngle + AngleTolerance, camerasCount) || cameraIndex == RotationComponent.cameraIndexOf(orientation.facingAngle - AngleTolerance, camerasCount)) return;
+        } else targetIndex = orientation.getCameraIndex(camerasCount);
+        meshAnimator.setCameraIndex(targetIndex);
     }
 }
 }

@@ -11,7 +11,7 @@ public class EntityObjectLink : ComponentType {
     public static readonly int Key = indexOf(typeof(EntityObjectLink));
 
     /// <summary>SafeUpdateSystem calls applyTransform() every frame while this is set.</summary>
-    public bool cbw = true;
+    public bool updateEveryFrame = true;
 
     /// <summary>While set, changes reach the object; parts driven by an animation clear it.</summary>
     public bool isEditable = true;
@@ -21,9 +21,9 @@ public class EntityObjectLink : ComponentType {
     private float myScaleX = 1f, myScaleY = 1f;
     private float myAngle, myAngleY;
 
-    public float X { get { return myX; } set { myX = value; I(); } }
-    public float Y { get { return myY; } set { myY = value; I(); } }
-    public float Z { get { return myZ; } set { myZ = value; I(); } }
+    public float X { get { return myX; } set { myX = value; applyTransform(); } }
+    public float Y { get { return myY; } set { myY = value; applyTransform(); } }
+    public float Z { get { return myZ; } set { myZ = value; applyTransform(); } }
 
     public BaseObject getObject() { return myObject; }
 
@@ -47,36 +47,36 @@ public class EntityObjectLink : ComponentType {
         myX = p.x;
         myY = p.y;
         myZ = p.z;
-        I();
+        applyTransform();
     }
 
 
-    public void SetRotation(float a) { myAngle = a; I(); }
-    public void SetRotationY(float a) { myAngleY = a; I(); }
+    public void SetRotation(float angle) { myAngle = angle; applyTransform(); }
+    public void SetRotationY(float angle) { myAngleY = angle; applyTransform(); }
     public float getAngle() { return myAngle; }
     public float getAngleXZ() { return myAngleY; }
 
     public void SetScale(float x, float y) {
         myScaleX = x;
         myScaleY = y;
-        I();
+        applyTransform();
     }
 
     public float getScaleX() { return myScaleX; }
     public float getScaleY() { return myScaleY; }
-    public void setScaleX(float v) { myScaleX = v; I(); }
-    public void setScaleY(float v) { myScaleY = v; I(); }
+    public void setScaleX(float v) { myScaleX = v; applyTransform(); }
+    public void setScaleY(float v) { myScaleY = v; applyTransform(); }
 
     /// <summary>Maps an angle in degrees to (-180, 180].</summary>
-    public static float NormalizeAngle(float a) {
-        a %= 360f;
-        if (a > 180f) a -= 360f;
-        else if (a <= -180f) a += 360f;
-        return a;
+    public static float NormalizeAngle(float angle) {
+        angle %= 360f;
+        if (angle > 180f) angle -= 360f;
+        else if (angle <= -180f) angle += 360f;
+        return angle;
     }
 
     /// <summary>Pushes position, scale and rotation to the object while editable.</summary>
-    public void I() {
+    public void applyTransform() {
         if (!isEditable || myObject == null) return;
         var t = myObject.transform;
         t.localPosition = new Vector3(myX, myY, myZ);

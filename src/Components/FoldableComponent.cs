@@ -38,7 +38,7 @@ namespace Components
         /// Returns the window width. The folded panel is created with this width so that both have
         /// the same size.
         /// </summary>
-        public float DotController()
+        public float GetWidth()
         {
             return windowObject.getWindowSize().x;
         }
@@ -72,7 +72,7 @@ namespace Components
             // base.onCreated. Otherwise the button lookup and the width both fail.
             if (foldable)
             {
-                foldedPanel = FoldedPanel.Create(componentName, DotController());
+                foldedPanel = FoldedPanel.Create(componentName, GetWidth());
                 addChild(foldedPanel);
             }
         }

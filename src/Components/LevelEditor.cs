@@ -1565,7 +1565,7 @@ namespace Components
                                 if (selfFlipComponent != null)
                                     selfFlipComponent.setAngle(dot.myAngle * Mathf.Deg2Rad);
                                 else
-                                    meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
+                                    meshAnimator.setCameraIndex(RotationComponent.cameraIndexOf(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
 
                                 createdTransform.Z = -PositionHelper.getDepth(Vector3.zero, -0.01f);
                                 meshAnimator.removeCollider();
@@ -1610,7 +1610,7 @@ namespace Components
 
                             MeshAnimator meshAnimator = (MeshAnimator) createdTransform.getObject();
                             spot.addChild(meshAnimator, default(Vector3), false);
-                            meshAnimator.setCameraIndex(RotationComponent.A(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
+                            meshAnimator.setCameraIndex(RotationComponent.cameraIndexOf(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
                             // The preview's Z is the grid layer Z plus the source entity's Z, the
                             // action's Z offset and the dot's Z.
                             float num = LevelObject.getLevelObject().GridgroundLayer.transform.position.z + sourceTransform.Z + createObjectAction.getZOffset() + dot.myPosition.z;

@@ -3,6 +3,6 @@ namespace Components {
 /// Something updated every frame while a level is on (LevelUpdateSystem).
 /// </summary>
 public abstract class LevelUpdatable {
-    public abstract void B();
+    public abstract void update();
 }
 }

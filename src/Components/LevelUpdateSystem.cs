@@ -5,18 +5,18 @@ using ni.game.based;
 namespace Components {
 public class LevelUpdateSystem : EntitySystem {
     public LevelUpdateSystem() :
-        base(global::A.GameContext.Entities.A(typeof(L))
+        base(global::A.GameContext.Entities.A(typeof(LevelUpdateComponent))
             .a()) { }
 
-    public override void update(float h) {
+    public override void update(float deltaTime) {
         // Outside a level no LevelUpdateComponent is updated at all.
         if (!LevelManager.InLevel) return;
 
-        base.update(h);
+        base.update(deltaTime);
     }
 
-    protected override void ProcessEntity(EntityBase h, float p) {
-        h.getComponent<L>(L.byf).byg.B();
+    protected override void ProcessEntity(EntityBase entity, float deltaTime) {
+        entity.getComponent<LevelUpdateComponent>(LevelUpdateComponent.Key).updatable.update();
     }
 }
 }

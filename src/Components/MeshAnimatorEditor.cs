@@ -370,7 +370,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		// drives its parts from key frames.
 		animation.SetAnimator((ni.animation.mesh.MeshAnimator) AnimatorRegistry.createFromResource(name, true, false, false));
 		
-		entity.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = animation.getAnimator().rendererHolder;
+		entity.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).renderer = animation.getAnimator().rendererHolder;
 		animator = animation.getAnimator();
 		animator.setEntity(entity.A(A.GameContext.Entities.A<UpdateComponent>(typeof(UpdateComponent))));
 		animator._sys_setComposite(true);
@@ -396,7 +396,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	        animation.autoPlay = false;
 	        animation.SetAnimator((ni.animation.mesh.MeshAnimator) AnimatorRegistry.createFromResource(fileName, true, false, false));
 
-	        part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = animation.getAnimator().rendererHolder;
+	        part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).renderer = animation.getAnimator().rendererHolder;
 
 	        link.SetObject(animation.getAnimator());
 	        link.isEditable = true;
@@ -460,7 +460,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			animation.SetAnimator(sequencePart.mySequencePart as MeshAnimator);
 		}
 		
-		part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).cam = sequencePart.mySequencePart.rendererHolder;
+		part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).renderer = sequencePart.mySequencePart.rendererHolder;
 		// Technical parts get their alpha set to 100 here; SetPartsAlpha later lowers it to 0.5 or
 		// 0.1.
 		if (BaseObject.isTechPartType(sequencePart.mySequencePart.PartType)) {
@@ -692,12 +692,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			 
 			if (BaseObject.isTechPartType(link.getObject().PartType)) {
 				if (active) {
-					renderer.cam.setAlpha(0.5f);
+					renderer.renderer.setAlpha(0.5f);
 				} else {
-					renderer.cam.setAlpha(0.1f);
+					renderer.renderer.setAlpha(0.1f);
 				}
 				
-				renderer.cam.updateShader();
+				renderer.renderer.updateShader();
 				
 				UpdatePartParams(parts[i], active);
 			}
@@ -1097,8 +1097,8 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			link.getObject().PartType = (PartTypeEnum)System.Enum.Parse(typeof(PartTypeEnum), typeName.String);
 
 			if (BaseObject.isTechPartType((PartTypeEnum)System.Enum.Parse(typeof(PartTypeEnum), typeName.String))) {
-				renderer.cam.setAlpha(0.5f);
-				renderer.cam.updateShader();
+				renderer.renderer.setAlpha(0.5f);
+				renderer.renderer.updateShader();
 			}
 		}
 	}

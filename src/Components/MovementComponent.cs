@@ -6,7 +6,7 @@ namespace Components {
 /// speed: the current speed (path units per 1/60 s).
 /// </summary>
 public class MovementComponent : ComponentType {
-    public static readonly int can = indexOf(typeof(MovementComponent));
-    public Func<float> cao;
+    public static readonly int Key = indexOf(typeof(MovementComponent));
+    public Func<float> speed;
 }
 }

@@ -14,6 +14,6 @@ public class NoOpSystem : EntitySystem {
     /// <summary>
     /// Matches entities with NameComponent but does no work per entity.
     /// </summary>
-    protected override void ProcessEntity(EntityBase h, float p) {}
+    protected override void ProcessEntity(EntityBase entity, float deltaTime) {}
 }
 }

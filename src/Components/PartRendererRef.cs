@@ -7,6 +7,6 @@ namespace Components {
 /// </summary>
 public class PartRendererRef : ComponentType {
     public static readonly int TypeId = indexOf(typeof(PartRendererRef));
-    public RendererHolder cam;
+    public RendererHolder renderer;
 }
 }

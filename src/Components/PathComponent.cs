@@ -10,18 +10,18 @@ namespace Components {
 /// onEnd called at the end.
 /// </summary>
 public class PathComponent : ComponentType {
-    public static readonly int cae = indexOf(typeof(PathComponent));
-    public bool caf;
-    public List<Vector3> cag = new List<Vector3>();
-    public int a;
-    public Func<bool> cai;
-    public ActionCallback caj;
+    public static readonly int Key = indexOf(typeof(PathComponent));
+    public bool isFollowing;
+    public List<Vector3> points = new List<Vector3>();
+    public int nextIndex;
+    public Func<bool> stopCheck;
+    public ActionCallback onEnd;
 
     /// <summary>Clears the path and stops following it.</summary>
-    public void A() {
-        cag.Clear();
-        a = 0;
-        caf = false;
+    public void clear() {
+        points.Clear();
+        nextIndex = 0;
+        isFollowing = false;
     }
 }
 }

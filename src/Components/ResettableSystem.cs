@@ -2,10 +2,10 @@ using Events;
 
 namespace Components {
 public abstract class ResettableSystem : EntitySystem {
-    protected ResettableSystem(LevelLayers.q h, int p = 0) : base(h, p) { }
+    protected ResettableSystem(LevelLayers.q filter, int priority = 0) : base(filter, priority) { }
 
-    public override void update(float h) {
-        base.update(h);
+    public override void update(float deltaTime) {
+        base.update(deltaTime);
         // A(false) runs after every full pass over the entities.
         A(false);
     }

@@ -6,8 +6,8 @@ namespace Components {
 /// The unit's role in the work queue.
 /// </summary>
 public class RoleComponent : ComponentType {
-    public static readonly int bzc = indexOf(typeof(RoleComponent));
-    public Role bzd;
+    public static readonly int Key = indexOf(typeof(RoleComponent));
+    public Role role;
 }
 
 public class Role {

@@ -8,21 +8,21 @@ namespace Components {
 /// keeps the current camera near a boundary (CameraFollowSystem).
 /// </summary>
 public class RotationComponent : ComponentType {
-    public static readonly int bzy = indexOf(typeof(RotationComponent));
-    public float caa;
-    public bool cab;
+    public static readonly int Key = indexOf(typeof(RotationComponent));
+    public float facingAngle;
+    public bool keepCameraNearBoundary;
 
-    public static int A(float angle, int camerasCount) {
+    public static int cameraIndexOf(float angle, int camerasCount) {
         if (camerasCount <= 0) return 0;
         var index = Mathf.RoundToInt(angle / (2f * Mathf.PI) * camerasCount) % camerasCount;
         return index < 0 ? index + camerasCount : index;
     }
 
-    public int A(int camerasCount) { return A(caa, camerasCount); }
+    public int getCameraIndex(int camerasCount) { return cameraIndexOf(facingAngle, camerasCount); }
 
     /// <summary>Faces along a screen direction; y counts double, as in PathFollowSystem.</summary>
-    public void A(Vector3 dir) {
-        if (dir.x != 0f || dir.y != 0f) caa = BehaviourTree.M.A(new Vector2(dir.x, dir.y * 2f));
+    public void faceDirection(Vector3 dir) {
+        if (dir.x != 0f || dir.y != 0f) facingAngle = BehaviourTree.M.A(new Vector2(dir.x, dir.y * 2f));
     }
 }
 }

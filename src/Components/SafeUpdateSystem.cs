@@ -8,13 +8,13 @@ public class SafeUpdateSystem : EntitySystem {
         base(global::A.GameContext.Entities.A(typeof(EntityObjectLink))
             .a()) { }
 
-    protected override void ProcessEntity(EntityBase h, float p) {
-        var transformable = h.getComponent<EntityObjectLink>(EntityObjectLink.Key);
-        if (transformable.cbw) {
+    protected override void ProcessEntity(EntityBase entity, float deltaTime) {
+        var transformable = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+        if (transformable.updateEveryFrame) {
             // One entity's exception is registered and swallowed so the remaining entities still
             // update this frame.
             try {
-                transformable.I();
+                transformable.applyTransform();
             } catch (Exception ex) {
                 global::A.GameContext.Errors.registerException(ex, "");
             }

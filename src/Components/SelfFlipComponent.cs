@@ -7,6 +7,6 @@ namespace Components {
 public class SelfFlipComponent : RotationComponent {
     public static readonly int Key = indexOf(typeof(SelfFlipComponent));
 
-    public void setAngle(float a) { caa = a; }
+    public void setAngle(float angle) { facingAngle = angle; }
 }
 }

@@ -8,18 +8,18 @@ namespace Components {
 /// switchSequence(...) runs a sequence switch; the switch callback ends it with endSwitch().
 /// </summary>
 public class SequenceComponent : ComponentType {
-    public static readonly int byh = indexOf(typeof(SequenceComponent));
-    public bool byk;
-    public TimedUpdatable byj;
+    public static readonly int Key = indexOf(typeof(SequenceComponent));
+    public bool isEnabled;
+    public TimedUpdatable updatable;
     private bool mySwitching;
 
     /// <summary>Runs onSwitch unless a switch is already running.</summary>
-    public void A(ActionCallback onSwitch, SequenceSwitchType sw) {
+    public void switchSequence(ActionCallback onSwitch, SequenceSwitchType sw) {
         if (mySwitching) return;
         mySwitching = true;
         onSwitch?.Invoke();
     }
 
-    public void e() { mySwitching = false; }
+    public void endSwitch() { mySwitching = false; }
 }
 }

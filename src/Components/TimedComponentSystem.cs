@@ -10,19 +10,19 @@ public class TimedComponentSystem : EntitySystem {
     public TimedComponentSystem() : base(global::A.GameContext.Entities.A(typeof(SequenceComponent))
         .a()) { }
     
-    public override void update(float h) {
+    public override void update(float deltaTime) {
         // Time and delta come from GameTime, not from the passed delta, and are read once so every
         // entity sees the same values.
-        myTime = global::A.GameTime.E(true);
-        myDeltaTime = global::A.GameTime.B();
-        base.update(h);
+        myTime = global::A.GameTime.getTime(true);
+        myDeltaTime = global::A.GameTime.getDelta();
+        base.update(deltaTime);
     }
     
-    protected override void ProcessEntity(EntityBase h, float p) {
-        var component = h.getComponent<SequenceComponent>(SequenceComponent.byh);
+    protected override void ProcessEntity(EntityBase entity, float deltaTime) {
+        var component = entity.getComponent<SequenceComponent>(SequenceComponent.Key);
         // Only components flagged isEnabled whose object is active in the hierarchy are updated.
-        if (component.byk && component.byj.isActiveDeeply()) {
-            component.byj.update(myTime, myDeltaTime);
+        if (component.isEnabled && component.updatable.isActiveDeeply()) {
+            component.updatable.update(myTime, myDeltaTime);
         }
     }
 }

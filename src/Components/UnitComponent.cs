@@ -5,7 +5,7 @@ namespace Components {
 /// A unit; useGameTime: it moves by the game-time delta (PathFollowSystem).
 /// </summary>
 public class UnitComponent : ComponentType {
-    public static readonly int cbg = indexOf(typeof(UnitComponent));
-    public bool cbh;
+    public static readonly int Key = indexOf(typeof(UnitComponent));
+    public bool useGameTime;
 }
 }

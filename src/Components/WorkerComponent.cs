@@ -6,9 +6,9 @@ namespace Components {
 /// A worker's current work, its base (workerBase) and whether the work was cancelled (isCancelled).
 /// </summary>
 public class WorkerComponent : ComponentType {
-    public static readonly int ccl = indexOf(typeof(WorkerComponent));
-    public Work ccm;
-    public WorkerBase ccn;
-    public bool ccp;
+    public static readonly int Key = indexOf(typeof(WorkerComponent));
+    public Work work;
+    public WorkerBase workerBase;
+    public bool isCancelled;
 }
 }

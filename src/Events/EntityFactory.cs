@@ -17,54 +17,54 @@ public class EntityFactory : LevelLayers.n {
     /// </summary>
     private static long myNextEntityId;
     
-    public EntityFactory(int h = 1024, int p = 1024) {
-        myComponentPools = new TypePoolRegistry(p, 8096);
-        myEntitiesPool = new v(h, myComponentPools);
+    public EntityFactory(int entitiesCapacity = 1024, int componentsCapacity = 1024) {
+        myComponentPools = new TypePoolRegistry(componentsCapacity, 8096);
+        myEntitiesPool = new v(entitiesCapacity, myComponentPools);
     }
 
-    public override T A<T>(Type h) {
-        return myComponentPools.Acquire<T>(h);
+    public override T A<T>(Type type) {
+        return myComponentPools.Acquire<T>(type);
     }
 
     public override EntityBase A() {
-        var h = myEntitiesPool.allocPooledObject() as EntityBase;
+        var entity = myEntitiesPool.allocPooledObject() as EntityBase;
         // The id is read before the increment, so the first entity gets 0.
-        long p = myNextEntityId;
-        myNextEntityId = p + 1L;
+        long id = myNextEntityId;
+        myNextEntityId = id + 1L;
         // A new wrapper is made on every call; callers hold the wrapper, while the pool holds the
         // wrapped entity.
-        return new EditablePart(h, p);
+        return new EditablePart(entity, id);
     }
 
-    protected override void B(EntityBase h) {
-        base.B(h);
+    protected override void B(EntityBase entity) {
+        base.B(entity);
         // Only entities that came from this factory's own pool go back to it; any other entity is
         // left alone.
-        if (h is v.A p && p.bwg == myEntitiesPool) myEntitiesPool.dispose(p);
+        if (entity is v.A pooled && pooled.bwg == myEntitiesPool) myEntitiesPool.dispose(pooled);
     }
     
     /// <summary>
     /// The base receives the wrapped entity, not the wrapper.
     /// </summary>
-    public override void A(EntityBase h) { base.A(h.A()); }
+    public override void A(EntityBase entity) { base.A(entity.A()); }
     
-    public override void a(EntityBase h) {
-        var p = h.A();
+    public override void a(EntityBase entity) {
+        var wrapped = entity.A();
         // The id is set to -1 before base handling, so a removed entity no longer carries a live
         // id.
-        p.A(-1L);
-        base.a(p);
+        wrapped.A(-1L);
+        base.a(wrapped);
     }
 
     private class TypedObjectPool : ObjectsPool, ICreator, IDisposer {
         private readonly Type myType;
         
-        public TypedObjectPool(Type h, int p) {
-            myType = h;
-            _init(string.Empty, p, this, null, null);
+        public TypedObjectPool(Type type, int capacity) {
+            myType = type;
+            _init(string.Empty, capacity, this, null, null);
         }
 
-        public object create(string h) { return Activator.CreateInstance(myType); }
+        public object create(string name) { return Activator.CreateInstance(myType); }
         public object create() { return Activator.CreateInstance(myType); }
 
         public string getAllocatorName() {
@@ -76,35 +76,35 @@ public class EntityFactory : LevelLayers.n {
         private readonly Dictionary<Type, TypedObjectPool> myPools;
         private readonly int myPoolCapacity;
 
-        public TypePoolRegistry(int h, int p) {
-            myPoolCapacity = h;
+        public TypePoolRegistry(int capacity, int p) {
+            myPoolCapacity = capacity;
             myPools = new Dictionary<Type, TypedObjectPool>();
         }
 
         /// <summary>
         /// A pool for a type is created on its first request, with the shared per-type capacity.
         /// </summary>
-        public T Acquire<T>(Type h) {
-            myPools.TryGetValue(h, out var p);
-            if (p == null) {
-                p = new TypedObjectPool(h, myPoolCapacity);
-                myPools.Add(h, p);
+        public T Acquire<T>(Type type) {
+            myPools.TryGetValue(type, out var pool);
+            if (pool == null) {
+                pool = new TypedObjectPool(type, myPoolCapacity);
+                myPools.Add(type, pool);
             }
 
-            return (T) p.allocPooledObject();
+            return (T) pool.allocPooledObject();
         }
 
         /// <summary>
         /// Null throws; a component whose runtime type never had a pool is ignored.
         /// </summary>
-        public void Release(ComponentType h) {
-            if (h == null) throw new LevelLayers.K("component cannot be null.");
+        public void Release(ComponentType component) {
+            if (component == null) throw new LevelLayers.K("component cannot be null.");
 
-            myPools.TryGetValue(h.GetType(), out var p);
-            if (p == null) {
+            myPools.TryGetValue(component.GetType(), out var pool);
+            if (pool == null) {
                 return;
             }
-            p.dispose(h);
+            pool.dispose(component);
         }
     }
 }

@@ -9,19 +9,19 @@ public abstract class EntitySystem : LevelLayers.Q {
     private readonly LevelLayers.q myFilter;
     protected DotList<EntityBase> entities;
 
-    protected abstract void ProcessEntity(EntityBase h, float p);
+    protected abstract void ProcessEntity(EntityBase entity, float deltaTime);
 
-    protected EntitySystem(LevelLayers.q h, int p = 0) : base(p) {
-        myFilter = h;
+    protected EntitySystem(LevelLayers.q filter, int priority = 0) : base(priority) {
+        myFilter = filter;
     }
 
-    public override void A(LevelLayers.n h) {
+    public override void A(LevelLayers.n world) {
         // The list exists only between attach and detach; calling update after detach would
         // dereference null.
-        entities = h.a(myFilter);
+        entities = world.a(myFilter);
     }
 
-    public override void a(LevelLayers.n h) {
+    public override void a(LevelLayers.n world) {
         entities = null;
     }
 

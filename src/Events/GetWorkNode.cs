@@ -8,28 +8,28 @@ public class GetWorkNode : Node {
     
     private static ColorStackMap<Str, float> lastGetWorkAttempt = new ColorStackMap<Str, float>();
 
-    public override NodeStatus Evaluate(EditablePart h, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var workProcessor = h.getComponent<Components.WorkerComponent>(Components.WorkerComponent.ccl);
-        var myWorkerBaseDataEntity = h.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc);
-        var role = myWorkerBaseDataEntity.bzd.getRole();
+    public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B) {
+        var workProcessor = entity.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
+        var roleComponent = entity.getComponent<Components.RoleComponent>(Components.RoleComponent.Key);
+        var role = roleComponent.role.getRole();
         
         // While work is held, not flagged isCancelled, and its result for this role is bagResult, no new
         // work is requested.
-        if (workProcessor.ccm != null && !workProcessor.ccp && workProcessor.ccm.getActorData(role).myResult == ni.game.logic.SystemStrings.str_bagResult) {
+        if (workProcessor.work != null && !workProcessor.isCancelled && workProcessor.work.getActorData(role).myResult == ni.game.logic.SystemStrings.str_bagResult) {
             return NodeStatus.a;
         }
-        var role2 = h.getComponent<Components.RoleComponent>(Components.RoleComponent.bzc).bzd.getRole();
-        var porto = global::A.GameTime.E(true);
-        var someTime = lastGetWorkAttempt.get(role2);
+        var role2 = entity.getComponent<Components.RoleComponent>(Components.RoleComponent.Key).role.getRole();
+        var now = global::A.GameTime.getTime(true);
+        var lastAttempt = lastGetWorkAttempt.get(role2);
         // Throttled per role to one request per 0.25 time units. The map is static, so one
         // worker's attempt delays every worker of the same role.
-        if (porto - someTime < 0.25f) {
+        if (now - lastAttempt < 0.25f) {
             return NodeStatus.a;
         }
-        lastGetWorkAttempt.add(role2, porto);
+        lastGetWorkAttempt.add(role2, now);
         // The worker is freed from any earlier assignment before it tries to accept new work.
-        UnitWorkQueue.freeWorker(role2, h);
-        if (UnitWorkQueue.acceptWork(role2, h)) {
+        UnitWorkQueue.freeWorker(role2, entity);
+        if (UnitWorkQueue.acceptWork(role2, entity)) {
             return NodeStatus.A;
         }
         return NodeStatus.a;

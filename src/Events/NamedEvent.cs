@@ -7,6 +7,6 @@ namespace Events {
 public class NamedEvent : ni.events.AbstractEvent {
     public Str Name;
 
-    public NamedEvent(Str h) { Name = h; }
+    public NamedEvent(Str name) { Name = name; }
 }
 }

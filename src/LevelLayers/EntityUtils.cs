@@ -24,7 +24,7 @@ public static class EntityUtils {
             var spot = EELevelObject.createEntityForSpot(button.spot.getType());
             var spotLink = spot.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             spotLink.copyFields(e.getComponent<EntityObjectLink>(EntityObjectLink.Key), false);
-            spotLink.I();
+            spotLink.applyTransform();
             return spot;
         }
         var clone = (EditablePart) world.A();
@@ -46,7 +46,7 @@ public static class EntityUtils {
             // SetObject takes the new object's transform; the copied values are then restored.
             link.SetObject(view);
             link.copyFields(sourceLink, false);
-            link.I();
+            link.applyTransform();
             var animation = clone.getComponent<AnimationComponent>(AnimationComponent.Key);
             if (animation != null) animation.SetAnimator(view as MeshAnimator);
         }
@@ -68,12 +68,12 @@ public static class EntityUtils {
     }
 
     public static object getObjectFromBlackboard(EntityBase e, Str key) {
-        var actions = e.getComponent<ActionsComponent>(ActionsComponent.byd);
-        return actions == null ? null : actions.bye.B(key);
+        var actions = e.getComponent<ActionsComponent>(ActionsComponent.Key);
+        return actions == null ? null : actions.blackboard.B(key);
     }
 
     public static void setBlackboardValue(EntityBase e, Str key, object value) {
-        e.getComponent<ActionsComponent>(ActionsComponent.byd).bye.A(key, value);
+        e.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(key, value);
     }
 }
 }

@@ -45,7 +45,7 @@ public class BrainTests {
         EditablePart e = EELevelObject.createEntityForAnimator(Str.create("worker"), null, null, SequenceSwitchType.Normal);
         UnitsManager.insertBrain(e, new IdleNode());
         if (role != null) {
-            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).bzd = new Role(Str.create(role));
+            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).role = new Role(Str.create(role));
             e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent)));
         }
         return e;
@@ -70,7 +70,7 @@ public class BrainTests {
         GameContext.getBoot().playLevel("1");
         EELevelObject level = null;
         Assert.True(runUntil(() => (level = Level) != null));
-        EditablePart worker = level.getEntities(1).Find(e => e.getComponent<WorkerComponent>(WorkerComponent.ccl) != null);
+        EditablePart worker = level.getEntities(1).Find(e => e.getComponent<WorkerComponent>(WorkerComponent.Key) != null);
         EditablePart tree = level.getEntities(1)[0];
         Vector2 basePos = new Vector2(-3, -0.8f), treePos = pos(tree);
         Assert.True(runUntil(() => Vector2.Distance(pos(worker), basePos) < 0.01f), "goes to its base first");
@@ -84,10 +84,10 @@ public class BrainTests {
         Assert.True(runUntil(() => Vector2.Distance(pos(worker), treePos) > 0.5f), "leaves after the work");
         Assert.Equal(SystemStrings.str_idle0, animator.getCurrentSequenceName(false));
         Assert.True(runUntil(() => Vector2.Distance(pos(worker), basePos) < 0.01f), "returns to its base");
-        Assert.True(runUntil(() => worker.getComponent<WorkerComponent>(WorkerComponent.ccl).ccm == null));
+        Assert.True(runUntil(() => worker.getComponent<WorkerComponent>(WorkerComponent.Key).work == null));
         runUntil(() => false, 2f);
         Assert.True(Vector2.Distance(pos(worker), basePos) < 0.01f, "stays parked with no work");
-        Assert.False(worker.getComponent<PathComponent>(PathComponent.cae).caf);
+        Assert.False(worker.getComponent<PathComponent>(PathComponent.Key).isFollowing);
 
         // A unit at a base spot after the first one is at a base spot too.
         EditablePart secondBase = EELevelObject.createEntityForSpot(1), visitor = unit();
@@ -230,17 +230,17 @@ public class BrainTests {
         Assert.Null(tween.GetCurrentFrame());
 
         EditablePart e = unit();
-        RotationComponent rotation = e.getComponent<RotationComponent>(RotationComponent.bzy);
-        rotation.caa = 4.712389f - 0.5f;
+        RotationComponent rotation = e.getComponent<RotationComponent>(RotationComponent.Key);
+        rotation.facingAngle = 4.712389f - 0.5f;
         TreeRunner look = runner(new LookAtUserNode(100), e);
         look.Tick();
-        Assert.Equal(4.712389f - 0.5f, rotation.caa);
+        Assert.Equal(4.712389f - 0.5f, rotation.facingAngle);
         GameTime.update(0.15f);
         look.Tick();
-        Assert.Equal(4.712389f - 0.5f + 0.3926991f, rotation.caa, 4);
+        Assert.Equal(4.712389f - 0.5f + 0.3926991f, rotation.facingAngle, 4);
         GameTime.update(0.15f);
         look.Tick();
-        Assert.Equal(4.712389f, rotation.caa, 4);
+        Assert.Equal(4.712389f, rotation.facingAngle, 4);
         GameTime.update(0.15f);
         look.Tick();
         Assert.Null(look.GetCurrentFrame());
@@ -251,7 +251,7 @@ public class BrainTests {
         string role = "digger" + Guid.NewGuid().ToString("N"), otherRole = "other" + Guid.NewGuid().ToString("N");
         EditablePart w1 = unit(role), w2 = unit(role), other = unit(otherRole);
         GameTime.update(0.3f);
-        WorkerComponent worker = w1.getComponent<WorkerComponent>(WorkerComponent.ccl);
+        WorkerComponent worker = w1.getComponent<WorkerComponent>(WorkerComponent.Key);
         TreeRunner r1 = runner(new IdleNode(), w1), r2 = runner(new IdleNode(), w2);
         Assert.Equal(FAIL, new IfThereIsWorkNode().Evaluate(w1, r1));
         Assert.Equal(FAIL, new IfThereIsWorkNode().Evaluate(unit(), r1));
@@ -265,11 +265,11 @@ public class BrainTests {
         Assert.Equal(FAIL, new IfThereIsWorkNode().Evaluate(other, r1));
 
         Assert.Equal(OK, new GetWorkNode().Evaluate(w1, r1));
-        Assert.Equal(feature, worker.ccm.myActorWorkFeature);
-        PathComponent path = w1.getComponent<PathComponent>(PathComponent.cae);
-        Assert.True(path.caf);
-        Assert.Equal(new Vector3(4, 2, 0), path.cag[0]);
-        Assert.Equal(SystemStrings.str_stopped, w1.getComponent<ActionsComponent>(ActionsComponent.byd).bye.B(SystemStrings.str_workingProcess));
+        Assert.Equal(feature, worker.work.myActorWorkFeature);
+        PathComponent path = w1.getComponent<PathComponent>(PathComponent.Key);
+        Assert.True(path.isFollowing);
+        Assert.Equal(new Vector3(4, 2, 0), path.points[0]);
+        Assert.Equal(SystemStrings.str_stopped, w1.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.B(SystemStrings.str_workingProcess));
         // Another worker of the role waits out the throttle; the holder of bag work asks for none.
         Assert.Equal(FAIL, new GetWorkNode().Evaluate(w2, r2));
         work(otherRole, "x").queueWork(target);
@@ -279,20 +279,20 @@ public class BrainTests {
         Assert.Equal(OK, new IsWorkResultNode(SystemStrings.str_bagResult).Evaluate(w1, r1));
         Assert.Equal(FAIL, new IsWorkResultNode(SystemStrings.str_red).Evaluate(w1, r1));
         Assert.Equal(FAIL, new IfWorkCancelledNode().Evaluate(w1, r1));
-        worker.ccp = true;
+        worker.isCancelled = true;
         Assert.Equal(OK, new IfWorkCancelledNode().Evaluate(w1, r1));
         Assert.Equal(OK, new GetWorkNode().Evaluate(w1, r1));
-        Assert.False(worker.ccp);
+        Assert.False(worker.isCancelled);
         Assert.False(UnitWorkQueue.isThereWork(Str.create(role)));
 
         // Work is waited for over the feature's duration, then parked at the base.
-        ActionsComponent actions = w1.getComponent<ActionsComponent>(ActionsComponent.byd);
+        ActionsComponent actions = w1.getComponent<ActionsComponent>(ActionsComponent.Key);
         Assert.Equal(RUN, new WaitForWorkComplete().Evaluate(w1, r1));
-        runUntil(() => actions.bye.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey, 1f);
+        runUntil(() => actions.blackboard.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey, 1f);
         Assert.Equal(OK, new WaitForWorkComplete().Evaluate(w1, r1));
         new ParkAtBaseNode().Evaluate(w1, r1);
-        Assert.Null(worker.ccm);
-        Assert.False(path.caf);
+        Assert.Null(worker.work);
+        Assert.False(path.isFollowing);
         Assert.Equal(FAIL, new IsWorkResultNode(SystemStrings.str_bagResult).Evaluate(w1, r1));
         Assert.Equal(OK, new RoleCheck(Str.create(role)).Evaluate(w1, r1));
         Assert.Equal(FAIL, new RoleCheck(SystemStrings.str_worker).Evaluate(w1, r1));

@@ -48,13 +48,13 @@ public class EngineTests : IDisposable {
         Assert.Equal(7, E.getSystems().GetSortedComponents().size());
         var ran = 0;
         GameContext.Jobs.invokeLater(30, () => ran++, "job", false, 0);
-        var t = GameTime.E(true);
+        var t = GameTime.getTime(true);
         Frames(1);
         Assert.Equal(0, ran);
         Frames(1);
         Assert.Equal(1, ran);
-        Assert.Equal(t + 2 / 60f, GameTime.E(true), 4);
-        Assert.Equal(1 / 60f, GameTime.B(), 5);
+        Assert.Equal(t + 2 / 60f, GameTime.getTime(true), 4);
+        Assert.Equal(1 / 60f, GameTime.getDelta(), 5);
     }
 
     [Fact]
@@ -85,18 +85,18 @@ public class EngineTests : IDisposable {
 
     private UnitComponent Unit(bool gameTime) {
         var unit = C<UnitComponent>();
-        unit.cbh = gameTime;
+        unit.useGameTime = gameTime;
         return unit;
     }
 
     private PathComponent Walker(out EntityObjectLink link, UnitComponent unit, params Vector3[] points) {
         var path = C<PathComponent>();
-        path.cag.AddRange(points);
-        path.caf = true;
+        path.points.AddRange(points);
+        path.isFollowing = true;
         link = C<EntityObjectLink>();
         link.SetObject(BaseObject.createObject<BaseObject>());
         var move = C<MovementComponent>();
-        move.cao = () => 0.1f;
+        move.speed = () => 0.1f;
         var e = Add(path, link, move, C<RotationComponent>());
         if (unit != null) e.A(unit);
         return path;
@@ -106,38 +106,38 @@ public class EngineTests : IDisposable {
     public void PathFollowerWalksItsPointsThenClearsItsFlagAndRunsItsCallback() {
         var path = Walker(out var link, Unit(false), Vector3.zero, new Vector3(0.5f, 0f, 0f), new Vector3(0.5f, 0.5f, 0f));
         var ends = 0;
-        path.caj = () => ends++;
+        path.onEnd = () => ends++;
         var idle = Walker(out var idleLink, null, new Vector3(1f, 0f, 0f));
         Frames(1);
-        Assert.Equal(1, path.a);
+        Assert.Equal(1, path.nextIndex);
         Assert.True(link.getObject().transform.localPosition == new Vector3(0.1f, 0f, 0f));
         Frames(6);
         Assert.True(link.Y > 0.1f && link.Y < 0.4f);
         // Depth is the path's z plus y/10000, while walking and after the snap to the end.
         Assert.Equal(link.Y / 10000f, link.Z, 6);
-        Assert.True(path.caf);
+        Assert.True(path.isFollowing);
         Frames(10);
         Assert.True(link.getPosition() == new Vector3(0.5f, 0.5f, 0.5f / 10000f));
-        Assert.False(path.caf);
+        Assert.False(path.isFollowing);
         Assert.Equal(1, ends);
         Frames(2);
         Assert.Equal(1, ends);
         Assert.Equal(0f, idleLink.X);
-        Assert.True(idle.caf);
+        Assert.True(idle.isFollowing);
     }
 
     [Fact]
     public void PathEndsOnItsStopCheckAndGameTimeUnitsHoldWhileGameTimeStops() {
         var stopped = Walker(out var stoppedLink, Unit(false), new Vector3(1f, 0f, 0f));
         var ends = 0;
-        stopped.caj = () => ends++;
-        stopped.cai = () => true;
+        stopped.onEnd = () => ends++;
+        stopped.stopCheck = () => true;
         Walker(out var timedLink, Unit(true), new Vector3(1f, 0f, 0f));
         Walker(out var realLink, Unit(false), new Vector3(1f, 0f, 0f));
         GameTime.setEnabled(false);
         Frames(1);
         Assert.Equal(1, ends);
-        Assert.False(stopped.caf);
+        Assert.False(stopped.isFollowing);
         Assert.Equal(0f, stoppedLink.X);
         Assert.Equal(0f, timedLink.X);
         Assert.Equal(0.1f, realLink.X, 4);
@@ -152,7 +152,7 @@ public class EngineTests : IDisposable {
             var link = C<EntityObjectLink>();
             link.SetObject(o);
             link.setPosition(new Vector3(1f, 2f, 3f));
-            link.cbw = ask;
+            link.updateEveryFrame = ask;
             Add(link);
             return link;
         }
@@ -184,29 +184,29 @@ public class EngineTests : IDisposable {
 
     private class LevelCounter : LevelUpdatable {
         public int calls;
-        public override void B() { calls++; }
+        public override void update() { calls++; }
     }
 
     [Fact]
     public void TimedComponentsGetGameTimeAndDeltaWhenFlaggedAndActive() {
         Clock Timed(bool flagged, bool active) {
             var seq = C<SequenceComponent>();
-            seq.byj = BaseObject.createObject<Clock>();
-            seq.byj.gameObject.SetActive(active);
-            seq.byk = flagged;
+            seq.updatable = BaseObject.createObject<Clock>();
+            seq.updatable.gameObject.SetActive(active);
+            seq.isEnabled = flagged;
             Add(seq);
-            return (Clock) seq.byj;
+            return (Clock) seq.updatable;
         }
         var on = Timed(true, true);
         var off = Timed(false, true);
         var hidden = Timed(true, false);
         Frames(2);
         Assert.Equal(2, on.calls);
-        Assert.Equal(GameTime.E(true), on.time);
+        Assert.Equal(GameTime.getTime(true), on.time);
         Assert.Equal(1 / 60f, on.dt, 5);
         Assert.Equal(0, off.calls + hidden.calls);
         GameTime.setEnabled(false);
-        var stoppedAt = GameTime.E(true);
+        var stoppedAt = GameTime.getTime(true);
         Frames(1);
         Assert.Equal(stoppedAt, on.time);
         Assert.Equal(0f, on.dt);
@@ -214,16 +214,16 @@ public class EngineTests : IDisposable {
 
     [Fact]
     public void LevelComponentsUpdateOnlyInsideALevelAndActorsOnlyWhenFlaggedAndActive() {
-        var level = C<L>();
+        var level = C<LevelUpdateComponent>();
         var counter = new LevelCounter();
-        level.byg = counter;
+        level.updatable = counter;
         Add(level);
         Ticker Actor(bool flagged, bool active) {
-            var actor = C<w>();
+            var actor = C<ActorComponent>();
             var ticker = BaseObject.createObject<Ticker>();
             ticker.gameObject.SetActive(active);
-            actor.ccv = ticker;
-            actor.ccw = flagged;
+            actor.actor = ticker;
+            actor.isEnabled = flagged;
             Add(actor);
             return ticker;
         }
@@ -249,10 +249,10 @@ public class EngineTests : IDisposable {
             animator.setCameraIndex(camera);
             var anim = C<AnimationComponent>();
             anim.SetAnimator(animator);
-            anim.bzo = follow;
+            anim.followRotation = follow;
             var rotation = C<RotationComponent>();
-            rotation.caa = angle;
-            rotation.cab = keep;
+            rotation.facingAngle = angle;
+            rotation.keepCameraNearBoundary = keep;
             Add(anim, rotation);
             return animator;
         }

@@ -71,7 +71,7 @@ namespace ni.game.based
             if (link != null && link.getObject() != null)
             {
                 layerObject(layer).addChild(link.getObject(), link.getPosition(), false);
-                link.I();
+                link.applyTransform();
             }
         }
 
@@ -212,7 +212,7 @@ namespace ni.game.based
                 if (link == null)
                     continue;
                 link.Z = -layer * LAYER_DEPTH - i * ORDER_DEPTH;
-                link.I();
+                link.applyTransform();
             }
         }
 
@@ -302,7 +302,7 @@ namespace ni.game.based
             EditablePart e = (EditablePart) GameContext.Entities.A();
             EntityObjectLink link = e.getComponent<EntityObjectLink>(GameContext.Entities.A<EntityObjectLink>(typeof(EntityObjectLink)));
             link.SetObject(obj);
-            link.cbw = true;
+            link.updateEveryFrame = true;
             e.getComponent<NameComponent>(GameContext.Entities.A<NameComponent>(typeof(NameComponent))).SetName(name);
             e.getComponent<LayerData>(GameContext.Entities.A<LayerData>(typeof(LayerData)));
             e.getComponent<ActionsComponent>(GameContext.Entities.A<ActionsComponent>(typeof(ActionsComponent)));

@@ -90,13 +90,13 @@ namespace ni.game.units
             this.myJob = GameContext.Jobs.invokeLater(NIMathUtils.randomNormal((float)this.myMinTimeAppearance, (float)this.myMaxTimeAppearance), delegate ()
             {
                 EditablePart bird = this.getBird();
-                PathComponent birdBirthMoveData = bird.getComponent<PathComponent>(PathComponent.cae);
-                birdBirthMoveData.A();
-                birdBirthMoveData.caf = true;
+                PathComponent birdBirthMoveData = bird.getComponent<PathComponent>(PathComponent.Key);
+                birdBirthMoveData.clear();
+                birdBirthMoveData.isFollowing = true;
                 // Picks an edge from 0 to 3 for the destination. Adding 2 mod 4 picks the opposite
                 // edge for the start, so 1 (top) starts from 3 (bottom).
                 int rnd = NIMathUtils.rndInt() % 4;
-                birdBirthMoveData.cag.Add(this.getRandomPoint(rnd));
+                birdBirthMoveData.points.Add(this.getRandomPoint(rnd));
                 rnd += 2;
                 if (rnd > 3)
                 {
@@ -107,7 +107,7 @@ namespace ni.game.units
                 birdAnimator.setSequence(this.myBirdSequence, SequenceSwitchType.Normal);
                 EntityObjectLink birdView = bird.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                 birdView.setPosition(this.getRandomPoint(rnd));
-                birdView.I();
+                birdView.applyTransform();
                 // Reschedules itself, so birds keep coming until deactivate cancels the job.
                 this.activate();
             }, "bird fly", false, 0);
@@ -120,7 +120,7 @@ namespace ni.game.units
                 // Hiding the bird at the end of its path returns it to the pool that getBird
                 // searches.
                 character.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().setActive(false);
-                character.getComponent<PathComponent>(PathComponent.cae).A();
+                character.getComponent<PathComponent>(PathComponent.Key).clear();
             };
         }
 
@@ -168,14 +168,14 @@ namespace ni.game.units
                     birdShadow.setActive(false);
                 }
                 this.myPark.addChild(birdAnimator, default(Vector3), false);
-                MovementComponent movement = bird.getComponent<MovementComponent>(MovementComponent.can);
+                MovementComponent movement = bird.getComponent<MovementComponent>(MovementComponent.Key);
                 if (movement == null)
                 {
                     movement = bird.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
                 }
                 UnitsManager.insertBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
                 // Read as a function, so a later setup speed applies to existing birds as well.
-                movement.cao = () => {
+                movement.speed = () => {
                     return this.mySpeed;
                 };
             }
@@ -184,7 +184,7 @@ namespace ni.game.units
                 UnitsManager.setTaskToBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
             }
             // Re-registered on every flight so the arrival callback always targets this bird.
-            bird.getComponent<ActionsComponent>(ActionsComponent.byd).bye.A(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
+            bird.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
             return bird;
         }
     }

@@ -82,11 +82,11 @@ namespace ni.game.units
             {
                 return;
             }
-            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).bzd = new Role(data.getStr("role"));
+            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).role = new Role(data.getStr("role"));
             WorkerBase workerBase = new WorkerBase();
             workerBase.myWorkerBaseEntity = findByName(level, data.getStr("workerBase"));
             workerBase.myDot = data.getString("workerDot", null);
-            e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent))).ccn = workerBase;
+            e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent))).workerBase = workerBase;
             insertBrain(e, BrainFactory.A(data.getStr("brain")));
         }
 
@@ -108,20 +108,20 @@ namespace ni.game.units
         /// </summary>
         public static void insertBrain(EditablePart e, Node brain)
         {
-            e.getComponent<UnitComponent>(GameContext.Entities.A<UnitComponent>(typeof(UnitComponent))).cbh = true;
+            e.getComponent<UnitComponent>(GameContext.Entities.A<UnitComponent>(typeof(UnitComponent))).useGameTime = true;
             e.getComponent<PathComponent>(GameContext.Entities.A<PathComponent>(typeof(PathComponent)));
             e.getComponent<RotationComponent>(GameContext.Entities.A<RotationComponent>(typeof(RotationComponent)));
             e.getComponent<SequenceComponent>(GameContext.Entities.A<SequenceComponent>(typeof(SequenceComponent)));
             MovementComponent movement = e.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
-            if (movement.cao == null)
+            if (movement.speed == null)
             {
-                movement.cao = () => UnitSpeed;
+                movement.speed = () => UnitSpeed;
             }
-            w link = e.getComponent<w>(GameContext.Entities.A<w>(typeof(w)));
+            ActorComponent link = e.getComponent<ActorComponent>(GameContext.Entities.A<ActorComponent>(typeof(ActorComponent)));
             Actor actor = BaseObject.createObject<Actor>(null, true);
             actor.name = "brain";
-            ActionsComponent actions = e.getComponent<ActionsComponent>(ActionsComponent.byd);
-            actor.runner = new TreeRunner(e, actions != null ? actions.bye : new Blackboard());
+            ActionsComponent actions = e.getComponent<ActionsComponent>(ActionsComponent.Key);
+            actor.runner = new TreeRunner(e, actions != null ? actions.blackboard : new Blackboard());
             actor.runner.SetRootNode(brain);
             // A brain's signal plays the sound of that name.
             actor.runner.SetSignalHandler(signal => GameContext.sound.play(signal, false, 0, false));
@@ -134,8 +134,8 @@ namespace ni.game.units
             {
                 GameContext.addObject(actor);
             }
-            link.ccv = actor;
-            link.ccw = true;
+            link.actor = actor;
+            link.isEnabled = true;
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace ni.game.units
         /// </summary>
         public static void setTaskToBrain(EditablePart e, Node brain)
         {
-            TreeRunner runner = e.getComponent<w>(w.ccu).ccv.runner;
+            TreeRunner runner = e.getComponent<ActorComponent>(ActorComponent.Key).actor.runner;
             runner.Reset();
             runner.SetRootNode(brain);
         }
@@ -161,10 +161,10 @@ namespace ni.game.units
         /// </summary>
         public static void moveCharacterTo(EditablePart c, Vector3 position)
         {
-            PathComponent path = c.getComponent<PathComponent>(PathComponent.cae);
-            path.A();
-            path.cag.Add(position);
-            path.caf = true;
+            PathComponent path = c.getComponent<PathComponent>(PathComponent.Key);
+            path.clear();
+            path.points.Add(position);
+            path.isFollowing = true;
         }
     }
 }

@@ -36,9 +36,9 @@ namespace ni.game.logic.workqueue
 
         public static void freeWorker(Str role, EditablePart worker)
         {
-            WorkerComponent w = worker.getComponent<WorkerComponent>(WorkerComponent.ccl);
-            w.ccm = null;
-            w.ccp = false;
+            WorkerComponent w = worker.getComponent<WorkerComponent>(WorkerComponent.Key);
+            w.work = null;
+            w.isCancelled = false;
         }
 
         /// <summary>
@@ -54,8 +54,8 @@ namespace ni.game.logic.workqueue
             List<Work> queue = myQueues[role];
             Work work = queue[0];
             queue.RemoveAt(0);
-            worker.getComponent<WorkerComponent>(WorkerComponent.ccl).ccm = work;
-            worker.getComponent<ActionsComponent>(ActionsComponent.byd).bye.A(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
+            worker.getComponent<WorkerComponent>(WorkerComponent.Key).work = work;
+            worker.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
             UnitsManager.moveCharacterTo(worker, work.mySpot);
             return true;
         }
@@ -65,9 +65,9 @@ namespace ni.game.logic.workqueue
         /// </summary>
         public static void parkWorkerAtBase(EditablePart worker)
         {
-            worker.getComponent<WorkerComponent>(WorkerComponent.ccl).ccm = null;
-            worker.getComponent<PathComponent>(PathComponent.cae).caf = false;
-            worker.getComponent<ActionsComponent>(ActionsComponent.byd).bye.A(SystemStrings.str_workingProcess, null);
+            worker.getComponent<WorkerComponent>(WorkerComponent.Key).work = null;
+            worker.getComponent<PathComponent>(PathComponent.Key).isFollowing = false;
+            worker.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(SystemStrings.str_workingProcess, null);
         }
     }
 }
