@@ -29,7 +29,7 @@ namespace BehaviourNodes
         /// <summary>
         /// Returns the live children list, not a copy.
         /// </summary>
-        protected List<Node> GetName()
+        protected List<Node> GetChildren()
         {
             return this.children;
         }

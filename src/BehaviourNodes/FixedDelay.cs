@@ -26,14 +26,14 @@ namespace BehaviourNodes
             {
                 return NodeStatus.A;
             }
-            TreeRunner.ExecutionFrame data2 = runner.GetCurrentFrame();
+            TreeRunner.ExecutionFrame frame = runner.GetCurrentFrame();
             // A zero delay still yields one pending frame when the deadline equals the current
             // time.
-            if (data2.endTime == 0f)
+            if (frame.endTime == 0f)
             {
-                data2.endTime = GameTime.getTime(true) + this.delay;
+                frame.endTime = GameTime.getTime(true) + this.delay;
             }
-            if (GameTime.getTime(true) < data2.endTime)
+            if (GameTime.getTime(true) < frame.endTime)
             {
                 return NodeStatus.B;
             }

@@ -17,16 +17,16 @@ namespace BehaviourNodes
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
 			// The child runs in the caller's frame.
-			NodeStatus w = this.child.Evaluate(entity, runner, NodeStatus.B);
-			if (w == NodeStatus.A)
+			NodeStatus childStatus = this.child.Evaluate(entity, runner, NodeStatus.B);
+			if (childStatus == NodeStatus.A)
 			{
 				return NodeStatus.a;
 			}
-			if (w == NodeStatus.a)
+			if (childStatus == NodeStatus.a)
 			{
 				return NodeStatus.A;
 			}
-			return w;
+			return childStatus;
 		}
 	}
 }

@@ -37,9 +37,9 @@ namespace BehaviourNodes
 			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.Key);
 			// Only the completed-work state starts an animation, and it is replaced at once so it
 			// starts only one time.
-			if (data.blackboard.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey)
+			if (data.blackboard.getValue(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey)
 			{
-				data.blackboard.A(SystemStrings.str_workingProcess, animationRunningKey);
+				data.blackboard.setValue(SystemStrings.str_workingProcess, animationRunningKey);
 				AnimationComponent meshComponent = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
 				SequenceComponent sequenceComponent = entity.getComponent<SequenceComponent>(SequenceComponent.Key);
 				sequenceComponent.switchSequence(new ActionCallback(delegate ()
@@ -53,12 +53,12 @@ namespace BehaviourNodes
 				}), SequenceSwitchType.Normal);
 				meshComponent.getAnimator().setEndAnimationHook(new ActionCallback(delegate ()
 				{
-					data.blackboard.A(SystemStrings.str_workingProcess, animationCompleteKey);
+					data.blackboard.setValue(SystemStrings.str_workingProcess, animationCompleteKey);
 				}));
 			}
 
 			// Any other state, including stopped or work still running, keeps the node pending.
-			if (data.blackboard.B(SystemStrings.str_workingProcess) == null || data.blackboard.B(SystemStrings.str_workingProcess) == animationCompleteKey)
+			if (data.blackboard.getValue(SystemStrings.str_workingProcess) == null || data.blackboard.getValue(SystemStrings.str_workingProcess) == animationCompleteKey)
 			{
 				return NodeStatus.A;
 			}

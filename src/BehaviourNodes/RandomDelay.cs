@@ -6,9 +6,9 @@ namespace BehaviourNodes
 {
 	public class RandomDelay : Node
 	{
-		private int delayMin;
+		private int delay;
 
-		private int delayMax;
+		private int deviation;
 
 		private Node checkNode;
 
@@ -16,10 +16,10 @@ namespace BehaviourNodes
 		/// The delay is drawn between delay - deviation and delay + deviation milliseconds;
 		/// 1000 and 200 give 0.8 to 1.2 seconds.
 		/// </summary>
-		public RandomDelay(int delayMin, int delayMax, Node checkTask = null) : base("Delay")
+		public RandomDelay(int delay, int deviation, Node checkTask = null) : base("Delay")
 		{
-			this.delayMin = delayMin;
-			this.delayMax = delayMax;
+			this.delay = delay;
+			this.deviation = deviation;
 			this.checkNode = checkTask;
 		}
 
@@ -33,7 +33,7 @@ namespace BehaviourNodes
 			TreeRunner.ExecutionFrame data = runner.GetCurrentFrame();
 			if (data.endTime == 0f)
 			{
-				float time = NIMathUtils.randomNormal(delayMin - delayMax, delayMin + delayMax) / 1000f;
+				float time = NIMathUtils.randomNormal(delay - deviation, delay + deviation) / 1000f;
 				data.endTime = GameTime.getTime(true) + time;
 			}
 			if (GameTime.getTime(true) < data.endTime)

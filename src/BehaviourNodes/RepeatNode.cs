@@ -26,17 +26,17 @@ namespace BehaviourNodes
                 return NodeStatus.A;
             }
             runner.PushFrame(this.child);
-            NodeStatus w = this.child.Evaluate(entity, runner, NodeStatus.B);
+            NodeStatus childStatus = this.child.Evaluate(entity, runner, NodeStatus.B);
             if (this.repeatCount == -1)
             {
                 // With -1 a finished child's frame is popped and the node stays pending.
-                if (w != NodeStatus.B)
+                if (childStatus != NodeStatus.B)
                 {
                     runner.PopFrame(this.child);
                 }
                 return NodeStatus.B;
             }
-            if (w != NodeStatus.B)
+            if (childStatus != NodeStatus.B)
             {
                 repeaterData.counter++;
                 runner.PopFrame(this.child);

@@ -23,7 +23,7 @@ namespace BehaviourNodes
             ActionsComponent actions = entity.getComponent<ActionsComponent>(ActionsComponent.Key);
             if (actions != null)
             {
-                ActionCallback action = (ActionCallback)actions.blackboard.B(this.actionsKey);
+                ActionCallback action = (ActionCallback)actions.blackboard.getValue(this.actionsKey);
                 if (action != null)
                 {
                     action();

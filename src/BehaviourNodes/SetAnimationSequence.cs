@@ -23,7 +23,7 @@ namespace BehaviourNodes
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
-			AnimationComponent o = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
+			AnimationComponent animation = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
 			// A null sequence, or a blackboard key with no value, falls back to the default
 			// sequence.
 			if (this.sequence != null)
@@ -33,17 +33,17 @@ namespace BehaviourNodes
 					string seq = runner.GetString(this.sequence);
 					if (seq != null)
 					{
-						o.getAnimator().setSequence(Str.create(seq), SequenceSwitchType.Normal);
+						animation.getAnimator().setSequence(Str.create(seq), SequenceSwitchType.Normal);
 						return NodeStatus.A;
 					}
 				}
 				else
 				{
-					o.getAnimator().setSequence(this.sequence, SequenceSwitchType.Normal);
+					animation.getAnimator().setSequence(this.sequence, SequenceSwitchType.Normal);
 					return NodeStatus.A;
 				}
 			}
-			o.getAnimator().setSequence(o.getAnimator().getDefaultSequence(), SequenceSwitchType.Normal);
+			animation.getAnimator().setSequence(animation.getAnimator().getDefaultSequence(), SequenceSwitchType.Normal);
 			return NodeStatus.A;
 		}
 	}

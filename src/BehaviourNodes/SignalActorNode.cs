@@ -9,9 +9,9 @@ namespace BehaviourNodes
 	{
 		private string signal;
 
-		public SignalActorNode(string s) : base("SignalActor")
+		public SignalActorNode(string signal) : base("SignalActor")
 		{
-			this.signal = s;
+			this.signal = signal;
 		}
 
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)

@@ -25,31 +25,31 @@ namespace BehaviourNodes
 		public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B)
 		{
 			ActionsComponent data = entity.getComponent<ActionsComponent>(ActionsComponent.Key);
-			if (data.blackboard.B(SystemStrings.str_workingProcess) == SystemStrings.str_stopped)
+			if (data.blackboard.getValue(SystemStrings.str_workingProcess) == SystemStrings.str_stopped)
 			{
 				// Marked running before any actions start, so later evaluations do not start them
 				// again while the callback is outstanding.
-				data.blackboard.A(SystemStrings.str_workingProcess, actionsRunningKey);
-				ActorWorkFeature awf = entity.getComponent<WorkerComponent>(WorkerComponent.Key).work.myActorWorkFeature;
+				data.blackboard.setValue(SystemStrings.str_workingProcess, actionsRunningKey);
+				ActorWorkFeature workFeature = entity.getComponent<WorkerComponent>(WorkerComponent.Key).work.myActorWorkFeature;
 				Str role = entity.getComponent<RoleComponent>(RoleComponent.Key).role.getRole();
-				FeatureBase worker = awf.getWorkCompletedWorkerFeature(role);
+				FeatureBase worker = workFeature.getWorkCompletedWorkerFeature(role);
 				if (worker != null)
 				{
 					worker.doActions(entity, new ActionCallback(delegate ()
 					{
 						// Runs when the worker actions finish; the next evaluation then returns A.
-						data.blackboard.A(SystemStrings.str_workingProcess, ActionsCompleteKey);
+						data.blackboard.setValue(SystemStrings.str_workingProcess, ActionsCompleteKey);
 					}));
 				}
 				else
 				{
 					// Without a completion worker the step finishes at once.
-					data.blackboard.A(SystemStrings.str_workingProcess, ActionsCompleteKey);
+					data.blackboard.setValue(SystemStrings.str_workingProcess, ActionsCompleteKey);
 					return NodeStatus.A;
 				}
 			}
 
-			if (data.blackboard.B(SystemStrings.str_workingProcess) == null || data.blackboard.B(SystemStrings.str_workingProcess) == ActionsCompleteKey)
+			if (data.blackboard.getValue(SystemStrings.str_workingProcess) == null || data.blackboard.getValue(SystemStrings.str_workingProcess) == ActionsCompleteKey)
 			{
 				return NodeStatus.A;
 			}

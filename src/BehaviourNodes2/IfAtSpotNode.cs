@@ -5,22 +5,22 @@ using Events;
 
 namespace BehaviourNodes2 {
 public class IfAtSpotNode : Node {
-    private ni.utils.str.Str myTargetClass;
+    private ni.utils.str.Str mySpotName;
     
-    public IfAtSpotNode(ni.utils.str.Str h) : base("IfAtSpot") { myTargetClass = h; }
+    public IfAtSpotNode(ni.utils.str.Str spotName) : base("IfAtSpot") { mySpotName = spotName; }
     
-    public override NodeStatus Evaluate(EditablePart h, TreeRunner p, NodeStatus q = NodeStatus.B) {
+    public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B) {
         // With no level object, or no spots, the node returns a.
-        var bjeLevelObject = (EELevelObject)LevelObject.getLevelObject();
-        if (bjeLevelObject != null) {
-            var spots = bjeLevelObject.getSpots();
+        var level = (EELevelObject)LevelObject.getLevelObject();
+        if (level != null) {
+            var spots = level.getSpots();
             if (spots == null) return NodeStatus.a;
             
             for (var i = 0; i < spots.size(); i++) {
                 var nameComponent = spots.get(i).getComponent<Components.NameComponent>(Components.NameComponent.Key);
-                if (nameComponent == null || nameComponent.getName() != myTargetClass) continue;
+                if (nameComponent == null || nameComponent.getName() != mySpotName) continue;
                 
-                var offset = spots.get(i).getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition() - h.getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition();
+                var offset = spots.get(i).getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition() - entity.getComponent<Components.EntityObjectLink>(Components.EntityObjectLink.Key).getPosition();
                 // A matching spot at a squared distance of 0.5 or more, about 0.71 units, is
                 // passed over for the next one.
                 if (offset.sqrMagnitude >= 0.5f) continue;

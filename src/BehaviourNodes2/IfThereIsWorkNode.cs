@@ -7,10 +7,10 @@ namespace BehaviourNodes2 {
 public class IfThereIsWorkNode : Node {
     public IfThereIsWorkNode() : base("IfThereIsWork") { }
 
-    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var MY_WORKER = k.getComponent<Components.RoleComponent>(Components.RoleComponent.Key);
+    public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B) {
+        var roleComponent = entity.getComponent<Components.RoleComponent>(Components.RoleComponent.Key);
         // An entity without a RoleComponent returns a instead of throwing.
-        if (MY_WORKER != null && UnitWorkQueue.isThereWork(MY_WORKER.role.getRole())) return NodeStatus.A;
+        if (roleComponent != null && UnitWorkQueue.isThereWork(roleComponent.role.getRole())) return NodeStatus.A;
         return NodeStatus.a;
     }
 }

@@ -7,10 +7,10 @@ namespace BehaviourNodes2 {
 public class IfWorkCancelledNode : Node {
     public IfWorkCancelledNode() : base("IfWorkCancelled") { }
 
-    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var w = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
+    public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B) {
+        var worker = entity.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
         // Returns A whenever isCancelled is set on the WorkerComponent, and a otherwise.
-        if (w.isCancelled) return NodeStatus.A;
+        if (worker.isCancelled) return NodeStatus.A;
         return NodeStatus.a;
     }
 }

@@ -6,9 +6,9 @@ namespace BehaviourNodes2 {
 public class ParkAtBaseNode : Node {
     public ParkAtBaseNode() : base("ParkAtBaseNode") { }
 
-    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
+    public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B) {
         // Always returns A; the outcome of parking is not checked.
-        UnitWorkQueue.parkWorkerAtBase(k);
+        UnitWorkQueue.parkWorkerAtBase(entity);
         return NodeStatus.A;
     }
 }

@@ -7,12 +7,12 @@ namespace BehaviourNodes2 {
 public class ReturnToBaseNode : Node {
     public ReturnToBaseNode() : base("ReturnToBaseNode") { }
 
-    public override NodeStatus Evaluate(EditablePart k, TreeRunner p, NodeStatus q = NodeStatus.B) {
-        var workProcessor = k.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
+    public override NodeStatus Evaluate(EditablePart entity, TreeRunner runner, NodeStatus status = NodeStatus.B) {
+        var workProcessor = entity.getComponent<Components.WorkerComponent>(Components.WorkerComponent.Key);
         // Without a WorkerComponent or workerBase nothing is sent, but the node still returns A.
         if (workProcessor != null && workProcessor.workerBase != null) {
             // A new Str is created from myDot on every call.
-            UnitsManager.sendCharacterToBase(k, workProcessor.workerBase.myWorkerBaseEntity, ni.utils.str.Str.create(workProcessor.workerBase.myDot));
+            UnitsManager.sendCharacterToBase(entity, workProcessor.workerBase.myWorkerBaseEntity, ni.utils.str.Str.create(workProcessor.workerBase.myDot));
         }
         return NodeStatus.A;
     }

@@ -7,12 +7,12 @@ public class Blackboard {
     private readonly Dictionary<Str, object> myValues = new Dictionary<Str, object>();
 
     /// <summary>The value stored under key, or null.</summary>
-    public object B(Str key) {
+    public object getValue(Str key) {
         myValues.TryGetValue(key, out var value);
         return value;
     }
 
-    public void A(Str key, object value) {
+    public void setValue(Str key, object value) {
         myValues[key] = value;
     }
 }

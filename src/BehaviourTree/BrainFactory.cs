@@ -28,7 +28,7 @@ namespace BehaviourTree
 
         private static NodeRegistry myBrains;
 
-        public static Node A(Str name)
+        public static Node getBrain(Str name)
         {
             if (myBrains == null)
             {

@@ -46,7 +46,7 @@ public class FixedSizeList<T> {
     }
 
     /// <summary>Removes the first occurrence; false when the item is not in the list.</summary>
-    public bool A(T item) {
+    public bool remove(T item) {
         int index = Array.IndexOf(myItems, item, 0, myCount);
         if (index < 0) return false;
         removeAt(index);
@@ -54,7 +54,7 @@ public class FixedSizeList<T> {
     }
 
     /// <summary>Sorts the items with the comparer.</summary>
-    public void A(IComparer<T> comparer) {
+    public void sort(IComparer<T> comparer) {
         Array.Sort(myItems, 0, myCount, comparer);
     }
 
@@ -64,7 +64,7 @@ public class FixedSizeList<T> {
     }
 
     /// <summary>The backing array; only the first size() entries are items.</summary>
-    public T[] cuw() {
+    public T[] getItems() {
         return myItems;
     }
 

@@ -48,9 +48,9 @@ namespace BehaviourTree
             this.blackboard = blackboard;
         }
 
-        public void SetSignalHandler(SignalHandler expressionCommand)
+        public void SetSignalHandler(SignalHandler handler)
         {
-            this.signalHandler = expressionCommand;
+            this.signalHandler = handler;
         }
 
         public void Signal(string signal)
@@ -187,14 +187,14 @@ namespace BehaviourTree
             }
             this.PushFrame(this.rootNode);
 
-            NodeStatus w = this.rootNode.Evaluate(this.owner, this, NodeStatus.B);
+            NodeStatus rootStatus = this.rootNode.Evaluate(this.owner, this, NodeStatus.B);
             // A root that was replaced during evaluation keeps its frame here; Tick or the pending
             // reset clears it later.
-            if (w != NodeStatus.B && this.running)
+            if (rootStatus != NodeStatus.B && this.running)
             {
                 this.PopFrame(this.rootNode);
             }
-            return w;
+            return rootStatus;
         }
 
         public EntityBase GetOwner()

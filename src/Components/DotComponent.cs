@@ -40,7 +40,7 @@ namespace Components
 
         public void removeDot(Dot i_dot)
         {
-            myDots.A(i_dot);
+            myDots.remove(i_dot);
         }
 
         public static bool isGlobalDot(Dot i_dot)

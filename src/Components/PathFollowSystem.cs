@@ -56,7 +56,7 @@ public class PathFollowSystem : EntitySystem {
                 if (rotation != null) {
                     // The y difference is doubled only for facingAngle, not for movement.
                     var facing = new Vector2(targetXY.x - position.x, (targetXY.y - position.y) * 2f);
-                    rotation.facingAngle = BehaviourTree.M.A(facing);
+                    rotation.facingAngle = BehaviourTree.AngleUtils.FacingAngle(facing);
                     // With a zero step the unscaled direction is passed, so facing still updates.
                     if (NIMathUtils.equal(step, 0f)) rotation.faceDirection(delta.normalized);
                     else rotation.faceDirection(move);

@@ -22,7 +22,7 @@ public class RotationComponent : ComponentType {
 
     /// <summary>Faces along a screen direction; y counts double, as in PathFollowSystem.</summary>
     public void faceDirection(Vector3 dir) {
-        if (dir.x != 0f || dir.y != 0f) facingAngle = BehaviourTree.M.A(new Vector2(dir.x, dir.y * 2f));
+        if (dir.x != 0f || dir.y != 0f) facingAngle = BehaviourTree.AngleUtils.FacingAngle(new Vector2(dir.x, dir.y * 2f));
     }
 }
 }

@@ -27,7 +27,7 @@ namespace ControlFlowNodes
             TreeRunner.ExecutionFrame data = runner.GetCurrentFrame();
             
             if (data.children == null) {
-                data.children = this.GetName();
+                data.children = this.GetChildren();
                 data.counter = 0;
             }
 

@@ -28,7 +28,7 @@ namespace ControlFlowNodes
 
             if (data.children == null)
             {
-                data.children = this.GetName();
+                data.children = this.GetChildren();
                 data.counter = 0;
             }
             // A resumed child returning A ends the sequence at once with A.

@@ -27,7 +27,7 @@ public abstract class EntitySystem : LevelLayers.Q {
 
     public override void update(float deltaTime) {
         var count = entities.size();
-        var items = entities.cuw();
+        var items = entities.getItems();
         // The count is read once and the loop runs backwards, so removing the current entity
         // shifts only entries that were already visited.
         for (var i = count - 1; i >= 0; i--) {

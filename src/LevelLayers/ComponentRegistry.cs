@@ -24,14 +24,14 @@ public class ComponentRegistry {
         if (p != null) Remove(p);
         myComponents.put(s);
         myComponentsByType.Add(type, s);
-        myComponents.A(myComparer);
+        myComponents.sort(myComparer);
         myOwner.A(s);
         return s;
     }
 
     public void Remove(Q s) {
         // Removing a system that is not in the list does nothing.
-        if (!myComponents.A(s)) return;
+        if (!myComponents.remove(s)) return;
         
         myComponentsByType.Remove(s.GetType());
         myOwner.a(s);

@@ -58,10 +58,10 @@ public abstract class n {
     public virtual void a(EntityBase e) {
         var registered = e.myWorld == this;
         if (registered) {
-            myEntities.A(e);
+            myEntities.remove(e);
             for (var i = 0; i < myFamilies.Count; i++) {
                 if (e.c().get(i)) {
-                    myFamilies[i].entities.A(e);
+                    myFamilies[i].entities.remove(e);
                     e.c().clear(i);
                 }
             }
@@ -100,7 +100,7 @@ public abstract class n {
             var member = e.c().get(i);
             if (e.A(family) == member) continue;
             if (member) {
-                family.entities.A(e);
+                family.entities.remove(e);
                 e.c().clear(i);
             } else {
                 family.entities.put(e);

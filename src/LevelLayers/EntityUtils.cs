@@ -69,11 +69,11 @@ public static class EntityUtils {
 
     public static object getObjectFromBlackboard(EntityBase e, Str key) {
         var actions = e.getComponent<ActionsComponent>(ActionsComponent.Key);
-        return actions == null ? null : actions.blackboard.B(key);
+        return actions == null ? null : actions.blackboard.getValue(key);
     }
 
     public static void setBlackboardValue(EntityBase e, Str key, object value) {
-        e.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(key, value);
+        e.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.setValue(key, value);
     }
 }
 }

@@ -269,7 +269,7 @@ public class BrainTests {
         PathComponent path = w1.getComponent<PathComponent>(PathComponent.Key);
         Assert.True(path.isFollowing);
         Assert.Equal(new Vector3(4, 2, 0), path.points[0]);
-        Assert.Equal(SystemStrings.str_stopped, w1.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.B(SystemStrings.str_workingProcess));
+        Assert.Equal(SystemStrings.str_stopped, w1.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.getValue(SystemStrings.str_workingProcess));
         // Another worker of the role waits out the throttle; the holder of bag work asks for none.
         Assert.Equal(FAIL, new GetWorkNode().Evaluate(w2, r2));
         work(otherRole, "x").queueWork(target);
@@ -288,7 +288,7 @@ public class BrainTests {
         // Work is waited for over the feature's duration, then parked at the base.
         ActionsComponent actions = w1.getComponent<ActionsComponent>(ActionsComponent.Key);
         Assert.Equal(RUN, new WaitForWorkComplete().Evaluate(w1, r1));
-        runUntil(() => actions.blackboard.B(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey, 1f);
+        runUntil(() => actions.blackboard.getValue(SystemStrings.str_workingProcess) == WaitForWorkComplete.ActionsCompleteKey, 1f);
         Assert.Equal(OK, new WaitForWorkComplete().Evaluate(w1, r1));
         new ParkAtBaseNode().Evaluate(w1, r1);
         Assert.Null(worker.work);

@@ -66,12 +66,12 @@ public class EngineTests : IDisposable {
         Assert.Equal(a.getId() + 1, b.getId());
         Assert.Same(name, a.getComponent<NameComponent>(NameComponent.Key));
         Assert.True(a.isAlive());
-        Assert.Contains(a.A(), Family<NoOpSystem>().cuw());
+        Assert.Contains(a.A(), Family<NoOpSystem>().getItems());
 
         E.a(a);
         Assert.False(a.isAlive());
         Assert.Null(name.getName());
-        Assert.DoesNotContain(a.A(), Family<NoOpSystem>().cuw());
+        Assert.DoesNotContain(a.A(), Family<NoOpSystem>().getItems());
         Assert.Same(name, C<NameComponent>());
         var c = E.A();
         Assert.Same(a.A(), c.A());

@@ -264,7 +264,7 @@ public class MeshAnimator : BaseObject {
     /// <summary>Orders the sequence's key frames by frame after an edit.</summary>
     public void _resetKeyFrames(Sequence sequence) {
         if (sequence.myKeyFrames != null) {
-            sequence.myKeyFrames.A(Comparer<KeyFrame>.Create((first, second) => first.myFrame.CompareTo(second.myFrame)));
+            sequence.myKeyFrames.sort(Comparer<KeyFrame>.Create((first, second) => first.myFrame.CompareTo(second.myFrame)));
         }
     }
 }

@@ -120,7 +120,7 @@ namespace ni.game.based
         {
             foreach (List<EditablePart> list in layers())
                 list.Remove(e);
-            mySpots.A(e);
+            mySpots.remove(e);
             myEntityData.Remove(e);
         }
 

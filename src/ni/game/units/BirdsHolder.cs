@@ -173,7 +173,7 @@ namespace ni.game.units
                 {
                     movement = bird.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
                 }
-                UnitsManager.insertBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
+                UnitsManager.insertBrain(bird, BrainFactory.getBrain(SystemStrings.str_pathFollowing));
                 // Read as a function, so a later setup speed applies to existing birds as well.
                 movement.speed = () => {
                     return this.mySpeed;
@@ -181,10 +181,10 @@ namespace ni.game.units
             }
             else
             {
-                UnitsManager.setTaskToBrain(bird, BrainFactory.A(SystemStrings.str_pathFollowing));
+                UnitsManager.setTaskToBrain(bird, BrainFactory.getBrain(SystemStrings.str_pathFollowing));
             }
             // Re-registered on every flight so the arrival callback always targets this bird.
-            bird.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
+            bird.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.setValue(SystemStrings.str_actionsAtPlace, birdAtPlace(bird));
             return bird;
         }
     }

@@ -87,7 +87,7 @@ namespace ni.game.units
             workerBase.myWorkerBaseEntity = findByName(level, data.getStr("workerBase"));
             workerBase.myDot = data.getString("workerDot", null);
             e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent))).workerBase = workerBase;
-            insertBrain(e, BrainFactory.A(data.getStr("brain")));
+            insertBrain(e, BrainFactory.getBrain(data.getStr("brain")));
         }
 
         private static EditablePart findByName(EELevelObject level, Str name)
@@ -148,20 +148,20 @@ namespace ni.game.units
             runner.SetRootNode(brain);
         }
 
-        public static void sendCharacterToBase(EditablePart c, EditablePart baseEntity, Str dot)
+        public static void sendCharacterToBase(EditablePart character, EditablePart baseEntity, Str dot)
         {
             if (baseEntity != null)
             {
-                moveCharacterTo(c, DotComponent.getDotPosition(baseEntity, dot));
+                moveCharacterTo(character, DotComponent.getDotPosition(baseEntity, dot));
             }
         }
 
         /// <summary>
         /// Sets a one-point path to the position and starts following it.
         /// </summary>
-        public static void moveCharacterTo(EditablePart c, Vector3 position)
+        public static void moveCharacterTo(EditablePart character, Vector3 position)
         {
-            PathComponent path = c.getComponent<PathComponent>(PathComponent.Key);
+            PathComponent path = character.getComponent<PathComponent>(PathComponent.Key);
             path.clear();
             path.points.Add(position);
             path.isFollowing = true;

@@ -55,7 +55,7 @@ namespace ni.game.logic.workqueue
             Work work = queue[0];
             queue.RemoveAt(0);
             worker.getComponent<WorkerComponent>(WorkerComponent.Key).work = work;
-            worker.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
+            worker.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.setValue(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
             UnitsManager.moveCharacterTo(worker, work.mySpot);
             return true;
         }
@@ -67,7 +67,7 @@ namespace ni.game.logic.workqueue
         {
             worker.getComponent<WorkerComponent>(WorkerComponent.Key).work = null;
             worker.getComponent<PathComponent>(PathComponent.Key).isFollowing = false;
-            worker.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.A(SystemStrings.str_workingProcess, null);
+            worker.getComponent<ActionsComponent>(ActionsComponent.Key).blackboard.setValue(SystemStrings.str_workingProcess, null);
         }
     }
 }
