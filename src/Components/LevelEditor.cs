@@ -579,20 +579,20 @@ namespace Components
                 }
             }
 
-            bool flag = false;
+            bool layerChanged = false;
             // A digit key sets that layer as active and assigns it to the selected entities.
             // Example: the 3 key moves the selection to layer 3.
             for (int i = 0; i < digits.Length; i++)
             {
                 if (digits[i] == evt.myKeyCode)
                 {
-                    flag = true;
+                    layerChanged = true;
                     LayerManager.SetActiveLayer(i, true);
                     LayerManager.AssignLayerToEntities(i);
                 }
             }
 
-            if (flag)
+            if (layerChanged)
                 this.SaveSnapshot(true);
 
             List<EditablePart> selectedEntities = SelectionSet.ToList();
@@ -704,11 +704,11 @@ namespace Components
                     {
                         // With Shift, the entities from every layer are added with a different
                         // flag.
-                        bool flag = GameContext.Ui.isAnyShiftPressed();
+                        bool skipLayerCheck = GameContext.Ui.isAnyShiftPressed();
                         SelectionSet.RemoveAll(this, true);
                         EELevelObject levelObject = (EELevelObject) LevelObject.getLevelObject();
                         for (int i = 0; i < GameRules.getLayerCount(); i++)
-                            SelectionSet.AddRange(levelObject.getEntities(i), this, flag, true);
+                            SelectionSet.AddRange(levelObject.getEntities(i), this, skipLayerCheck, true);
                     }
 
                     break;
@@ -812,9 +812,9 @@ namespace Components
             LevelObject.getLevelObject().transform.localScale = new Vector3(zoom, zoom, 1f);
         }
 
-        public EntityBase CreateEntityAtMouse(Str str)
+        public EntityBase CreateEntityAtMouse(Str objectName)
         {
-            EditablePart entity = this.CreateEntity(str);
+            EditablePart entity = this.CreateEntity(objectName);
             Vector3 pos = WindowManager.getMousePoint();
             pos = GameContext.getCamera().ScreenToWorldPoint(pos);
             this.PlaceEntity(entity, pos.x, pos.y);
@@ -1337,10 +1337,10 @@ namespace Components
 
         public void RemoveSpot(Dot dot)
         {
-            string strEntityId = dot.myId.ToString();
+            string spotName = dot.myId.ToString();
             for (int i = 0; i < spots.size(); i++)
             {
-                if (spots.get(i).name == strEntityId)
+                if (spots.get(i).name == spotName)
                 {
                     // The first spot with a matching name is removed and destroyed.
                     spots.removeAt(i).destroy();
@@ -1351,10 +1351,10 @@ namespace Components
 
         public Spot FindSpot(Dot dot)
         {
-            string strEntityId = dot.myId.ToString();
+            string spotName = dot.myId.ToString();
             for (int i = 0; i < spots.size(); i++)
             {
-                if (spots.get(i).name == strEntityId)
+                if (spots.get(i).name == spotName)
                     return spots.get(i);
             }
 
@@ -1525,11 +1525,11 @@ namespace Components
             AnimationComponent animationComponent = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
             NameComponent nameComponent = entity.getComponent<NameComponent>(NameComponent.Key);
 
-            string str = animationComponent.getAnimator().getName().String + "#" + animationComponent.getAnimator().getCurrentSequenceName(false);
+            string descriptorName = animationComponent.getAnimator().getName().String + "#" + animationComponent.getAnimator().getCurrentSequenceName(false);
             if (!Str.isNullOrEmpty(nameComponent.getVariant()))
-                str = str + "$" + nameComponent.getVariant();
+                descriptorName = descriptorName + "$" + nameComponent.getVariant();
 
-            GameObjectDescriptor gameObjectDescriptor = GameContext.Descriptions.getGameObjectDescriptor(Str.create(str));
+            GameObjectDescriptor gameObjectDescriptor = GameContext.Descriptions.getGameObjectDescriptor(Str.create(descriptorName));
             if (gameObjectDescriptor != null)
             {
                 FeatureBase feature = gameObjectDescriptor.getFeature(featureName);
@@ -1583,10 +1583,10 @@ namespace Components
             NameComponent nameComponent = entity.getComponent<NameComponent>(NameComponent.Key);
             EntityObjectLink sourceTransform = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 
-            string str = animationComponent.getAnimator().getName().String + "#" + animationComponent.getAnimator().getCurrentSequenceName(false);
+            string descriptorName = animationComponent.getAnimator().getName().String + "#" + animationComponent.getAnimator().getCurrentSequenceName(false);
             if (!Str.isNullOrEmpty(nameComponent.getVariant()))
-                str = str + "$" + nameComponent.getVariant();
-            GameObjectDescriptor gameObjectDescriptor = GameContext.Descriptions.getGameObjectDescriptor(Str.create(str));
+                descriptorName = descriptorName + "$" + nameComponent.getVariant();
+            GameObjectDescriptor gameObjectDescriptor = GameContext.Descriptions.getGameObjectDescriptor(Str.create(descriptorName));
             if (gameObjectDescriptor != null)
             {
                 FeatureBase feature = gameObjectDescriptor.getFeature(featureName);
@@ -1613,8 +1613,8 @@ namespace Components
                             meshAnimator.setCameraIndex(RotationComponent.cameraIndexOf(dot.myAngle * Mathf.Deg2Rad, meshAnimator.getCamerasCount()));
                             // The preview's Z is the grid layer Z plus the source entity's Z, the
                             // action's Z offset and the dot's Z.
-                            float num = LevelObject.getLevelObject().GridgroundLayer.transform.position.z + sourceTransform.Z + createObjectAction.getZOffset() + dot.myPosition.z;
-                            createdTransform.setPosition(new Vector3(0f, 0f, num));
+                            float previewZ = LevelObject.getLevelObject().GridgroundLayer.transform.position.z + sourceTransform.Z + createObjectAction.getZOffset() + dot.myPosition.z;
+                            createdTransform.setPosition(new Vector3(0f, 0f, previewZ));
                             meshAnimator.removeCollider();
                             spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
                         }
@@ -1629,11 +1629,11 @@ namespace Components
             if (isDragging)
                 return;
 
-            string strEntityId = dot.myId.ToString();
+            string spotName = dot.myId.ToString();
             // Only the chosen dot's spot stays active, and all other spots are hidden.
             for (int i = 0; i < spots.size(); i++)
             {
-                if (spots.get(i).name == strEntityId)
+                if (spots.get(i).name == spotName)
                     spots.get(i).setActive(true);
                 else
                     spots.get(i).setActive(false);
@@ -1677,11 +1677,11 @@ namespace Components
             EELevelObject levelObject = LevelObject.getLevelObject() as EELevelObject;
             if (levelObject != null)
             {
-                int i = levelObject.findNearestSpotIndex(pos);
+                int spotIndex = levelObject.findNearestSpotIndex(pos);
                 // Frame 3 marks the nearest spot. ResetSpotFrames puts each spot back to the frame
                 // for its type.
-                if (i != -1)
-                    levelObject.getSpots().get(i).getComponent<ButtonComponent>(ButtonComponent.Key).createdAnimator.setFrame(3);
+                if (spotIndex != -1)
+                    levelObject.getSpots().get(spotIndex).getComponent<ButtonComponent>(ButtonComponent.Key).createdAnimator.setFrame(3);
             }
         }
 
@@ -1691,13 +1691,13 @@ namespace Components
             if (levelObject == null)
                 return;
 
-            int value = levelObject.getLevelNum() + 1;
+            int levelNum = levelObject.getLevelNum() + 1;
             // The level number wraps around all main, bonus and map levels, 1-based. Example: with
             // 20 + 5 + 3 levels, level 28 is followed by level 1.
-            if (value > GameRules.getMainLevelCount() + GameRules.getBonusLevelCount() + GameRules.getMapLevelCount())
-                value = 1;
+            if (levelNum > GameRules.getMainLevelCount() + GameRules.getBonusLevelCount() + GameRules.getMapLevelCount())
+                levelNum = 1;
 
-            SceneUtil.loadLevel(value);
+            SceneUtil.loadLevel(levelNum);
         }
 
         public static void PreviousLevel()
@@ -1706,12 +1706,12 @@ namespace Components
             if (levelObject == null)
                 return;
 
-            int value = levelObject.getLevelNum() - 1;
+            int levelNum = levelObject.getLevelNum() - 1;
             // Going back from level 1 wraps to the last level across all three groups.
-            if (value < 1)
-                value = GameRules.getMainLevelCount() + GameRules.getBonusLevelCount() + GameRules.getMapLevelCount();
+            if (levelNum < 1)
+                levelNum = GameRules.getMainLevelCount() + GameRules.getBonusLevelCount() + GameRules.getMapLevelCount();
 
-            SceneUtil.loadLevel(value);
+            SceneUtil.loadLevel(levelNum);
         }
 
         public void updateSelectedDotPosition()
@@ -1728,64 +1728,64 @@ namespace Components
             // parts[0] is used with the suffix "0". The base name is the part's name plus its
             // index, which matches the part names written in the loop below.
             EditablePart basePart = parts[0];
-            string animatorSequencer = basePart.getComponent<NameComponent>(NameComponent.Key).getName() + "0";
+            string baseName = basePart.getComponent<NameComponent>(NameComponent.Key).getName() + "0";
             for (int i = 0; i < parts.Count; i++)
             {
                 if (!parts[i].getComponent<NameComponent>(NameComponent.Key).isNotConstructionPart())
                 {
-                    animatorSequencer = parts[i].getComponent<NameComponent>(NameComponent.Key).getName().ToString() + i;
+                    baseName = parts[i].getComponent<NameComponent>(NameComponent.Key).getName().ToString() + i;
                     basePart = parts[i];
                     break;
                 }
             }
 
-            AnimatorSerializer animatorSerializer1 = new AnimatorSerializer(Str.Empty, AnimatorType.meshAnimator);
-            AnimatorObjectSerializer animatorObjectSerializer2 = new AnimatorObjectSerializer(Str.create(name), "composite", true, false);
-            animatorSerializer1.addObject(animatorObjectSerializer2);
-            animatorObjectSerializer2.Serializer.add("base", animatorSequencer);
+            AnimatorSerializer animatorSerializer = new AnimatorSerializer(Str.Empty, AnimatorType.meshAnimator);
+            AnimatorObjectSerializer objectSerializer = new AnimatorObjectSerializer(Str.create(name), "composite", true, false);
+            animatorSerializer.addObject(objectSerializer);
+            objectSerializer.Serializer.add("base", baseName);
             MeshAnimator meshAnimator = basePart.getComponent<AnimationComponent>(AnimationComponent.Key).getAnimator();
             // The composite's single sequence takes the base animator's default sequence name and
             // runs at 30 fps. Parts running at another fps get a SetFPS command in their key
             // frame.
-            AnimatorSequenceSerializer animatorSequenceSerializer1 = new AnimatorSequenceSerializer(animatorObjectSerializer2, meshAnimator.getSequenceName(meshAnimator.getDefaultSequence()).ToString(), 30);
-            animatorObjectSerializer2.addSequence(animatorSequenceSerializer1);
-            JsonSerializer.Array array = animatorSequenceSerializer1.Serializer.addArray("keyframes", null);
+            AnimatorSequenceSerializer sequenceSerializer = new AnimatorSequenceSerializer(objectSerializer, meshAnimator.getSequenceName(meshAnimator.getDefaultSequence()).ToString(), 30);
+            objectSerializer.addSequence(sequenceSerializer);
+            JsonSerializer.Array keyframes = sequenceSerializer.Serializer.addArray("keyframes", null);
             for (int i = 0; i < parts.Count; i++)
             {
                 Str partName = parts[i].getComponent<NameComponent>(NameComponent.Key).getName();
                 // Each part gets a unique name made of its name and its index. Example: two "rock"
                 // parts become "rock0" and "rock1".
-                string str = partName.ToString() + i;
-                AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer((parts[i].getComponent<AnimationComponent>(AnimationComponent.Key)?.getAnimator().getName() ?? partName).ToString(), str, PartTypeEnum.normal);
-                animatorObjectSerializer2.addPart(animatorPartSerializer);
-                JsonSerializer item = array.addItem();
-                CreateKeyFrame(parts[i], basePart, Str.create(str)).serialize(item);
+                string uniqueName = partName.ToString() + i;
+                AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer((parts[i].getComponent<AnimationComponent>(AnimationComponent.Key)?.getAnimator().getName() ?? partName).ToString(), uniqueName, PartTypeEnum.normal);
+                objectSerializer.addPart(animatorPartSerializer);
+                JsonSerializer item = keyframes.addItem();
+                CreateKeyFrame(parts[i], basePart, Str.create(uniqueName)).serialize(item);
             }
 
-            AnimatorFrameSerializer animatorFrameSerializer1 = new AnimatorFrameSerializer();
-            animatorFrameSerializer1.PX = 0.15953541f;
-            animatorFrameSerializer1.PY = -0.019502997f;
-            animatorFrameSerializer1.W = 1f;
-            animatorFrameSerializer1.H = 1f;
-            animatorFrameSerializer1.U = 0f;
-            animatorFrameSerializer1.V = 0f;
-            animatorFrameSerializer1.CU = 1f;
-            animatorFrameSerializer1.CV = 1f;
-            animatorSequenceSerializer1.addFrame(animatorFrameSerializer1);
-            string path2 = "Assets/Resources/Common/Animation/custom/createdInEditor/" + name + "MA.txt";
+            AnimatorFrameSerializer frameSerializer = new AnimatorFrameSerializer();
+            frameSerializer.PX = 0.15953541f;
+            frameSerializer.PY = -0.019502997f;
+            frameSerializer.W = 1f;
+            frameSerializer.H = 1f;
+            frameSerializer.U = 0f;
+            frameSerializer.V = 0f;
+            frameSerializer.CU = 1f;
+            frameSerializer.CV = 1f;
+            sequenceSerializer.addFrame(frameSerializer);
+            string path = "Assets/Resources/Common/Animation/custom/createdInEditor/" + name + "MA.txt";
             // An existing file with the same name is overwritten. Only an error is logged.
-            if (File.Exists(path2))
+            if (File.Exists(path))
                 Debug.LogError("Файл " + name + " уже существует. Файл перезаписан");
 
-            animatorSerializer1.writeToFile(path2, true);
-            Debug.Log("Файл сохранен в " + path2);
+            animatorSerializer.writeToFile(path, true);
+            Debug.Log("Файл сохранен в " + path);
 
             // These fields are added after the file is written, so they go only to the runtime
             // registration and are not in the saved file.
-            animatorObjectSerializer2.Serializer.add("ver", "1.0");
-            animatorObjectSerializer2.Serializer.add("format", "meshAnimator");
-            animatorObjectSerializer2.Serializer.add("category", animatorObjectSerializer2.Serializer.getString("t", ""));
-            AnimatorRegistry.registerNewObject(animatorObjectSerializer2.Serializer, null, false);
+            objectSerializer.Serializer.add("ver", "1.0");
+            objectSerializer.Serializer.add("format", "meshAnimator");
+            objectSerializer.Serializer.add("category", objectSerializer.Serializer.getString("t", ""));
+            AnimatorRegistry.registerNewObject(objectSerializer.Serializer, null, false);
             AnimatorImporter.importAnimation(false);
             editorWindow.updateObjectsDropDownList();
         }
@@ -1807,18 +1807,18 @@ namespace Components
             }
 
             KeyParameter.TransformParameter transformParameter = new KeyParameter.TransformParameter();
-            Vector3 zero = Vector3.zero;
+            Vector3 offset = Vector3.zero;
             // Part positions are stored relative to the base part. The base part itself sits at
             // the origin.
             if (part != basePart)
             {
-                Vector3 vector3 = basePart.getComponent<EntityObjectLink>(EntityObjectLink.Key).getPosition();
-                zero = entityTransform.getPosition() - vector3;
+                Vector3 basePosition = basePart.getComponent<EntityObjectLink>(EntityObjectLink.Key).getPosition();
+                offset = entityTransform.getPosition() - basePosition;
             }
 
-            transformParameter.X = zero.x;
-            transformParameter.Y = zero.y;
-            transformParameter.Z = zero.z;
+            transformParameter.X = offset.x;
+            transformParameter.Y = offset.y;
+            transformParameter.Z = offset.z;
             transformParameter.ScaleX = entityTransform.getScaleX();
             transformParameter.ScaleY = entityTransform.getScaleY();
             transformParameter.Angle = entityTransform.getAngle();
