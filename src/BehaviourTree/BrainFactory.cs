@@ -10,7 +10,7 @@ namespace BehaviourTree
     /// <summary>
     /// Builds the units' brains once and keeps them by name. Nodes keep their state in the
     /// runner's frames, so one brain serves every unit. Selector runs children until one fails;
-    /// Sequence2 runs them until one succeeds.
+    /// SequenceNode runs them until one succeeds.
     /// </summary>
     public static class BrainFactory
     {
@@ -61,7 +61,7 @@ namespace BehaviourTree
                 new IfAtSpotNode(str_base), new LookAtUserNode(100), new SetBoolVariable(str_lookedAtUser, true) }));
             Node parked = new Selector("parked", new Node[] { new ParkAtBaseNode(), new NegationDecorator(new IfThereIsWorkNode()),
                 lookOnce, new RandomDelay(ParkedPoll, 200, new IfThereIsWorkNode()) });
-            brains.Register(str_workerLoop, new Sequence2("workerLoop", new Node[] { job, parked }));
+            brains.Register(str_workerLoop, new SequenceNode("workerLoop", new Node[] { job, parked }));
             // A worker first goes to its base, then runs the loop.
             brains.Register(SystemStrings.str_worker, new Selector("worker", new Node[] { new RoleCheck(SystemStrings.str_worker),
                 new ReturnToBaseNode(), new NodeReference(brains, str_walk), new SetBlackboardTarget(brains, str_workerLoop) }));

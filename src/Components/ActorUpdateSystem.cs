@@ -4,8 +4,8 @@ using LevelLayers;
 namespace Components {
 public class ActorUpdateSystem : EntitySystem {
     public ActorUpdateSystem() :
-        base(global::A.GameContext.Entities.A(typeof(ActorComponent))
-            .a()) { }
+        base(global::A.GameContext.Entities.createFilterBuilder(typeof(ActorComponent))
+            .build()) { }
 
     protected override void ProcessEntity(EntityBase entity, float deltaTime) {
         var component = entity.getComponent<ActorComponent>(ActorComponent.Key);

@@ -10,8 +10,8 @@ public class CameraFollowSystem : EntitySystem {
     private const float AngleTolerance = 0.05f;
 
     public CameraFollowSystem() :
-        base(global::A.GameContext.Entities.A(typeof(RotationComponent), typeof(AnimationComponent))
-            .a()) { }
+        base(global::A.GameContext.Entities.createFilterBuilder(typeof(RotationComponent), typeof(AnimationComponent))
+            .build()) { }
 
     protected override void ProcessEntity(EntityBase entity, float deltaTime) {
         var animation = entity.getComponent<AnimationComponent>(AnimationComponent.Key);

@@ -388,7 +388,7 @@ namespace Components
             for (int i = 0; i < clipboard.size(); i++)
             {
                 EditablePart entity = clipboard.get(i);
-                GameContext.Entities.a(entity);
+                GameContext.Entities.removeEntity(entity);
             }
 
             // The selection is cloned in place first, and the clones become the selection. Those
@@ -550,7 +550,7 @@ namespace Components
                             EELevelObject levelObject = (EELevelObject) LevelObject.getLevelObject();
                             levelObject.changeEntityLayer(layerIndex - 1, entities[i]);
                             LayerManager.SetEntityFrozen(entities[i], LayerManager.IsLayerFrozen(layerIndex - 1));
-                            LayerManager.SetEntityVisible(entities[i], LayerManager.IsLayerHidden(layerIndex - 1));
+                            LayerManager.SetEntityVisible(entities[i], LayerManager.IsLayerVisible(layerIndex - 1));
                             this.SaveSnapshot(true);
 
                             levelObject.updateZOrder();
@@ -570,7 +570,7 @@ namespace Components
                             EELevelObject levelObject = (EELevelObject) LevelObject.getLevelObject();
                             levelObject.changeEntityLayer(layerIndex + 1, entities[i]);
                             LayerManager.SetEntityFrozen(entities[i], LayerManager.IsLayerFrozen(layerIndex + 1));
-                            LayerManager.SetEntityVisible(entities[i], LayerManager.IsLayerHidden(layerIndex + 1));
+                            LayerManager.SetEntityVisible(entities[i], LayerManager.IsLayerVisible(layerIndex + 1));
                             this.SaveSnapshot(true);
 
                             levelObject.updateZOrder();
@@ -623,7 +623,7 @@ namespace Components
                     // destroyed, the Z order is updated, and then the entity itself is destroyed.
                     entity.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().destroy();
                     levelObject.updateZOrder();
-                    GameContext.Entities.a(entity);
+                    GameContext.Entities.removeEntity(entity);
                     this.SaveSnapshot(true);
 
                     break;
@@ -1569,7 +1569,7 @@ namespace Components
 
                                 createdTransform.Z = -PositionHelper.getDepth(Vector3.zero, -0.01f);
                                 meshAnimator.removeCollider();
-                                spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
+                                spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.removeEntity(createdEntity)), null);
                             }
                         }
                     }
@@ -1616,7 +1616,7 @@ namespace Components
                             float previewZ = LevelObject.getLevelObject().GridgroundLayer.transform.position.z + sourceTransform.Z + createObjectAction.getZOffset() + dot.myPosition.z;
                             createdTransform.setPosition(new Vector3(0f, 0f, previewZ));
                             meshAnimator.removeCollider();
-                            spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.a(createdEntity)), null);
+                            spot.addDestroyHandler(new HookHandler(() => GameContext.Entities.removeEntity(createdEntity)), null);
                         }
                     }
                 }

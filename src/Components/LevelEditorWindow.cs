@@ -210,7 +210,7 @@ namespace Components
             int layer = LayerManager.GetActiveLayer();
             myLayerLabel.setTextAsIs("Layer " + layer);
             myFreezeCheckbox.setChecked(LayerManager.IsLayerFrozen(layer));
-            myHideCheckbox.setChecked(! LayerManager.IsLayerHidden(layer));
+            myHideCheckbox.setChecked(! LayerManager.IsLayerVisible(layer));
         }
 
         /// <summary>Freezes or hides the active layer as the boxes say and keeps it for this level.</summary>
@@ -219,7 +219,7 @@ namespace Components
             int layer = LayerManager.GetActiveLayer();
             string prefix = "Level" + LevelObject.getLevelObject().getLevelNum();
             LayerManager.SetLayerFrozen(layer, myFreezeCheckbox.isChecked());
-            LayerManager.SetLayerHidden(layer, ! myHideCheckbox.isChecked());
+            LayerManager.SetLayerVisible(layer, ! myHideCheckbox.isChecked());
             Preferences.setBool(prefix + "_FreezeLayer" + layer, myFreezeCheckbox.isChecked(), true);
             Preferences.setBool(prefix + "_HideLayer" + layer, myHideCheckbox.isChecked(), true);
             if (myFreezeCheckbox.isChecked() || myHideCheckbox.isChecked())
@@ -278,7 +278,7 @@ namespace Components
             }
             if (entity.getComponent<AnimationComponent>(AnimationComponent.Key) != null)
             {
-                myDescriptorPanel.DotController();
+                myDescriptorPanel.Refresh();
                 AddComponent(myDescriptorPanel);
             }
         }

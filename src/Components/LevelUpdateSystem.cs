@@ -5,8 +5,8 @@ using ni.game.based;
 namespace Components {
 public class LevelUpdateSystem : EntitySystem {
     public LevelUpdateSystem() :
-        base(global::A.GameContext.Entities.A(typeof(LevelUpdateComponent))
-            .a()) { }
+        base(global::A.GameContext.Entities.createFilterBuilder(typeof(LevelUpdateComponent))
+            .build()) { }
 
     public override void update(float deltaTime) {
         // Outside a level no LevelUpdateComponent is updated at all.

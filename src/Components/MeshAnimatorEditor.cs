@@ -349,36 +349,36 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 	/// Base entity for any part. AnimationComponent and PartRendererRef are added by the callers.
 	/// </summary>
 	private static Events.EditablePart CreateEntity() {
-		Events.EditablePart entity = (Events.EditablePart)A.GameContext.Entities.A();
+		Events.EditablePart entity = (Events.EditablePart)A.GameContext.Entities.createEntity();
 		
-		entity.A(A.GameContext.Entities.A<MaterialComponent>(typeof(MaterialComponent)));
-		entity.A(A.GameContext.Entities.A<LabelData>(typeof(LabelData)));
-		entity.A(A.GameContext.Entities.A<LayerData>(typeof(LayerData)));
-		entity.A(A.GameContext.Entities.A<EntityObjectLink>(typeof(EntityObjectLink)));
-		entity.A(A.GameContext.Entities.A<SelectionComponent>(typeof(SelectionComponent)));
-		entity.A(A.GameContext.Entities.A<UnitComponent>(typeof(UnitComponent)));
-		entity.A(A.GameContext.Entities.A<VisibilityComponent>(typeof(VisibilityComponent)));
-		entity.A(A.GameContext.Entities.A<NameComponent>(typeof(NameComponent)));
+		entity.addComponent(A.GameContext.Entities.createComponent<MaterialComponent>(typeof(MaterialComponent)));
+		entity.addComponent(A.GameContext.Entities.createComponent<LabelData>(typeof(LabelData)));
+		entity.addComponent(A.GameContext.Entities.createComponent<LayerData>(typeof(LayerData)));
+		entity.addComponent(A.GameContext.Entities.createComponent<EntityObjectLink>(typeof(EntityObjectLink)));
+		entity.addComponent(A.GameContext.Entities.createComponent<SelectionComponent>(typeof(SelectionComponent)));
+		entity.addComponent(A.GameContext.Entities.createComponent<UnitComponent>(typeof(UnitComponent)));
+		entity.addComponent(A.GameContext.Entities.createComponent<VisibilityComponent>(typeof(VisibilityComponent)));
+		entity.addComponent(A.GameContext.Entities.createComponent<NameComponent>(typeof(NameComponent)));
 		
 		return entity;
 	}
 	
 	private Events.EditablePart CreateRootEntity(Str name) {
 		Events.EditablePart entity = CreateEntity();
-		AnimationComponent animation = entity.getComponent<AnimationComponent>(A.GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent)));
+		AnimationComponent animation = entity.getComponent<AnimationComponent>(A.GameContext.Entities.createComponent<AnimationComponent>(typeof(AnimationComponent)));
 		// The root animator is created from a resource and then switched to composite mode, so it
 		// drives its parts from key frames.
 		animation.SetAnimator((ni.animation.mesh.MeshAnimator) AnimatorRegistry.createFromResource(name, true, false, false));
 		
-		entity.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).renderer = animation.getAnimator().rendererHolder;
+		entity.getComponent<PartRendererRef>(A.GameContext.Entities.createComponent<PartRendererRef>(typeof(PartRendererRef))).renderer = animation.getAnimator().rendererHolder;
 		animator = animation.getAnimator();
-		animator.setEntity(entity.A(A.GameContext.Entities.A<UpdateComponent>(typeof(UpdateComponent))));
+		animator.setEntity(entity.addComponent(A.GameContext.Entities.createComponent<UpdateComponent>(typeof(UpdateComponent))));
 		animator._sys_setComposite(true);
 		animator.setSequence(animator.getDefaultSequence(), SequenceSwitchType.Normal);
 
 		entity.getComponent<EntityObjectLink>(EntityObjectLink.Key).SetObject(animator);
 		
-		A.GameContext.Entities.A(entity);
+		A.GameContext.Entities.addEntity(entity);
 		
 		return entity;
 	}
@@ -392,18 +392,18 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			Events.EditablePart part = CreateEntity();
 	        EntityObjectLink link = part.getComponent<EntityObjectLink>(EntityObjectLink.Key);
 	
-	        AnimationComponent animation = part.getComponent<AnimationComponent>(A.GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent)));
+	        AnimationComponent animation = part.getComponent<AnimationComponent>(A.GameContext.Entities.createComponent<AnimationComponent>(typeof(AnimationComponent)));
 	        animation.autoPlay = false;
 	        animation.SetAnimator((ni.animation.mesh.MeshAnimator) AnimatorRegistry.createFromResource(fileName, true, false, false));
 
-	        part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).renderer = animation.getAnimator().rendererHolder;
+	        part.getComponent<PartRendererRef>(A.GameContext.Entities.createComponent<PartRendererRef>(typeof(PartRendererRef))).renderer = animation.getAnimator().rendererHolder;
 
 	        link.SetObject(animation.getAnimator());
 	        link.isEditable = true;
 			
 			MeshAnimator partAnimator = animation.getAnimator();
 			
-	        A.GameContext.Entities.A(part);
+	        A.GameContext.Entities.addEntity(part);
 			
 	        if (host != null) {
 				// The collider is added only inside a host editor, so the part can be picked with
@@ -455,12 +455,12 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		Events.EditablePart part = CreateEntity();
 		
 		if (sequencePart.mySequencePart.GetType().IsSubclassOf(typeof(MeshAnimator)) || sequencePart.mySequencePart.GetType() == typeof(MeshAnimator)) {
-			AnimationComponent animation = part.getComponent<AnimationComponent>(A.GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent)));
+			AnimationComponent animation = part.getComponent<AnimationComponent>(A.GameContext.Entities.createComponent<AnimationComponent>(typeof(AnimationComponent)));
 			animation.autoPlay = false;
 			animation.SetAnimator(sequencePart.mySequencePart as MeshAnimator);
 		}
 		
-		part.getComponent<PartRendererRef>(A.GameContext.Entities.A<PartRendererRef>(typeof(PartRendererRef))).renderer = sequencePart.mySequencePart.rendererHolder;
+		part.getComponent<PartRendererRef>(A.GameContext.Entities.createComponent<PartRendererRef>(typeof(PartRendererRef))).renderer = sequencePart.mySequencePart.rendererHolder;
 		// Technical parts get their alpha set to 100 here; SetPartsAlpha later lowers it to 0.5 or
 		// 0.1.
 		if (BaseObject.isTechPartType(sequencePart.mySequencePart.PartType)) {
@@ -481,7 +481,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		link.SetScale(scale.x, scale.y);
 		link.isEditable = false;
 
-		A.GameContext.Entities.A(part);
+		A.GameContext.Entities.addEntity(part);
 
 		parts.Add(part);
 		partNames.Add(sequencePart.mySequenceName);
@@ -650,7 +650,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 				animator.removePart(link.getObject());
 				
 		        Str name = part.getComponent<NameComponent>(NameComponent.Key).getName();
-		        A.GameContext.Entities.a(part);
+		        A.GameContext.Entities.removeEntity(part);
 				
 				parts.Remove(part);
 				
@@ -718,7 +718,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 			if (link.getObject() != null) {
 				link.getObject().destroy();
 			}
-			A.GameContext.Entities.a(part);
+			A.GameContext.Entities.removeEntity(part);
 		}
 		selectedParts.Clear();
 		frameIndex = -1;
@@ -727,7 +727,7 @@ public class MeshAnimatorEditor: SpotBuilder.EditorBase {
 		partsByName.Clear();
 		
 		if (RootPart != null) {
-			A.GameContext.Entities.a(RootPart);
+			A.GameContext.Entities.removeEntity(RootPart);
 			RootPart = null;
 		}
 		

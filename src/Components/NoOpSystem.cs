@@ -8,8 +8,8 @@ using UnityEngine;
 namespace Components {
 public class NoOpSystem : EntitySystem {
     public NoOpSystem() :
-        base(global::A.GameContext.Entities.A(typeof(NameComponent))
-            .a()) { }
+        base(global::A.GameContext.Entities.createFilterBuilder(typeof(NameComponent))
+            .build()) { }
 
     /// <summary>
     /// Matches entities with NameComponent but does no work per entity.

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace Components {
 public class PathFollowSystem : EntitySystem {
-    public PathFollowSystem() : base(global::A.GameContext.Entities.A(typeof(PathComponent), typeof(EntityObjectLink), typeof(MovementComponent), typeof(UnitComponent))
-        .a()) { }
+    public PathFollowSystem() : base(global::A.GameContext.Entities.createFilterBuilder(typeof(PathComponent), typeof(EntityObjectLink), typeof(MovementComponent), typeof(UnitComponent))
+        .build()) { }
 
     protected override void ProcessEntity(EntityBase entity, float dt) {
         // For units with useGameTime, the GameTime delta replaces the delta passed in.

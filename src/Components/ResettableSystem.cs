@@ -2,12 +2,12 @@ using Events;
 
 namespace Components {
 public abstract class ResettableSystem : EntitySystem {
-    protected ResettableSystem(LevelLayers.q filter, int priority = 0) : base(filter, priority) { }
+    protected ResettableSystem(LevelLayers.FamilyFilter filter, int priority = 0) : base(filter, priority) { }
 
     public override void update(float deltaTime) {
         base.update(deltaTime);
         // A(false) runs after every full pass over the entities.
-        A(false);
+        setProcessing(false);
     }
 }
 }

@@ -5,8 +5,8 @@ using LevelLayers;
 namespace Components {
 public class SafeUpdateSystem : EntitySystem {
     public SafeUpdateSystem() :
-        base(global::A.GameContext.Entities.A(typeof(EntityObjectLink))
-            .a()) { }
+        base(global::A.GameContext.Entities.createFilterBuilder(typeof(EntityObjectLink))
+            .build()) { }
 
     protected override void ProcessEntity(EntityBase entity, float deltaTime) {
         var transformable = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);

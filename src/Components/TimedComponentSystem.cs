@@ -7,8 +7,8 @@ public class TimedComponentSystem : EntitySystem {
     private float myTime;
     private float myDeltaTime;
     
-    public TimedComponentSystem() : base(global::A.GameContext.Entities.A(typeof(SequenceComponent))
-        .a()) { }
+    public TimedComponentSystem() : base(global::A.GameContext.Entities.createFilterBuilder(typeof(SequenceComponent))
+        .build()) { }
     
     public override void update(float deltaTime) {
         // Time and delta come from GameTime, not from the passed delta, and are read once so every

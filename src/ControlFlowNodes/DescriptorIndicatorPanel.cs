@@ -54,7 +54,7 @@ namespace ControlFlowNodes
         /// Does nothing unless exactly one entity is selected and it has an AnimationComponent. The
         /// NameComponent and EntityObjectLink are then used without null checks.
         /// </summary>
-        public void DotController()
+        public void Refresh()
         {
             EntityBase myGO = SelectionSet.GetSingle();
             if (myGO == null) return;

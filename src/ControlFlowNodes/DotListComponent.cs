@@ -42,8 +42,8 @@ namespace ControlFlowNodes
 
         private void onDotSelected()
         {
-            EditablePart state = SelectionSet.GetSingle();
-            if (state != null)
+            EditablePart entity = SelectionSet.GetSingle();
+            if (entity != null)
             {
                 int i = myDotsList.getSelectedItemIndex();
                 // Index 0 is the placeholder, so choosing it selects the whole entity instead of a
@@ -55,7 +55,7 @@ namespace ControlFlowNodes
                 }
                 else
                 {
-                    SceneUtil.getLevelEditor().SelectSingle(state);
+                    SceneUtil.getLevelEditor().SelectSingle(entity);
                 }
             }
         }

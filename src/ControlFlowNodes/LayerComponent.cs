@@ -62,20 +62,20 @@ namespace ControlFlowNodes
                     EELevelObject elo = LevelObject.getLevelObject() as EELevelObject;
                     elo.changeEntityLayer(i_value, e);
                     LayerManager.SetEntityFrozen(e, LayerManager.IsLayerFrozen(i_value));
-                    LayerManager.SetEntityVisible(e, LayerManager.IsLayerHidden(i_value));
+                    LayerManager.SetEntityVisible(e, LayerManager.IsLayerVisible(i_value));
                     elo.updateZOrder();
                 }
             );
         }
 
-        public bool Refresh(EntityBase i_doc)
+        public bool Refresh(EntityBase i_entity)
         {
             if (IsFolded())
             {
                 return true;
             }
 
-            LayerData cLayerIndex = i_doc.getComponent<LayerData>(LayerData.Key);
+            LayerData cLayerIndex = i_entity.getComponent<LayerData>(LayerData.Key);
 
             if (cLayerIndex != null)
             {

@@ -73,7 +73,7 @@ namespace ControlFlowNodes
             );
         }
 
-        public bool Refresh(EntityBase i_doc)
+        public bool Refresh(EntityBase i_entity)
         {
             // A folded panel counts as handled, so it reports true without reading the entity.
             if (IsFolded())
@@ -81,7 +81,7 @@ namespace ControlFlowNodes
                 return true;
             }
 
-            LabelData cLt = i_doc.getComponent<LabelData>(LabelData.Key);
+            LabelData cLt = i_entity.getComponent<LabelData>(LabelData.Key);
 
             if (cLt != null)
             {

@@ -47,12 +47,12 @@ namespace ControlFlowNodes
 
                 runner.PushFrame(task);
 
-                NodeStatus w = task.Evaluate(entity, runner, NodeStatus.B);
+                NodeStatus result = task.Evaluate(entity, runner, NodeStatus.B);
 
-                if (w == NodeStatus.B) {
+                if (result == NodeStatus.B) {
                     return NodeStatus.B;
                 }
-                if (w == NodeStatus.a) {
+                if (result == NodeStatus.a) {
                     runner.PopFrame(task);
                     return NodeStatus.a;
                 } else {

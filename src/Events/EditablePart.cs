@@ -12,24 +12,24 @@ public class EditablePart : EntityBase {
         myEntity = entity;
         // The wrapper and the wrapped entity both get the same id before the wrapped entity is
         // linked back to this wrapper.
-        base.A(id);
-        myEntity.A(id);
-        myEntity.a();
-        A(myEntity);
-        myEntity.a(this);
+        base.setId(id);
+        myEntity.setId(id);
+        myEntity.reset();
+        setWrapped(myEntity);
+        myEntity.setWrapper(this);
     }
 
-    public override EntityBase A() { return myEntity; }
-    public override void a() { myEntity.a(); }
-    public override int B() { return myEntity.B(); }
-    public override EntityBase A(ComponentType component) { return myEntity.A(component); }
-    public override ComponentType a(ComponentType component) { return myEntity.a(component); }
-    public override ComponentType A(Type type) { return myEntity.A(type); }
-    public override void b() { myEntity.b(); }
-    public override bool a(Type type) { return myEntity.a(type); }
-    public override bool A(LevelLayers.m family) { return myEntity.A(family); }
-    public override bool A(int index) { return myEntity.A(index); }
-    public override ni.utils.bits.Bits C() { return myEntity.C(); }
-    public override ni.utils.bits.Bits c() { return myEntity.c(); }
+    public override EntityBase unwrap() { return myEntity; }
+    public override void reset() { myEntity.reset(); }
+    public override int getComponentCount() { return myEntity.getComponentCount(); }
+    public override EntityBase addComponent(ComponentType component) { return myEntity.addComponent(component); }
+    public override ComponentType removeComponent(ComponentType component) { return myEntity.removeComponent(component); }
+    public override ComponentType getComponent(Type type) { return myEntity.getComponent(type); }
+    public override void removeAllComponents() { myEntity.removeAllComponents(); }
+    public override bool hasComponent(Type type) { return myEntity.hasComponent(type); }
+    public override bool matches(LevelLayers.Family family) { return myEntity.matches(family); }
+    public override bool hasComponentAt(int index) { return myEntity.hasComponentAt(index); }
+    public override ni.utils.bits.Bits getComponentBits() { return myEntity.getComponentBits(); }
+    public override ni.utils.bits.Bits getFamilyBits() { return myEntity.getFamilyBits(); }
 }
 }

@@ -8,8 +8,8 @@ namespace Events {
 /// Hands out pooled entities, each wrapped in a new EditablePart with a fresh id, and pooled
 /// components looked up by type.
 /// </summary>
-public class EntityFactory : LevelLayers.n {
-    private readonly v myEntitiesPool;
+public class EntityFactory : LevelLayers.EntityWorld {
+    private readonly EntityPool myEntitiesPool;
     private readonly TypePoolRegistry myComponentPools;
     
     /// <summary>
@@ -19,14 +19,14 @@ public class EntityFactory : LevelLayers.n {
     
     public EntityFactory(int entitiesCapacity = 1024, int componentsCapacity = 1024) {
         myComponentPools = new TypePoolRegistry(componentsCapacity, 8096);
-        myEntitiesPool = new v(entitiesCapacity, myComponentPools);
+        myEntitiesPool = new EntityPool(entitiesCapacity, myComponentPools);
     }
 
-    public override T A<T>(Type type) {
+    public override T createComponent<T>(Type type) {
         return myComponentPools.Acquire<T>(type);
     }
 
-    public override EntityBase A() {
+    public override EntityBase createEntity() {
         var entity = myEntitiesPool.allocPooledObject() as EntityBase;
         // The id is read before the increment, so the first entity gets 0.
         long id = myNextEntityId;
@@ -36,24 +36,24 @@ public class EntityFactory : LevelLayers.n {
         return new EditablePart(entity, id);
     }
 
-    protected override void B(EntityBase entity) {
-        base.B(entity);
+    protected override void releaseEntity(EntityBase entity) {
+        base.releaseEntity(entity);
         // Only entities that came from this factory's own pool go back to it; any other entity is
         // left alone.
-        if (entity is v.A pooled && pooled.bwg == myEntitiesPool) myEntitiesPool.dispose(pooled);
+        if (entity is EntityPool.PooledEntity pooled && pooled.pool == myEntitiesPool) myEntitiesPool.dispose(pooled);
     }
     
     /// <summary>
     /// The base receives the wrapped entity, not the wrapper.
     /// </summary>
-    public override void A(EntityBase entity) { base.A(entity.A()); }
+    public override void addEntity(EntityBase entity) { base.addEntity(entity.unwrap()); }
     
-    public override void a(EntityBase entity) {
-        var wrapped = entity.A();
+    public override void removeEntity(EntityBase entity) {
+        var wrapped = entity.unwrap();
         // The id is set to -1 before base handling, so a removed entity no longer carries a live
         // id.
-        wrapped.A(-1L);
-        base.a(wrapped);
+        wrapped.setId(-1L);
+        base.removeEntity(wrapped);
     }
 
     private class TypedObjectPool : ObjectsPool, ICreator, IDisposer {
@@ -98,7 +98,7 @@ public class EntityFactory : LevelLayers.n {
         /// Null throws; a component whose runtime type never had a pool is ignored.
         /// </summary>
         public void Release(ComponentType component) {
-            if (component == null) throw new LevelLayers.K("component cannot be null.");
+            if (component == null) throw new LevelLayers.EntityException("component cannot be null.");
 
             myPools.TryGetValue(component.GetType(), out var pool);
             if (pool == null) {

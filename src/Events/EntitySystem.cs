@@ -5,23 +5,23 @@ namespace Events {
 /// <summary>
 /// Base for systems that process every entity matching a filter on each update.
 /// </summary>
-public abstract class EntitySystem : LevelLayers.Q {
-    private readonly LevelLayers.q myFilter;
+public abstract class EntitySystem : LevelLayers.SystemBase {
+    private readonly LevelLayers.FamilyFilter myFilter;
     protected DotList<EntityBase> entities;
 
     protected abstract void ProcessEntity(EntityBase entity, float deltaTime);
 
-    protected EntitySystem(LevelLayers.q filter, int priority = 0) : base(priority) {
+    protected EntitySystem(LevelLayers.FamilyFilter filter, int priority = 0) : base(priority) {
         myFilter = filter;
     }
 
-    public override void A(LevelLayers.n world) {
+    public override void onAddedToWorld(LevelLayers.EntityWorld world) {
         // The list exists only between attach and detach; calling update after detach would
         // dereference null.
-        entities = world.a(myFilter);
+        entities = world.getEntitiesFor(myFilter);
     }
 
-    public override void a(LevelLayers.n world) {
+    public override void onRemovedFromWorld(LevelLayers.EntityWorld world) {
         entities = null;
     }
 
@@ -39,7 +39,7 @@ public abstract class EntitySystem : LevelLayers.Q {
         return entities;
     }
 
-    public LevelLayers.q GetFilter() {
+    public LevelLayers.FamilyFilter GetFilter() {
         return myFilter;
     }
 }

@@ -5,51 +5,51 @@ using BehaviourTree;
 namespace LevelLayers {
 public class ComponentRegistry {
     private readonly PriorityComparer myComparer = new PriorityComparer();
-    private readonly FixedSizeList<Q> myComponents = new FixedSizeList<Q>(16);
-    private readonly Dictionary<Type, Q> myComponentsByType = new Dictionary<Type, Q>();
-    private s myOwner;
+    private readonly FixedSizeList<SystemBase> mySystems = new FixedSizeList<SystemBase>(16);
+    private readonly Dictionary<Type, SystemBase> mySystemsByType = new Dictionary<Type, SystemBase>();
+    private SystemOwner myOwner;
     
-    public ComponentRegistry(s cr) {
-        myOwner = cr;
+    public ComponentRegistry(SystemOwner owner) {
+        myOwner = owner;
     }
     
     /// <summary>
     /// One system per concrete type: an existing one is removed, with the owner notified, before
     /// the new one is added. The list is then re-sorted by priority.
     /// </summary>
-    public Q Add<T>(Q s) where T : Q {
-        var type = s.GetType();
+    public SystemBase Add<T>(SystemBase system) where T : SystemBase {
+        var type = system.GetType();
         // The lookup uses the runtime type of s, not T.
-        var p = GetComponent<T>(type);
-        if (p != null) Remove(p);
-        myComponents.put(s);
-        myComponentsByType.Add(type, s);
-        myComponents.sort(myComparer);
-        myOwner.A(s);
-        return s;
+        var existing = GetSystem<T>(type);
+        if (existing != null) Remove(existing);
+        mySystems.put(system);
+        mySystemsByType.Add(type, system);
+        mySystems.sort(myComparer);
+        myOwner.systemAdded(system);
+        return system;
     }
 
-    public void Remove(Q s) {
+    public void Remove(SystemBase system) {
         // Removing a system that is not in the list does nothing.
-        if (!myComponents.remove(s)) return;
+        if (!mySystems.remove(system)) return;
         
-        myComponentsByType.Remove(s.GetType());
-        myOwner.a(s);
+        mySystemsByType.Remove(system.GetType());
+        myOwner.systemRemoved(system);
     }
     
-    public T GetComponent<T>(Type h) where T : Q {
-        myComponentsByType.TryGetValue(h, out var p);
-        return (T) p;
+    public T GetSystem<T>(Type type) where T : SystemBase {
+        mySystemsByType.TryGetValue(type, out var system);
+        return (T) system;
     }
     
-    public FixedSizeList<Q> GetSortedComponents() {
-        return myComponents;
+    public FixedSizeList<SystemBase> GetSortedSystems() {
+        return mySystems;
     }
     
-    public class PriorityComparer : IComparer<Q> {
-        public int Compare(Q h, Q p) {
+    public class PriorityComparer : IComparer<SystemBase> {
+        public int Compare(SystemBase x, SystemBase y) {
             // Ascending by priority. Equal priorities compare as 0, so their order depends on the sort.
-            if (h.bwi <= p.bwi) return h.bwi == p.bwi ? 0 : -1;
+            if (x.priority <= y.priority) return x.priority == y.priority ? 0 : -1;
             return 1;
         }
     }

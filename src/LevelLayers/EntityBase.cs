@@ -14,44 +14,44 @@ public abstract class EntityBase {
     private int myCount;
     private Bits myBits = new Bits();
     private Bits myFamilies = new Bits();
-    internal n myWorld;
+    internal EntityWorld myWorld;
 
     protected EntityBase(long id) {
         myId = id;
     }
 
-    public void A(long id) { myId = id; }
+    public void setId(long id) { myId = id; }
 
     public long getId() { return myId; }
 
     /// <summary>Links the entity this one wraps.</summary>
-    public void A(EntityBase wrapped) { myWrapped = wrapped; }
+    public void setWrapped(EntityBase wrapped) { myWrapped = wrapped; }
 
     /// <summary>Links the wrapper of this entity.</summary>
-    public void a(EntityBase wrapper) { myWrapper = wrapper; }
+    public void setWrapper(EntityBase wrapper) { myWrapper = wrapper; }
 
     internal EntityBase getWrapper() { return myWrapper; }
 
     /// <summary>The entity that holds the components: the wrapped one, or this.</summary>
-    public virtual EntityBase A() { return myWrapped ?? this; }
+    public virtual EntityBase unwrap() { return myWrapped ?? this; }
 
     /// <summary>Resets for reuse: removes all components and the link to the old wrapper.</summary>
-    public virtual void a() {
-        b();
+    public virtual void reset() {
+        removeAllComponents();
         myWrapper = null;
     }
 
-    public virtual int B() { return myCount; }
+    public virtual int getComponentCount() { return myCount; }
 
     /// <summary>Adds a component, replacing (and releasing) one of the same type.</summary>
-    public virtual EntityBase A(ComponentType h) {
-        if (h == null) throw new K("component cannot be null.");
-        var index = ComponentType.indexOf(h.GetType());
+    public virtual EntityBase addComponent(ComponentType component) {
+        if (component == null) throw new EntityException("component cannot be null.");
+        var index = ComponentType.indexOf(component.GetType());
         if (myComponents == null) myComponents = new ComponentType[Math.Max(16, index + 1)];
         else if (index >= myComponents.Length) Array.Resize(ref myComponents, Math.Max(index + 1, myComponents.Length * 2));
         var old = myComponents[index];
-        if (old == h) return this;
-        myComponents[index] = h;
+        if (old == component) return this;
+        myComponents[index] = component;
         myBits.set(index);
         if (old != null) release(old);
         else myCount++;
@@ -60,54 +60,54 @@ public abstract class EntityBase {
     }
 
     /// <summary>Removes the component and returns it to its pool; null if it was not attached.</summary>
-    public virtual ComponentType a(ComponentType h) {
-        if (h == null) return null;
-        var index = ComponentType.indexOf(h.GetType());
-        if (getAt(index) != h) return null;
+    public virtual ComponentType removeComponent(ComponentType component) {
+        if (component == null) return null;
+        var index = ComponentType.indexOf(component.GetType());
+        if (getAt(index) != component) return null;
         myComponents[index] = null;
         myBits.clear(index);
         myCount--;
         myWorld?.changed(this);
-        release(h);
-        return h;
+        release(component);
+        return component;
     }
 
-    public virtual ComponentType A(Type h) { return getAt(ComponentType.indexOf(h)); }
+    public virtual ComponentType getComponent(Type type) { return getAt(ComponentType.indexOf(type)); }
 
-    public virtual void b() {
+    public virtual void removeAllComponents() {
         if (myComponents == null) return;
         for (var i = 0; i < myComponents.Length; i++) {
-            if (myComponents[i] != null) a(myComponents[i]);
+            if (myComponents[i] != null) removeComponent(myComponents[i]);
         }
     }
 
-    public virtual bool a(Type h) { return A(h) != null; }
+    public virtual bool hasComponent(Type type) { return getComponent(type) != null; }
 
-    public virtual bool A(m h) { return myBits.containsAll(h.bits); }
+    public virtual bool matches(Family family) { return myBits.containsAll(family.bits); }
 
-    public virtual bool A(int h) { return getAt(h) != null; }
+    public virtual bool hasComponentAt(int index) { return getAt(index) != null; }
 
     /// <summary>Indices of the attached components.</summary>
-    public virtual Bits C() { return myBits; }
+    public virtual Bits getComponentBits() { return myBits; }
 
     /// <summary>Indices of the world's families this entity belongs to.</summary>
-    public virtual Bits c() { return myFamilies; }
+    public virtual Bits getFamilyBits() { return myFamilies; }
 
     public T getComponent<T>(int key) where T : ComponentType {
-        return A().getAt(key) as T;
+        return unwrap().getAt(key) as T;
     }
 
     /// <summary>The entity's component of fresh's type, or fresh after attaching it.</summary>
     public T getComponent<T>(ComponentType fresh) where T : ComponentType {
-        var have = A(fresh.GetType());
+        var have = getComponent(fresh.GetType());
         if (have != null) return (T) have;
-        A(fresh);
+        addComponent(fresh);
         return (T) fresh;
     }
 
     /// <summary>False once the entity was removed from its world or its pooled entity reused.</summary>
     public bool isAlive() {
-        var e = A();
+        var e = unwrap();
         return e.myId >= 0 && (e == this || e.myWrapper == this);
     }
 
@@ -116,8 +116,8 @@ public abstract class EntityBase {
     }
 
     /// <summary>Called for each removed or replaced component.</summary>
-    protected virtual void release(ComponentType h) {
-        h.reset();
+    protected virtual void release(ComponentType component) {
+        component.reset();
     }
 }
 }

@@ -5,6 +5,6 @@ namespace LevelLayers {
 /// A change applied to a wrapped entity through apply.
 /// </summary>
 public abstract class EntityModifier {
-    public abstract void apply(EditablePart k);
+    public abstract void apply(EditablePart part);
 }
 }

@@ -27,16 +27,16 @@ public static class EntityUtils {
             spotLink.applyTransform();
             return spot;
         }
-        var clone = (EditablePart) world.A();
-        var source = e.A();
+        var clone = (EditablePart) world.createEntity();
+        var source = e.unwrap();
         for (var i = 0; i < ComponentType.count(); i++) {
             var component = source.getAt(i);
             if (component == null) continue;
-            var copy = world.A<ComponentType>(component.GetType());
+            var copy = world.createComponent<ComponentType>(component.GetType());
             copy.copyFields(component, false);
             var dots = component as DotComponent;
             for (var d = 0; dots != null && d < dots.getDots().size(); d++) ((DotComponent) copy).addDot(dots.getDots().get(d).copy());
-            clone.A(copy);
+            clone.addComponent(copy);
         }
         var link = clone.getComponent<EntityObjectLink>(EntityObjectLink.Key);
         var sourceLink = e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
@@ -50,7 +50,7 @@ public static class EntityUtils {
             var animation = clone.getComponent<AnimationComponent>(AnimationComponent.Key);
             if (animation != null) animation.SetAnimator(view as MeshAnimator);
         }
-        world.A(clone);
+        world.addEntity(clone);
         return clone;
     }
 

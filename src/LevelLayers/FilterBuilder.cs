@@ -12,6 +12,6 @@ public class FilterBuilder {
         foreach (var t in types) myBits.set(ComponentType.indexOf(t));
     }
 
-    public q a() { return new q(myBits); }
+    public FamilyFilter build() { return new FamilyFilter(myBits); }
 }
 }

@@ -14,12 +14,12 @@ namespace LevelLayers
 			return LayerManager.activeLayer;
 		}
 
-		public static void SetActiveLayer(int aa, bool ab = true)
+		public static void SetActiveLayer(int layer, bool refreshPanel = true)
 		{
-			LayerManager.activeLayer = aa;
+			LayerManager.activeLayer = layer;
 			// The layer panel is redrawn only when asked to and while the editor is in Layers
 			// mode.
-			if (ab && LevelEditor.editorWindow.GetMode() == EditorMode.Layers)
+			if (refreshPanel && LevelEditor.editorWindow.GetMode() == EditorMode.Layers)
 			{
 				LevelEditor.editorWindow.RefreshLayerPanel();
 			}
@@ -27,16 +27,16 @@ namespace LevelLayers
 
 		public static void ResetLayers()
 		{
-			for (int aa = 0; aa < GameRules.getLayerCount(); aa++)
+			for (int layer = 0; layer < GameRules.getLayerCount(); layer++)
 			{
-				LayerManager.layerVisible.Set(aa, true);
-				LayerManager.layerFrozen.Set(aa, false);
+				LayerManager.layerVisible.Set(layer, true);
+				LayerManager.layerFrozen.Set(layer, false);
 			}
 		}
 
-		public static bool IsLayerFrozen(int aa)
+		public static bool IsLayerFrozen(int layer)
 		{
-			return LayerManager.layerFrozen.get(aa);
+			return LayerManager.layerFrozen.get(layer);
 		}
 
 		public static bool IsActiveLayerFrozen()
@@ -48,19 +48,19 @@ namespace LevelLayers
 		{
 			// Editing needs the active layer to be unfrozen and its stored flag to be true, which
 			// is the shown state.
-			return !LayerManager.IsLayerFrozen(LayerManager.activeLayer) && LayerManager.IsLayerHidden(LayerManager.activeLayer);
+			return !LayerManager.IsLayerFrozen(LayerManager.activeLayer) && LayerManager.IsLayerVisible(LayerManager.activeLayer);
 		}
 
-		public static void AssignLayerToEntities(int aa)
+		public static void AssignLayerToEntities(int layer)
 		{
-			foreach (EditablePart d in SelectionSet.ToList())
+			foreach (EditablePart entity in SelectionSet.ToList())
 			{
 				LevelObject levelObject = LevelObject.getLevelObject();
-				((EELevelObject)levelObject).changeEntityLayer(aa, d);
+				((EELevelObject)levelObject).changeEntityLayer(layer, entity);
 				// Moved entities take on the frozen and shown state of their new layer, so they
 				// match entities already on it.
-				LayerManager.SetEntityFrozen(d, LayerManager.IsLayerFrozen(aa));
-				LayerManager.SetEntityVisible(d, LayerManager.IsLayerHidden(aa));
+				LayerManager.SetEntityFrozen(entity, LayerManager.IsLayerFrozen(layer));
+				LayerManager.SetEntityVisible(entity, LayerManager.IsLayerVisible(layer));
 				((EELevelObject)levelObject).updateZOrder();
 			}
 		}
@@ -72,41 +72,41 @@ namespace LevelLayers
 			{
 				// With no saved value, each layer loads frozen. Freeze state is loaded before
 				// visibility for every layer.
-				bool flag = Preferences.getBool("Level" + text + "_FreezeLayer" + i, true);
-				LayerManager.SetLayerFrozen(i, flag);
+				bool frozen = Preferences.getBool("Level" + text + "_FreezeLayer" + i, true);
+				LayerManager.SetLayerFrozen(i, frozen);
 			}
 			for (int i = 0; i < GameRules.getLayerCount(); i++)
 			{
-				bool flag = Preferences.getBool("Level" + text + "_HideLayer" + i, false);
+				bool hidden = Preferences.getBool("Level" + text + "_HideLayer" + i, false);
 				// The saved HideLayer flag is inverted before storing, so a layer saved as hidden
 				// (true) is stored as false and its objects are deactivated.
-				LayerManager.SetLayerHidden(i, !flag);
+				LayerManager.SetLayerVisible(i, !hidden);
 			}
 		}
 
-		public static void SetLayerFrozen(int aa, bool ab)
+		public static void SetLayerFrozen(int layer, bool frozen)
 		{
 			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
 			// Layer state changes only when the current level object is an EELevelObject.
 			// Otherwise the call does nothing and the stored flag stays unchanged.
 			if (eelevelObject != null)
 			{
-				LayerManager.layerFrozen.Set(aa, ab);
-				List<EditablePart> entities = eelevelObject.getEntities(aa);
+				LayerManager.layerFrozen.Set(layer, frozen);
+				List<EditablePart> entities = eelevelObject.getEntities(layer);
 				for (int i = 0; i < entities.Count; i++)
 				{
-					LayerManager.SetEntityFrozen(entities[i], ab);
+					LayerManager.SetEntityFrozen(entities[i], frozen);
 				}
 			}
 		}
 
-		public static void SetEntityFrozen(EditablePart aa, bool ab)
+		public static void SetEntityFrozen(EditablePart entity, bool frozen)
 		{
-			EntityObjectLink v = aa.getComponent<EntityObjectLink>(EntityObjectLink.Key);
-			if (v != null)
+			EntityObjectLink link = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+			if (link != null)
 			{
-				BaseObject baseObject = v.getObject();
-				if (ab)
+				BaseObject baseObject = link.getObject();
+				if (frozen)
 				{
 					// A frozen entity loses its collider, and unfreezing adds one back.
 					baseObject.removeCollider();
@@ -116,11 +116,11 @@ namespace LevelLayers
 					baseObject.addCollider(null);
 				}
 			}
-			ButtonComponent s = aa.getComponent<ButtonComponent>(ButtonComponent.Key);
-			if (s != null)
+			ButtonComponent button = entity.getComponent<ButtonComponent>(ButtonComponent.Key);
+			if (button != null)
 			{
-				Spot spot = s.spot;
-				if (ab)
+				Spot spot = button.spot;
+				if (frozen)
 				{
 					spot.removeCollider();
 				}
@@ -131,45 +131,45 @@ namespace LevelLayers
 			}
 		}
 
-		public static bool IsLayerHidden(int aa)
+		public static bool IsLayerVisible(int layer)
 		{
 			// Returns the shown flag as it is, so true means the layer is visible.
 			// AssignLayerToEntities passes this value straight to SetEntityVisible.
-			return LayerManager.layerVisible.get(aa);
+			return LayerManager.layerVisible.get(layer);
 		}
 
-		public static bool IsActiveLayerHidden()
+		public static bool IsActiveLayerVisible()
 		{
-			return LayerManager.IsLayerHidden(LayerManager.activeLayer);
+			return LayerManager.IsLayerVisible(LayerManager.activeLayer);
 		}
 
-		public static void SetLayerHidden(int aa, bool ab)
+		public static void SetLayerVisible(int layer, bool visible)
 		{
 			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
 			if (eelevelObject != null)
 			{
-				LayerManager.layerVisible.Set(aa, ab);
-				List<EditablePart> entities = eelevelObject.getEntities(aa);
+				LayerManager.layerVisible.Set(layer, visible);
+				List<EditablePart> entities = eelevelObject.getEntities(layer);
 				for (int i = 0; i < entities.Count; i++)
 				{
-					LayerManager.SetEntityVisible(entities[i], ab);
+					LayerManager.SetEntityVisible(entities[i], visible);
 				}
 			}
 		}
 
-		public static void SetEntityVisible(EditablePart aa, bool ab)
+		public static void SetEntityVisible(EditablePart entity, bool visible)
 		{
-			EntityObjectLink v = aa.getComponent<EntityObjectLink>(EntityObjectLink.Key);
-			if (v != null)
+			EntityObjectLink link = entity.getComponent<EntityObjectLink>(EntityObjectLink.Key);
+			if (link != null)
 			{
-				v.getObject().setActive(ab);
+				link.getObject().setActive(visible);
 			}
-			ButtonComponent s = aa.getComponent<ButtonComponent>(ButtonComponent.Key);
-			if (s != null)
+			ButtonComponent button = entity.getComponent<ButtonComponent>(ButtonComponent.Key);
+			if (button != null)
 			{
 				// A spot is shown only if its layer is visible and the global show-spots setting
 				// is on, which defaults to true.
-				s.spot.setActive(ab && Preferences.getBool("GlobalShowSpotsCheckbox", true));
+				button.spot.setActive(visible && Preferences.getBool("GlobalShowSpotsCheckbox", true));
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace LevelLayers
 
 		/// <summary>
 		/// Holds true for a layer that is shown. ResetLayers sets every entry true, and
-		/// SetLayerHidden stores its flag here unchanged.
+		/// SetLayerVisible stores its flag here unchanged.
 		/// </summary>
 		private static readonly FixedSizeList<bool> layerVisible = new FixedSizeList<bool>(8);
 

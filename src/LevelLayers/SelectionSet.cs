@@ -62,9 +62,9 @@ namespace LevelLayers
         public static bool CanSelect(EditablePart entity)
         {
             LayerData layer = entity.getComponent<LayerData>(LayerData.Key);
-            // Selectable only if the layer is not frozen and IsLayerHidden returns true for it.
+            // Selectable only if the layer is not frozen and IsLayerVisible returns true for it.
             // The entity must have LayerData.
-            return !LayerManager.IsLayerFrozen(layer.myLayerIndex) && LayerManager.IsLayerHidden(layer.myLayerIndex);
+            return !LayerManager.IsLayerFrozen(layer.myLayerIndex) && LayerManager.IsLayerVisible(layer.myLayerIndex);
         }
 
         public static void Add(EditablePart entity, SpotBuilder builder, bool force = false, bool notify = true)

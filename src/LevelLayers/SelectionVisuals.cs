@@ -96,14 +96,14 @@ namespace LevelLayers
         }
 
         public static void ConfigureListeners(EntityBase item,
-            ActionCallback i_onhlb, ActionCallback i_onrb, DragDropHelper.DragDelegate i_ddDelegate, ActionCallback i_ondrop,
+            ActionCallback i_onClick, ActionCallback i_onDragStart, DragDropHelper.DragDelegate i_ddDelegate, ActionCallback i_ondrop,
             ActionCallback i_onEnter, ActionCallback i_onLeave)
         {
             ButtonComponent shapeCtrl = item.getComponent<ButtonComponent>(ButtonComponent.Key);
             if (shapeCtrl != null)
             {
-                shapeCtrl.myShapeModel.myClickDelegate = i_onhlb;
-                shapeCtrl.myShapeModel.setDDListeners(i_onrb, i_ddDelegate, i_ondrop);
+                shapeCtrl.myShapeModel.myClickDelegate = i_onClick;
+                shapeCtrl.myShapeModel.setDDListeners(i_onDragStart, i_ddDelegate, i_ondrop);
                 shapeCtrl.myShapeModel.addOnHoverEnterDelegate(i_onEnter);
                 shapeCtrl.myShapeModel.addOnHoverLeaveDelegate(i_onLeave);
                 shapeCtrl.myShapeModel.enableDD(true);
@@ -113,8 +113,8 @@ namespace LevelLayers
             if (tilesCtrl != null)
             {
                 BaseObject tilesCtrlView = tilesCtrl.getObject();
-                tilesCtrlView.setLBClickListener(i_onhlb);
-                tilesCtrlView.setDDListeners(i_onrb, i_ddDelegate, i_ondrop);
+                tilesCtrlView.setLBClickListener(i_onClick);
+                tilesCtrlView.setDDListeners(i_onDragStart, i_ddDelegate, i_ondrop);
                 tilesCtrlView.enableDD(true);
                 tilesCtrlView.addOnHoverEnterDelegate(i_onEnter);
                 tilesCtrlView.addOnHoverLeaveDelegate(i_onLeave);
@@ -125,9 +125,9 @@ namespace LevelLayers
         /// Destroys existing spots from last to first before clearing, then adds one spot per dot.
         /// With no painter there are no spots, and nothing is done.
         /// </summary>
-        public static void RebuildSpots(EntityBase i_il, SpotBuilder i_painter)
+        public static void RebuildSpots(EntityBase i_entity, SpotBuilder i_painter)
         {
-            var dotsList = i_il.getComponent<DotComponent>(DotComponent.Key);
+            var dotsList = i_entity.getComponent<DotComponent>(DotComponent.Key);
             if (dotsList != null && i_painter != null)
             {
                 FixedSizeList<Spot> mySpots = i_painter.getDotSpots();
@@ -146,7 +146,7 @@ namespace LevelLayers
 
                 for (int i = 0; i < dots.size(); ++i)
                 {
-                    i_painter.addSpotForDot(i_il, dots.get(i), i_painter);
+                    i_painter.addSpotForDot(i_entity, dots.get(i), i_painter);
                 }
             }
         }
@@ -156,9 +156,9 @@ namespace LevelLayers
         /// including spots belonging to other entities. With no painter there are no spots, and
         /// nothing is done.
         /// </summary>
-        public static void SetDotsShown(EntityBase i_il, bool i_add, SpotBuilder i_painter)
+        public static void SetDotsShown(EntityBase i_entity, bool i_add, SpotBuilder i_painter)
         {
-            var dotsList = i_il.getComponent<DotComponent>(DotComponent.Key);
+            var dotsList = i_entity.getComponent<DotComponent>(DotComponent.Key);
             if (dotsList != null && i_painter != null)
             {
                 var dotsData = dotsList.getDots();
@@ -167,7 +167,7 @@ namespace LevelLayers
                 {
                     for (int i = 0; i < dotsData.size(); ++i)
                     {
-                        i_painter.addSpotForDot(i_il, dotsData.get(i), i_painter);
+                        i_painter.addSpotForDot(i_entity, dotsData.get(i), i_painter);
                     }
                 }
                 else

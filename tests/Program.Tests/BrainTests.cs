@@ -45,8 +45,8 @@ public class BrainTests {
         EditablePart e = EELevelObject.createEntityForAnimator(Str.create("worker"), null, null, SequenceSwitchType.Normal);
         UnitsManager.insertBrain(e, new IdleNode());
         if (role != null) {
-            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).role = new Role(Str.create(role));
-            e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent)));
+            e.getComponent<RoleComponent>(GameContext.Entities.createComponent<RoleComponent>(typeof(RoleComponent))).role = new Role(Str.create(role));
+            e.getComponent<WorkerComponent>(GameContext.Entities.createComponent<WorkerComponent>(typeof(WorkerComponent)));
         }
         return e;
     }
@@ -119,7 +119,7 @@ public class BrainTests {
         GameContext.Levels.unloadLevel();
         runUntil(() => false, 5f);
         Assert.Null(Find<Transform>("BirdsHolder"));
-        Assert.Equal(0, GameContext.Entities.getSystems().GetComponent<PathFollowSystem>(typeof(PathFollowSystem)).GetEntities().size());
+        Assert.Equal(0, GameContext.Entities.getSystems().GetSystem<PathFollowSystem>(typeof(PathFollowSystem)).GetEntities().size());
     }
 
     [Fact]
@@ -159,14 +159,14 @@ public class BrainTests {
 
     [Fact]
     public void CompositesAndDecoratorsOnSuccessFailureAndPending() {
-        // Selector: every child must succeed; Sequence2: the first success wins.
+        // Selector: every child must succeed; SequenceNode: the first success wins.
         Assert.Equal(OK, runner(new Selector("s", new Node[] { new IdleNode(), new NoOpNode() })).Tick());
         Assert.Equal(FAIL, runner(new Selector("s", new Node[] { fail(), new IdleNode() })).Tick());
-        Assert.Equal(FAIL, runner(new Sequence2("q", new Node[] { fail(), fail() })).Tick());
+        Assert.Equal(FAIL, runner(new SequenceNode("q", new Node[] { fail(), fail() })).Tick());
         List<string> signals = new List<string>();
-        Assert.Equal(OK, runner(new Sequence2("q", new Node[] { fail(), new SignalActorNode("x"), new SignalActorNode("y") }), null, signals).Tick());
+        Assert.Equal(OK, runner(new SequenceNode("q", new Node[] { fail(), new SignalActorNode("x"), new SignalActorNode("y") }), null, signals).Tick());
         Assert.Equal(new[] { "x" }, signals);
-        TreeRunner pending = runner(new Sequence2("q", new Node[] { new Selector("p", new Node[] { new CountLimit(1), fail() }), new SignalActorNode("z") }), null, signals);
+        TreeRunner pending = runner(new SequenceNode("q", new Node[] { new Selector("p", new Node[] { new CountLimit(1), fail() }), new SignalActorNode("z") }), null, signals);
         Assert.Equal(RUN, pending.Tick());
         Assert.Equal(RUN, pending.Tick());
         Assert.Equal(new[] { "x", "z" }, signals);

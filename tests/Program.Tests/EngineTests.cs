@@ -30,22 +30,22 @@ public class EngineTests : IDisposable {
         PlayerLoop.Reset();
     }
 
-    private T C<T>() where T : ComponentType { return E.A<T>(typeof(T)); }
+    private T C<T>() where T : ComponentType { return E.createComponent<T>(typeof(T)); }
 
     private EntityBase Add(params ComponentType[] components) {
-        var e = E.A();
-        foreach (var c in components) e.A(c);
-        E.A(e);
+        var e = E.createEntity();
+        foreach (var c in components) e.addComponent(c);
+        E.addEntity(e);
         return e;
     }
 
     private DotList<EntityBase> Family<T>() where T : EntitySystem {
-        return E.getSystems().GetComponent<T>(typeof(T)).GetEntities();
+        return E.getSystems().GetSystem<T>(typeof(T)).GetEntities();
     }
 
     [Fact]
     public void BootAdvancesGameTimeRunsDueJobsAndUpdatesTheSevenSystemsEachFrame() {
-        Assert.Equal(7, E.getSystems().GetSortedComponents().size());
+        Assert.Equal(7, E.getSystems().GetSortedSystems().size());
         var ran = 0;
         GameContext.Jobs.invokeLater(30, () => ran++, "job", false, 0);
         var t = GameTime.getTime(true);
@@ -66,20 +66,20 @@ public class EngineTests : IDisposable {
         Assert.Equal(a.getId() + 1, b.getId());
         Assert.Same(name, a.getComponent<NameComponent>(NameComponent.Key));
         Assert.True(a.isAlive());
-        Assert.Contains(a.A(), Family<NoOpSystem>().getItems());
+        Assert.Contains(a.unwrap(), Family<NoOpSystem>().getItems());
 
-        E.a(a);
+        E.removeEntity(a);
         Assert.False(a.isAlive());
         Assert.Null(name.getName());
-        Assert.DoesNotContain(a.A(), Family<NoOpSystem>().getItems());
+        Assert.DoesNotContain(a.unwrap(), Family<NoOpSystem>().getItems());
         Assert.Same(name, C<NameComponent>());
-        var c = E.A();
-        Assert.Same(a.A(), c.A());
-        Assert.Equal(0, c.B());
+        var c = E.createEntity();
+        Assert.Same(a.unwrap(), c.unwrap());
+        Assert.Equal(0, c.getComponentCount());
         Assert.True(c.getId() > b.getId());
 
         // Taking a component off moves the entity out of the families that need it.
-        b.a(b.getComponent<NameComponent>(NameComponent.Key));
+        b.removeComponent(b.getComponent<NameComponent>(NameComponent.Key));
         Assert.Equal(0, Family<NoOpSystem>().size());
     }
 
@@ -98,7 +98,7 @@ public class EngineTests : IDisposable {
         var move = C<MovementComponent>();
         move.speed = () => 0.1f;
         var e = Add(path, link, move, C<RotationComponent>());
-        if (unit != null) e.A(unit);
+        if (unit != null) e.addComponent(unit);
         return path;
     }
 

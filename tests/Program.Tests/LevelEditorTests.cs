@@ -217,10 +217,10 @@ public class LevelEditorTests : IDisposable {
         SelectionSet.Add(tree, myEditor, true, false);
         Assert.True(SelectionSet.Contains(tree));
         LayerManager.SetLayerFrozen(1, false);
-        LayerManager.SetLayerHidden(1, false);
+        LayerManager.SetLayerVisible(1, false);
         Assert.False(View(tree).isActive());
         Assert.False(SelectionSet.CanSelect(tree));
-        LayerManager.SetLayerHidden(1, true);
+        LayerManager.SetLayerVisible(1, true);
         Assert.True(View(tree).isActive());
     }
 

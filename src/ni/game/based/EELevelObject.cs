@@ -66,7 +66,7 @@ namespace ni.game.based
 
         private void placeOnLayer(EntityBase e, int layer)
         {
-            e.getComponent<LayerData>(GameContext.Entities.A<LayerData>(typeof(LayerData))).myLayerIndex = layer;
+            e.getComponent<LayerData>(GameContext.Entities.createComponent<LayerData>(typeof(LayerData))).myLayerIndex = layer;
             EntityObjectLink link = e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
             if (link != null && link.getObject() != null)
             {
@@ -271,7 +271,7 @@ namespace ni.game.based
             spot.addCollider();
 
             EditablePart e = createEntity(spot, ourSpotTypeNames[index]);
-            ButtonComponent button = e.getComponent<ButtonComponent>(GameContext.Entities.A<ButtonComponent>(typeof(ButtonComponent)));
+            ButtonComponent button = e.getComponent<ButtonComponent>(GameContext.Entities.createComponent<ButtonComponent>(typeof(ButtonComponent)));
             button.myShapeModel = spot;
             button.spot = spot;
             button.createdAnimator = spot;
@@ -291,22 +291,22 @@ namespace ni.game.based
 
             EditablePart e = createEntity(animObject, animator);
             if (meshAnimator != null)
-                e.getComponent<AnimationComponent>(GameContext.Entities.A<AnimationComponent>(typeof(AnimationComponent))).SetAnimator(meshAnimator);
+                e.getComponent<AnimationComponent>(GameContext.Entities.createComponent<AnimationComponent>(typeof(AnimationComponent))).SetAnimator(meshAnimator);
             // Animated entities can take dots in the editor.
-            e.getComponent<DotComponent>(GameContext.Entities.A<DotComponent>(typeof(DotComponent)));
+            e.getComponent<DotComponent>(GameContext.Entities.createComponent<DotComponent>(typeof(DotComponent)));
             return e;
         }
 
         private static EditablePart createEntity(BaseObject obj, Str name)
         {
-            EditablePart e = (EditablePart) GameContext.Entities.A();
-            EntityObjectLink link = e.getComponent<EntityObjectLink>(GameContext.Entities.A<EntityObjectLink>(typeof(EntityObjectLink)));
+            EditablePart e = (EditablePart) GameContext.Entities.createEntity();
+            EntityObjectLink link = e.getComponent<EntityObjectLink>(GameContext.Entities.createComponent<EntityObjectLink>(typeof(EntityObjectLink)));
             link.SetObject(obj);
             link.updateEveryFrame = true;
-            e.getComponent<NameComponent>(GameContext.Entities.A<NameComponent>(typeof(NameComponent))).SetName(name);
-            e.getComponent<LayerData>(GameContext.Entities.A<LayerData>(typeof(LayerData)));
-            e.getComponent<ActionsComponent>(GameContext.Entities.A<ActionsComponent>(typeof(ActionsComponent)));
-            GameContext.Entities.A(e);
+            e.getComponent<NameComponent>(GameContext.Entities.createComponent<NameComponent>(typeof(NameComponent))).SetName(name);
+            e.getComponent<LayerData>(GameContext.Entities.createComponent<LayerData>(typeof(LayerData)));
+            e.getComponent<ActionsComponent>(GameContext.Entities.createComponent<ActionsComponent>(typeof(ActionsComponent)));
+            GameContext.Entities.addEntity(e);
             return e;
         }
 
@@ -416,7 +416,7 @@ namespace ni.game.based
             addEntity(Mathf.Clamp(item.getInt("layer", 0), 0, layers().Length - 1), e);
             if (item.has("lx"))
             {
-                LabelData label = e.getComponent<LabelData>(GameContext.Entities.A<LabelData>(typeof(LabelData)));
+                LabelData label = e.getComponent<LabelData>(GameContext.Entities.createComponent<LabelData>(typeof(LabelData)));
                 label.setScaleX(item.getFloat("lx", 1f));
                 label.setScaleY(item.getFloat("ly", 1f));
             }
@@ -428,7 +428,7 @@ namespace ni.game.based
             JsonSerializer.Array dotItems = item.getArray("dots");
             if (dotItems == null)
                 return;
-            DotComponent dots = e.getComponent<DotComponent>(GameContext.Entities.A<DotComponent>(typeof(DotComponent)));
+            DotComponent dots = e.getComponent<DotComponent>(GameContext.Entities.createComponent<DotComponent>(typeof(DotComponent)));
             for (int i = 0; i < dotItems.size(); i++)
             {
                 JsonSerializer d = dotItems.getItem(i);
@@ -456,7 +456,7 @@ namespace ni.game.based
                     EntityObjectLink link = e.getComponent<EntityObjectLink>(EntityObjectLink.Key);
                     if (link != null && link.getObject() != null)
                         link.getObject().destroy();
-                    GameContext.Entities.a(e);
+                    GameContext.Entities.removeEntity(e);
                 }
                 list.Clear();
             }

@@ -73,7 +73,7 @@ namespace ni.game.units
                     // Birds are destroyed and the list is cleared, so later calls create new
                     // entities.
                     bird.getComponent<EntityObjectLink>(EntityObjectLink.Key).getObject().destroy();
-                    GameContext.Entities.a(bird);
+                    GameContext.Entities.removeEntity(bird);
                 }
             }
             myBirds.Clear();
@@ -171,7 +171,7 @@ namespace ni.game.units
                 MovementComponent movement = bird.getComponent<MovementComponent>(MovementComponent.Key);
                 if (movement == null)
                 {
-                    movement = bird.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
+                    movement = bird.getComponent<MovementComponent>(GameContext.Entities.createComponent<MovementComponent>(typeof(MovementComponent)));
                 }
                 UnitsManager.insertBrain(bird, BrainFactory.getBrain(SystemStrings.str_pathFollowing));
                 // Read as a function, so a later setup speed applies to existing birds as well.

@@ -82,11 +82,11 @@ namespace ni.game.units
             {
                 return;
             }
-            e.getComponent<RoleComponent>(GameContext.Entities.A<RoleComponent>(typeof(RoleComponent))).role = new Role(data.getStr("role"));
+            e.getComponent<RoleComponent>(GameContext.Entities.createComponent<RoleComponent>(typeof(RoleComponent))).role = new Role(data.getStr("role"));
             WorkerBase workerBase = new WorkerBase();
             workerBase.myWorkerBaseEntity = findByName(level, data.getStr("workerBase"));
             workerBase.myDot = data.getString("workerDot", null);
-            e.getComponent<WorkerComponent>(GameContext.Entities.A<WorkerComponent>(typeof(WorkerComponent))).workerBase = workerBase;
+            e.getComponent<WorkerComponent>(GameContext.Entities.createComponent<WorkerComponent>(typeof(WorkerComponent))).workerBase = workerBase;
             insertBrain(e, BrainFactory.getBrain(data.getStr("brain")));
         }
 
@@ -108,16 +108,16 @@ namespace ni.game.units
         /// </summary>
         public static void insertBrain(EditablePart e, Node brain)
         {
-            e.getComponent<UnitComponent>(GameContext.Entities.A<UnitComponent>(typeof(UnitComponent))).useGameTime = true;
-            e.getComponent<PathComponent>(GameContext.Entities.A<PathComponent>(typeof(PathComponent)));
-            e.getComponent<RotationComponent>(GameContext.Entities.A<RotationComponent>(typeof(RotationComponent)));
-            e.getComponent<SequenceComponent>(GameContext.Entities.A<SequenceComponent>(typeof(SequenceComponent)));
-            MovementComponent movement = e.getComponent<MovementComponent>(GameContext.Entities.A<MovementComponent>(typeof(MovementComponent)));
+            e.getComponent<UnitComponent>(GameContext.Entities.createComponent<UnitComponent>(typeof(UnitComponent))).useGameTime = true;
+            e.getComponent<PathComponent>(GameContext.Entities.createComponent<PathComponent>(typeof(PathComponent)));
+            e.getComponent<RotationComponent>(GameContext.Entities.createComponent<RotationComponent>(typeof(RotationComponent)));
+            e.getComponent<SequenceComponent>(GameContext.Entities.createComponent<SequenceComponent>(typeof(SequenceComponent)));
+            MovementComponent movement = e.getComponent<MovementComponent>(GameContext.Entities.createComponent<MovementComponent>(typeof(MovementComponent)));
             if (movement.speed == null)
             {
                 movement.speed = () => UnitSpeed;
             }
-            ActorComponent link = e.getComponent<ActorComponent>(GameContext.Entities.A<ActorComponent>(typeof(ActorComponent)));
+            ActorComponent link = e.getComponent<ActorComponent>(GameContext.Entities.createComponent<ActorComponent>(typeof(ActorComponent)));
             Actor actor = BaseObject.createObject<Actor>(null, true);
             actor.name = "brain";
             ActionsComponent actions = e.getComponent<ActionsComponent>(ActionsComponent.Key);

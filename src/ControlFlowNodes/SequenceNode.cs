@@ -8,17 +8,17 @@ namespace ControlFlowNodes
     /// Runs children in order until one returns A, which makes the sequence finish with A; it
     /// returns a when every child returns a.
     /// </summary>
-    public class Sequence2 : CompositeNode
+    public class SequenceNode : CompositeNode
     {
-        public Sequence2(string name) : base(name)
+        public SequenceNode(string name) : base(name)
         {
         }
 
-        public Sequence2(string name, Node[] nodes) : base(name, nodes)
+        public SequenceNode(string name, Node[] nodes) : base(name, nodes)
         {
         }
 
-        public Sequence2(string name, List<Node> nodes) : base(name, nodes)
+        public SequenceNode(string name, List<Node> nodes) : base(name, nodes)
         {
         }
 
@@ -51,13 +51,13 @@ namespace ControlFlowNodes
 
                 runner.PushFrame(task);
 
-                NodeStatus w = task.Evaluate(entity, runner, NodeStatus.B);
+                NodeStatus result = task.Evaluate(entity, runner, NodeStatus.B);
 
-                if (w == NodeStatus.B)
+                if (result == NodeStatus.B)
                 {
                     return NodeStatus.B;
                 }
-                if (w == NodeStatus.A)
+                if (result == NodeStatus.A)
                 {
                     runner.PopFrame(task);
                     return NodeStatus.A;
