@@ -61,7 +61,7 @@ public static class AnimatorRegistry {
         AnimatorImporter.importOnce();
         List<Str> names = new List<Str>();
         foreach (string name in ourObjects.Keys) names.Add(Str.create(name));
-        names.Sort((h, p) => string.CompareOrdinal(h.String, p.String));
+        names.Sort((first, second) => string.CompareOrdinal(first.String, second.String));
         return names;
     }
 
