@@ -40,7 +40,7 @@ namespace dracula.ui
         private static readonly Str bonusButton5Icon = Str.create("moonwellwatericolarge");
         private static readonly Str bonusButton6Icon = Str.create("ashmillenniumicolarge");
         private static readonly Str bonusButton7Icon = Str.create("bloodoftheimmortalicolarge");
-        private static readonly Str bonusButton8Icon = Str.create("youthpotionicolarge");
+        private static readonly Str youthPotionIcon = Str.create("youthpotionicolarge");
 
         
         private MeshAnimatorObject myBonusBack7;
@@ -225,7 +225,7 @@ namespace dracula.ui
                 
                 // Each unlock level is the last one that must be passed, because initBonusButton
                 // needs the first unpassed level to be above it.
-                initBonusButton("BonusButton7", bonusButton8Icon, "%youthpotion%", 49);
+                initBonusButton("BonusButton7", youthPotionIcon, "%youthpotion%", 49);
                 myBonusBack7.getChildByName<TextObjectTMP>("ResourceCount").setText("x3");
             }
             else

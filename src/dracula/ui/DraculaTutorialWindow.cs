@@ -22,7 +22,7 @@ namespace dracula.ui
 
         protected override void resizeBox()
         {
-            if (myTooltipMainWindowAsMeshAnimator != null && myTutorialText != null)
+            if (myTooltipBack != null && myTutorialText != null)
             {
                 float width = myTutorialText.getTextWidth();
                 
@@ -31,9 +31,9 @@ namespace dracula.ui
                 float widthPart = Mathf.Max(width - 0.75f, 3.5f);
                 float heightPart = Mathf.Max(myTutorialText.getTextHeight() - 0.9f, 0);
                 
-                myTooltipMainWindowAsMeshAnimator.setPartWidth(2, widthPart);
-                myTooltipMainWindowAsMeshAnimator.setPartHeight(2, heightPart);
-                myTooltipMainWindowAsMeshAnimator.applyModifications();
+                myTooltipBack.setPartWidth(2, widthPart);
+                myTooltipBack.setPartHeight(2, heightPart);
+                myTooltipBack.applyModifications();
 
                 if (myMouseIcon != null)
                 {

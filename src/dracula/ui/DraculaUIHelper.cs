@@ -146,15 +146,15 @@ namespace dracula.ui
             // Cancels any earlier effect, so repeated calls never stack two jobs.
             removeCirclesEffect(entity);
 
-            AnimationComponent mac = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
+            AnimationComponent animationComponent = entity.getComponent<AnimationComponent>(AnimationComponent.Key);
 
-            RunnerJob firstJob = GameContext.Jobs.invokeLater(0, delegate { _runCircle(mac.getAnimator(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
+            RunnerJob firstJob = GameContext.Jobs.invokeLater(0, delegate { _runCircle(animationComponent.getAnimator(), circlesColor); }, "FirstCircleRunnerJob", false, 0);
            
             RunnerJob job = null;
             if (circlesCount > 1)
             {
                 job = GameContext.Jobs.invokeLater(800,
-                    delegate { _runCircle(mac.getAnimator(), circlesColor); }, "OtherCirclesRunnerJob", true, circlesCount - 1);
+                    delegate { _runCircle(animationComponent.getAnimator(), circlesColor); }, "OtherCirclesRunnerJob", true, circlesCount - 1);
                 EntityUtils.setBlackboardValue(entity, str_otherCirclesRunnerJob, job);
             }
 

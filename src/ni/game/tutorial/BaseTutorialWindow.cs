@@ -16,7 +16,7 @@ namespace ni.game.tutorial
     {
         public string myText;
 
-        protected Multiline myTooltipMainWindowAsMeshAnimator;
+        protected Multiline myTooltipBack;
         protected TextObjectTMP myTutorialText;
         protected BaseObject myMouseIcon;
         protected Vector3 myOriginalTutorialTextPosition;
@@ -44,7 +44,7 @@ namespace ni.game.tutorial
         protected virtual void onSetup(BaseObject tooltipOwner)
         {
             myOwner = tooltipOwner;
-            myTooltipMainWindowAsMeshAnimator = getChildByName<Multiline>("TooltipBack");
+            myTooltipBack = getChildByName<Multiline>("TooltipBack");
             myTutorialText = getChildByName<TextObjectTMP>("TutorialText");
             myMouseIcon = getChildByName<BaseObject>("MouseIcon");
             if (myTutorialText != null)
@@ -68,12 +68,12 @@ namespace ni.game.tutorial
 
         public float getWindowWidth()
         {
-            return myTooltipMainWindowAsMeshAnimator != null ? myTooltipMainWindowAsMeshAnimator.getWindowWidth() : 0f;
+            return myTooltipBack != null ? myTooltipBack.getWindowWidth() : 0f;
         }
 
         public float getWindowHeight()
         {
-            return myTooltipMainWindowAsMeshAnimator != null ? myTooltipMainWindowAsMeshAnimator.getBoundsSize().y : 0f;
+            return myTooltipBack != null ? myTooltipBack.getBoundsSize().y : 0f;
         }
 
         /// <summary>
