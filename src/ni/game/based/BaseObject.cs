@@ -219,9 +219,9 @@ namespace ni.game.based
             myDrop = onDrop;
         }
 
-        public void enableDD(bool e)
+        public void enableDD(bool enabled)
         {
-            myDDEnabled = e;
+            myDDEnabled = enabled;
         }
 
         public void addOnHoverEnterDelegate(ActionCallback cb)
@@ -249,9 +249,9 @@ namespace ni.game.based
 
         // ------------------------------ state ------------------------------
 
-        public void setActive(bool a)
+        public void setActive(bool active)
         {
-            gameObject.SetActive(a);
+            gameObject.SetActive(active);
         }
 
         public bool isActive()
@@ -332,9 +332,9 @@ namespace ni.game.based
             if (!myAlive) return;
             myAlive = false;
             ourCollidables.Remove(this);
-            foreach (HookHandler h in myDestroyHandlers.ToArray())
+            foreach (HookHandler handler in myDestroyHandlers.ToArray())
             {
-                h();
+                handler();
             }
             myDestroyHandlers.Clear();
         }

@@ -282,12 +282,12 @@ namespace ni.game.based
         /// An animated entity: its object is created from the animator resource and set to the
         /// sequence when one is given.
         /// </summary>
-        public static EditablePart createEntityForAnimator(Str animator, Str sequence, object arg, SequenceSwitchType sw)
+        public static EditablePart createEntityForAnimator(Str animator, Str sequence, object arg, SequenceSwitchType switchType)
         {
             BaseObject animObject = AnimatorRegistry.createFromResource(animator, false, false, false);
             MeshAnimator meshAnimator = animObject as MeshAnimator;
             if (meshAnimator != null && !Str.isNullOrEmpty(sequence))
-                meshAnimator.setSequence(sequence, sw);
+                meshAnimator.setSequence(sequence, switchType);
 
             EditablePart e = createEntity(animObject, animator);
             if (meshAnimator != null)

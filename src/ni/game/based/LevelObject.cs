@@ -25,9 +25,9 @@ namespace ni.game.based
             return myLevelNum;
         }
 
-        public void setLevelNum(int n)
+        public void setLevelNum(int levelNum)
         {
-            myLevelNum = n;
+            myLevelNum = levelNum;
         }
 
         /// <summary>

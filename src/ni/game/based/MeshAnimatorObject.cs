@@ -25,11 +25,11 @@ namespace ni.game.based
             }
         }
 
-        public void setFrame(int f)
+        public void setFrame(int frame)
         {
             if (myMeshAnimator != null)
             {
-                myMeshAnimator.setFrame(f);
+                myMeshAnimator.setFrame(frame);
             }
         }
     }

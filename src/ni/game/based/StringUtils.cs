@@ -7,9 +7,9 @@ namespace ni.game.based
     public static class StringUtils
     {
         /// <summary>Digits grouped by three: 1234567 with "," gives "1,234,567".</summary>
-        public static string formatNumber(int n, string i_separator)
+        public static string formatNumber(int number, string i_separator)
         {
-            string digits = n < 0 ? (-(long) n).ToString() : n.ToString();
+            string digits = number < 0 ? (-(long) number).ToString() : number.ToString();
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < digits.Length; i++)
             {
@@ -19,7 +19,7 @@ namespace ni.game.based
                 }
                 sb.Append(digits[i]);
             }
-            return (n < 0 ? "-" : "") + sb;
+            return (number < 0 ? "-" : "") + sb;
         }
 
         /// <summary>"RRGGBB" or "RRGGBBAA", with or without a leading '#'.</summary>
@@ -34,9 +34,9 @@ namespace ni.game.based
             return new Color(c[0], c[1], c[2], c[3]);
         }
 
-        public static string intToStrWithLeadingZeros(int n, int digits)
+        public static string intToStrWithLeadingZeros(int number, int digits)
         {
-            return n.ToString().PadLeft(digits, '0');
+            return number.ToString().PadLeft(digits, '0');
         }
     }
 }

@@ -15,7 +15,7 @@ namespace ni.game.based
         }
 
         /// <summary>Sets the x and y scale.</summary>
-        public void a(float x, float y)
+        public void setScale(float x, float y)
         {
             myTransform.localScale = new Vector3(x, y, myTransform.localScale.z);
         }

@@ -161,7 +161,7 @@ namespace ni.game.units
                 // Linear between min and max; with 0.5 and 1.5 and a random value of 0.25 the
                 // scale is 0.75.
                 float scale = (this.myMaxScale - this.myMinScale) * NIMathUtils.rndFloat() + this.myMinScale;
-                birdAnimator.TransformDataComponent.a(scale, scale);
+                birdAnimator.TransformDataComponent.setScale(scale, scale);
                 BaseObject birdShadow = birdAnimator.getShadow();
                 if (birdShadow != null)
                 {

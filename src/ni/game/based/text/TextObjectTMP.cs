@@ -14,19 +14,19 @@ namespace ni.game.based.text
 
         private string myText = string.Empty;
 
-        public void setTextAsIs(string t)
+        public void setTextAsIs(string text)
         {
-            myText = t ?? string.Empty;
+            myText = text ?? string.Empty;
         }
 
         /// <summary>A "%key%" text is looked up in the localisation; other texts are shown as they are.</summary>
-        public void setText(string t)
+        public void setText(string text)
         {
-            if (t != null && t.Length > 1 && t.StartsWith("%") && t.EndsWith("%"))
+            if (text != null && text.Length > 1 && text.StartsWith("%") && text.EndsWith("%"))
             {
-                t = GameContext.localization.getString(Str.create(t));
+                text = GameContext.localization.getString(Str.create(text));
             }
-            setTextAsIs(t);
+            setTextAsIs(text);
         }
 
         public string getText()
