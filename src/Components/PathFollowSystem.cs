@@ -29,7 +29,7 @@ public class PathFollowSystem : EntitySystem {
             // Step = speed × dt × 60, capped at 0.25. For example, speed 0.1 at dt 1/60 gives 0.1.
             var step = entity.getComponent<MovementComponent>(MovementComponent.Key).speed.Invoke() * dt * 60;
             if (step > 0.25f) step = 0.25f;
-            // b.sqrMagnitude is 2·num², so a point counts as reached within num·√2; at num 0.25
+            // reach.sqrMagnitude is 2·step², so a point counts as reached within step·√2; at step 0.25
             // that is about 0.354.
             var reach = Vector2.one * step;
             var outOfReach = false;

@@ -6,7 +6,7 @@ public abstract class ResettableSystem : EntitySystem {
 
     public override void update(float deltaTime) {
         base.update(deltaTime);
-        // A(false) runs after every full pass over the entities.
+        // setProcessing(false) runs after every full pass over the entities.
         setProcessing(false);
     }
 }
