@@ -9,7 +9,7 @@ public static class GameTime {
     private static float myDelta;
     private static bool myEnabled = true;
 
-    /// <summary>Now: game time when flag is true, real time otherwise.</summary>
+    /// <summary>Now: game time when gameTime is true, real time otherwise.</summary>
     public static float getTime(bool gameTime) {
         return gameTime ? myTime : myRealTime;
     }
